@@ -1,0 +1,9 @@
+namespace Parser.PF.Objects
+{
+    /// <summary>
+    /// Door summary holding only the shared summary fields.
+    /// </summary>
+    public class CPFDoorSummaryResult: CSummaryResult
+    {
+    }
+}

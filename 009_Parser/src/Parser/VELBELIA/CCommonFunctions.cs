@@ -1,0 +1,44 @@
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace Parser.VELBELIA
+{
+    public static class CCommonFunctions
+    {
+        public static bool TryStrToDouble(string str, out double value) 
+        {
+            // Tries the dot form first, then the comma form. Exponent strings go through decimal,
+            // which fails beyond the decimal range and then falls back to double.
+            string str2 = str.Replace(",", ".");
+
+            if ((str.Contains('E') || (str.Contains('e'))) && Decimal.TryParse(str2, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal d))
+            {
+                value = (double)d;
+                return true;
+            }
+
+            // This culture-dependent parse uses the current culture, so "1.5" may fail here and
+            // succeed in the comma attempt below.
+            if (Double.TryParse(str2, out value))
+            {
+                return true;
+            }
+
+            string str1 = str.Replace(".", ",");
+
+            if ((str.Contains('E') || (str.Contains('e'))) && Decimal.TryParse(str1, NumberStyles.Float, CultureInfo.CurrentCulture, out d))
+            {
+                value = (double)d;
+                return true;
+            }
+
+            if (Double.TryParse(str1, out value))
+            {
+                return true;
+            }
+
+            return false;
+        }
+    }
+}
