@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Data.Filters;
@@ -15,17 +16,17 @@ namespace telrara.Executors
             base.initialize();
             _collector = new CDataCollector();
 
-            addOperationCode(Query.ADD_DATA_RECORD);
-            addOperationCode(Query.ADD_DATA_RECORDS);
-            addOperationCode(Query.GET_RECORDS_LIST);
-            addOperationCode(Query.CHECK_EXIST_RECORDS);
-            addOperationCode(Query.REMOVE_ALL_RECORDS);
-            addOperationCode(Query.REMOVE_RECORDS_BY_SECTION);
-            addOperationCode(Query.GET_RELATIVE_TIME_VALUE_GREATER);
-            addOperationCode(Query.GET_RELATIVE_TIME_VALUE_LOWER);
-            addOperationCode(Query.GET_ALL_DATA);
-            addOperationCode(Query.SET_ALL_DATA);
-            addOperationCode(Query.DUBLICATE_DATA_SECTION);
+            addOperationCode((int)QueryCode.ADD_DATA_RECORD);
+            addOperationCode((int)QueryCode.ADD_DATA_RECORDS);
+            addOperationCode((int)QueryCode.GET_RECORDS);
+            addOperationCode((int)QueryCode.CHECK_EXIST_RECORDS);
+            addOperationCode((int)QueryCode.REMOVE_ALL_RECORDS);
+            addOperationCode((int)QueryCode.REMOVE_RECORDS);
+            addOperationCode((int)QueryCode.GET_RELATIVE_TIME_VALUE_GREATER);
+            addOperationCode((int)QueryCode.GET_RELATIVE_TIME_VALUE_LOWER);
+            addOperationCode((int)QueryCode.GET_ALL_DATA);
+            addOperationCode((int)QueryCode.SET_ALL_DATA);
+            addOperationCode((int)QueryCode.DUBLICATE_DATA_SECTION);
         }
         
         public override bool isCreatable() { return true; }
@@ -34,39 +35,39 @@ namespace telrara.Executors
         {
             if (query == null) return;
 
-            switch ((Query)query.OperationCode)
+            switch ((QueryCode)query.OperationCode)
             {
-                case Query.ADD_DATA_RECORD:
+                case QueryCode.ADD_DATA_RECORD:
                     addDataRecord(query);
                     break;
-                case Query.ADD_DATA_RECORDS:
+                case QueryCode.ADD_DATA_RECORDS:
                     addDataRecords(query);
                     break;
-                case Query.GET_RECORDS_LIST:
+                case QueryCode.GET_RECORDS:
                     getRecords(query);
                     break;
-                case Query.CHECK_EXIST_RECORDS:
+                case QueryCode.CHECK_EXIST_RECORDS:
                     CheckExistRecords(query);
                     break;
-                case Query.REMOVE_ALL_RECORDS:
+                case QueryCode.REMOVE_ALL_RECORDS:
                     removeAllRecords(query);
                     break;
-                case Query.REMOVE_RECORDS_BY_SECTION:
+                case QueryCode.REMOVE_RECORDS:
                     removeRecords(query);
                     break;
-                case Query.GET_RELATIVE_TIME_VALUE_GREATER:
+                case QueryCode.GET_RELATIVE_TIME_VALUE_GREATER:
                     getRelativeTimeValueGreater(query);
                     break;
-                case Query.GET_RELATIVE_TIME_VALUE_LOWER:
+                case QueryCode.GET_RELATIVE_TIME_VALUE_LOWER:
                     getRelativeTimeValueLower(query);
                     break;
-                case Query.GET_ALL_DATA:
+                case QueryCode.GET_ALL_DATA:
                     getAllData(query);
                     break;
-                case Query.SET_ALL_DATA:
+                case QueryCode.SET_ALL_DATA:
                     setAllData(query);
                     break;
-                case Query.DUBLICATE_DATA_SECTION:
+                case QueryCode.DUBLICATE_DATA_SECTION:
                     dublicateDataSection(query);
                     break;
             }

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Model;
 using telrara.Objects;
@@ -13,7 +14,7 @@ namespace telrara.Executors
         public override void initialize()
         {
             base.initialize();
-            addOperationCode(Query.DELETING_OBJECT);
+            addOperationCode((int)QueryCode.DELETE_OBJECT);
         }
 
         public override bool isCreatable() { return true; }

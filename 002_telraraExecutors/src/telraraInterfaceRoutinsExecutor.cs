@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Model;
 using System;
@@ -13,8 +14,8 @@ namespace telrara.Executors
         public override void initialize()
         {
             base.initialize();
-            addOperationCode(Query.GET_COMPONENT_BY_NAME);
-            addOperationCode(Query.LOCALIZE_WINDOW);
+            addOperationCode((int)QueryCode.GET_COMPONENT_BY_NAME);
+            addOperationCode((int)QueryCode.LOCALIZE_WINDOW);
         }
 
         public override bool isCreatable() { return true; }        
@@ -23,12 +24,12 @@ namespace telrara.Executors
         {
             if (query == null) return;
 
-            switch ((Query)query.OperationCode)
+            switch ((QueryCode)query.OperationCode)
             {
-                case Query.GET_COMPONENT_BY_NAME:
+                case QueryCode.GET_COMPONENT_BY_NAME:
                     getComponentByName(query);
                     break;
-                case Query.LOCALIZE_WINDOW:
+                case QueryCode.LOCALIZE_WINDOW:
                     localizeWindow(query);
                     break;
             }

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Model;
 using System;
@@ -17,12 +18,12 @@ namespace telrara.Executors
             _unlockTimer.Interval = 30000;
             _unlockTimer.Enabled = false;
             _unlockTimer.Elapsed += _unlockTimer_Elapsed;
-            addOperationCode(Query.START_LONG_OPERATION);
-            addOperationCode(Query.END_LONG_OPERATION);
-            MessageBus.subscribeToMessage((int)Message.UPDATING_DOWNLOADINGPROGRESS, onLongOperationMessage);
-            MessageBus.subscribeToMessage((int)Message.PROGRESS, onLongOperationMessage);
-            MessageBus.subscribeToMessage((int)Message.EXPORTINGEXPORTINGPROGRESS, onLongOperationMessage);
-            MessageBus.subscribeToMessage((int)Message.LOADINGMODELPROGRESS, onLongOperationMessage);
+            addOperationCode((int)QueryCode.SET_LONG_OPERATION_START);
+            addOperationCode((int)QueryCode.SET_LONG_OPERATION_END);
+            MessageBus.subscribeToMessage((int)MessageCode.LONG_OPERATION_LIVE_MESSAGE, onLongOperationMessage);
+            MessageBus.subscribeToMessage((int)MessageCode.SHOW_PROGRESS, onLongOperationMessage);
+            MessageBus.subscribeToMessage((int)MessageCode.LONG_OPERATION_LIVE_MESSAGE, onLongOperationMessage);
+            MessageBus.subscribeToMessage((int)MessageCode.LONG_OPERATION_LIVE_MESSAGE, onLongOperationMessage);
         }
 
         private void onLongOperationMessage(object arg)
@@ -46,12 +47,12 @@ namespace telrara.Executors
         {
             if (query == null) return;
 
-            switch ((Query)query.OperationCode)
+            switch ((QueryCode)query.OperationCode)
             {
-                case Query.START_LONG_OPERATION:
+                case QueryCode.SET_LONG_OPERATION_START:
                     startLongOperation(query);
                     break;
-                case Query.END_LONG_OPERATION:
+                case QueryCode.SET_LONG_OPERATION_END:
                     endLongOperation(query);
                     break;
             }

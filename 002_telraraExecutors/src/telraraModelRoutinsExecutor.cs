@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Model;
 using telrara.Objects;
@@ -12,13 +13,13 @@ namespace telrara.Executors
         {
             base.initialize();
 
-            addOperationCode(Query.CLEAR_MODEL);
-            addOperationCode(Query.CREATE_DEFAULT_OBJECTS);
-            addOperationCode(Query.SET_CURRENT_OBJECT);
-            addOperationCode(Query.GET_CURRENT_OBJECT);
-            addOperationCode(Query.RESTORE_POINTERS);
-            addOperationCode(Query.EXECUTE_AFTER_LOAD_MODEL);
-            addOperationCode(Query.SET_CURSOR_TO_DEFAULT_OBJECT);
+            addOperationCode((int)QueryCode.CLEAR_MODEL);
+            addOperationCode((int)QueryCode.CREATE_DEFAULT_OBJECTS);
+            addOperationCode((int)QueryCode.SET_CURRENT_OBJECT);
+            addOperationCode((int)QueryCode.GET_CURRENT_OBJECT);
+            addOperationCode((int)QueryCode.RESTORE_POINTERS);
+            addOperationCode((int)QueryCode.EXECUTE_AFTER_LOAD);
+            addOperationCode((int)QueryCode.SET_CURSOR_TO_DEFAULT_OBJECT);
         }
 
         public override bool isCreatable() { return true; }
@@ -27,27 +28,27 @@ namespace telrara.Executors
         {
             if (query == null) return;
 
-            switch ((Query)query.OperationCode)
+            switch ((QueryCode)query.OperationCode)
             {
-                case Query.CLEAR_MODEL:
+                case QueryCode.CLEAR_MODEL:
                     clearModel(query);
                     break;
-                case Query.CREATE_DEFAULT_OBJECTS:
+                case QueryCode.CREATE_DEFAULT_OBJECTS:
                     createDefaultObjects(query);
                     break;
-                case Query.SET_CURRENT_OBJECT:
+                case QueryCode.SET_CURRENT_OBJECT:
                     setCurrentObject(query);
                     break;
-                case Query.GET_CURRENT_OBJECT:
+                case QueryCode.GET_CURRENT_OBJECT:
                     getCurrentObject(query);
                     break;
-                case Query.RESTORE_POINTERS:
+                case QueryCode.RESTORE_POINTERS:
                     restorePointers(query);
                     break;
-                case Query.EXECUTE_AFTER_LOAD_MODEL:
+                case QueryCode.EXECUTE_AFTER_LOAD:
                     executeAfterLoad(query);
                     break;
-                case Query.SET_CURSOR_TO_DEFAULT_OBJECT:
+                case QueryCode.SET_CURSOR_TO_DEFAULT_OBJECT:
                     setCursorToDefaultObject(query);
                     break;
             }
@@ -63,8 +64,8 @@ namespace telrara.Executors
             IObject prev = null;
             foreach (string classname in CModel.getDefaultObjectClassNames())
             {
-                IQuery ro = new CQuery((int)Query.GET_NEW_OBJECT, "ClassName", classname);
-                MessageBus.sendMessage((int)Message.GET_NEW_OBJECT, ro);
+                IQuery ro = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", classname);
+                MessageBus.sendMessage((int)MessageCode.QUERY, ro);
                 IObject next = ro.getParameter<IObject>("Object");
                 if(next != null)
                 {

@@ -180,15 +180,15 @@ namespace telrara.Executors
 		}
 
         /// <summary>
-        /// Runs saveProjectAction on a thread-pool thread through delegate BeginInvoke; query 29
-        /// goes out before it starts and query 30 in the callback when it ends. EndInvoke is never
-        /// called, so errors have to be handled inside the action.
+        /// Runs saveProjectAction on a thread-pool thread; query 29 goes out before it starts and
+        /// query 30 in the callback when it ends. The task is never awaited, so errors have to be
+        /// handled inside the action.
         /// </summary>
         private void saveProject(string fileName)
         {
             Action<string> action = saveProjectAction;
             telrara.Buses.MessageBus.sendQuery(29);
-            IAsyncResult res = action.BeginInvoke(fileName, onSaveCallback, null);            
+            System.Threading.Tasks.Task.Run(() => action(fileName)).ContinueWith(task => onSaveCallback(task));            
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace telrara.Executors
             
             Action<string> action = openProjectAction;
             telrara.Buses.MessageBus.sendQuery(29);
-            IAsyncResult res = action.BeginInvoke(fileName, onOpenCallback, null);
+            System.Threading.Tasks.Task.Run(() => action(fileName)).ContinueWith(task => onOpenCallback(task));
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Controls;
 using telrara.Utils;
@@ -14,7 +15,7 @@ namespace telrara.Executors
         public override void initialize()
         {
             base.initialize();
-            addOperationCode(Query.CONTROL_UPDATES);
+            addOperationCode((int)QueryCode.CHECK_UPDATES);
         }
 
         public override bool isCreatable() { return true; }
@@ -90,23 +91,23 @@ namespace telrara.Executors
             uDialog.ShowDialog();
             UpdatesDialog.UpdatesDialogResult result = uDialog.getDialogResult();
             
-            if (result == UpdatesDialog.UpdatesDialogResult.No)
+            if (result == UpdatesDialog.UpdatesDialogResult.REPEAT_LATER)
                 return;
             
-            if (result == UpdatesDialog.UpdatesDialogResult.SkipThisVersion)
+            if (result == UpdatesDialog.UpdatesDialogResult.SKIP_VERSION)
             {
                 ConfigBus.setParameter("SkipUpdatesVersion", serverProgramName);
                 return;
             }
 
             Action<string> act = downloadUpdates;
-            act.BeginInvoke(updatesUrl, onDownloadFinished, updatesUrl);
-            MessageBus.sendQuery((int)Query.START_LONG_OPERATION);
+            System.Threading.Tasks.Task.Factory.StartNew(url => act((string)url), updatesUrl).ContinueWith(task => onDownloadFinished(task));
+            MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_START);
         }
 
         private void onDownloadFinished(IAsyncResult result)
         {
-            MessageBus.sendQuery((int)Query.END_LONG_OPERATION);
+            MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_END);
 
             string saveurl = result.AsyncState as string;
             if (string.IsNullOrWhiteSpace(saveurl)) return;
@@ -180,7 +181,7 @@ namespace telrara.Executors
             if (procent >= 100)
                 progress.Timeout = 0;
 
-            MessageBus.sendMessage((int)Message.PROGRESS, progress);
+            MessageBus.sendMessage((int)MessageCode.SHOW_PROGRESS, progress);
         }
     }
 }

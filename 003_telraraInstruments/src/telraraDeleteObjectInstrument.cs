@@ -3,7 +3,7 @@ namespace telrara.Instruments
     using System.Collections.Generic;
     using telrara.Buses;
     using telrara.Executors;
-    using telrara.Enums;
+    using telrara.Info;
     using telrara.Objects;
 
     /// <summary>
@@ -45,7 +45,7 @@ namespace telrara.Instruments
                 return;
             }
 
-            var query = new CQuery((int)EQueryObject.qrObjectDelete);            
+            var query = new CQuery((int)QueryCode.DELETE_OBJECT);            
             query.setParameter("Object", currObject);
             query.setParameter("IsShowQueryDialog", true);
             // The delete query itself shows the confirmation dialog and resets the cursor, so
@@ -54,7 +54,7 @@ namespace telrara.Instruments
             MessageBus.sendQuery(query);
 
             // Clear selection. Prevent actions on selected object and further deleting.
-            MessageBus.sendMessage((int)(EMessageObjectSelect.mspObjectClearSelection));
+            MessageBus.sendMessage((int)(MessageCode.OBJECT_CLEAR_SELECTION));
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ namespace telrara.Instruments
 {
     using System.Windows;
     using telrara.Buses;
-    using telrara.Enums;
 
     public class telraraExitInstrument : CPushButtonInstrument
     {

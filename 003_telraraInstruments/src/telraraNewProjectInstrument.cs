@@ -1,7 +1,7 @@
 namespace telrara.Instruments
 {
     using telrara.Buses;
-    using telrara.Enums;
+    using telrara.Info;
     using telrara.Executors;
 
     public class telraraNewProjectInstrument : CPushButtonInstrument
@@ -15,7 +15,7 @@ namespace telrara.Instruments
             setToolTip("New");
             setHotKeyToolTip("Ctrl+N");
 
-            MessageBus.subscribeToMessage((int)EMessageProject.mspProjectSaveFinished, onProjectSaveFinished);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_SAVE_FINISHED, onProjectSaveFinished);
         }
 
         public override bool isCreatable()
@@ -27,7 +27,7 @@ namespace telrara.Instruments
         {
             base.select();
 
-            var queryCheck = new CQuery((int)EQueryProject.qrProjectCheckProject);
+            var queryCheck = new CQuery((int)QueryCode.CHECK_MODEL_CHANGES_SAVED);
             MessageBus.sendQuery(queryCheck);
 
             // Cancelling the save prompt leaves the current project untouched.
@@ -46,8 +46,8 @@ namespace telrara.Instruments
             }
 
             // Create new project.            
-            MessageBus.sendQuery((int)EQueryProject.qrProjectStart);
-            MessageBus.sendMessage((int)(EMessageObjectSelect.mspObjectClearSelection));
+            MessageBus.sendQuery((int)QueryCode.NEW_PROJECT);
+            MessageBus.sendMessage((int)(MessageCode.OBJECT_CLEAR_SELECTION));
         }
         
         private void onProjectSaveFinished(object arg)
@@ -57,7 +57,7 @@ namespace telrara.Instruments
                 // Cleared first so later saves do not start another new project.
                 _isSelectAfterProjectSave = false;
                 // Save-finished may come from a worker thread, hence sending on the main thread.
-                MessageBus.sendQueryInMainThread(new CQuery((int)EQueryProject.qrProjectStart));
+                MessageBus.sendQueryInMainThread(new CQuery((int)QueryCode.NEW_PROJECT));
             }
         }
 

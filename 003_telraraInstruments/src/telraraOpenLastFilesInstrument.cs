@@ -6,7 +6,7 @@ namespace telrara.Instruments
     using System.Windows.Controls;
     using telrara.Buses;
     using telrara.Executors;
-    using telrara.Enums;
+    using telrara.Info;
     using telrara.Objects;
 
     /// <summary>
@@ -29,8 +29,8 @@ namespace telrara.Instruments
             
             // Opening or saving changes the recent-file entries in config, so the menu is rebuilt
             // after each.
-            MessageBus.subscribeToMessage((int)EMessageProject.mspProjectOpenFinished, onProjectOpenFinished);
-            MessageBus.subscribeToMessage((int)EMessageProject.mspProjectSaveFinished, onProjectSaveFinished);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_OPEN_FINISHED, onProjectOpenFinished);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_SAVE_FINISHED, onProjectSaveFinished);
         }
 
         private void onProjectOpenFinished(object arg)
@@ -103,7 +103,7 @@ namespace telrara.Instruments
                 return;
             }
 
-            var query = new CQuery((int)EQueryProject.qrProjectOpen);            
+            var query = new CQuery((int)QueryCode.OPEN_PROJECT);            
             query.setParameter("FileName", fileName);
             MessageBus.sendQuery(query);
         }

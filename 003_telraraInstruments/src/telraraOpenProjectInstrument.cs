@@ -1,7 +1,7 @@
 namespace telrara.Instruments
 {
     using telrara.Buses;
-    using telrara.Enums;
+    using telrara.Info;
     using telrara.Executors;
 
     public class telraraOpenProjectInstrument : CPushButtonInstrument
@@ -16,7 +16,7 @@ namespace telrara.Instruments
             setHotKeyToolTip("Ctrl+O");
 
             // Needed to resume opening after a save that the unsaved-changes check started.
-            MessageBus.subscribeToMessage((int)EMessageProject.mspProjectSaveFinished, onProjectSaveFinished);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_SAVE_FINISHED, onProjectSaveFinished);
         }
 
         public override bool isCreatable()
@@ -28,7 +28,7 @@ namespace telrara.Instruments
         {
             base.select();
 
-            var queryCheck = new CQuery((int)EQueryProject.qrProjectCheckProject);
+            var queryCheck = new CQuery((int)QueryCode.CHECK_MODEL_CHANGES_SAVED);
             MessageBus.sendQuery(queryCheck);
 
             // The check query may show a save prompt; cancelling it aborts the open entirely.
@@ -47,7 +47,7 @@ namespace telrara.Instruments
             }
 
             // Open project.            
-            MessageBus.sendQuery(new CQuery((int)EQueryProject.qrProjectOpen));
+            MessageBus.sendQuery(new CQuery((int)QueryCode.OPEN_PROJECT));
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace telrara.Instruments
                 _isOpenAfterProjectSave = false;
                 // Save-finished may arrive off the UI thread, and opening shows a dialog, so the
                 // query is sent on the main thread.
-                MessageBus.sendQueryInMainThread(new CQuery((int)EQueryProject.qrProjectOpen));
+                MessageBus.sendQueryInMainThread(new CQuery((int)QueryCode.OPEN_PROJECT));
             }
         }
 

@@ -2,7 +2,7 @@ namespace telrara.Instruments
 {
     using telrara.Buses;
     using telrara.Executors;
-    using telrara.Enums;
+    using telrara.Info;
 
     /// <summary>
     /// Save project under a new name and clear selection.
@@ -28,8 +28,8 @@ namespace telrara.Instruments
             base.select();
 
             // Selection is cleared after the save-as query, matching the plain save command.
-            MessageBus.sendQuery(new CQuery((int)EQueryProject.qrProjectSaveAs));
-            MessageBus.sendMessage((int)(EMessageObjectSelect.mspObjectClearSelection));
+            MessageBus.sendQuery(new CQuery((int)QueryCode.SAVE_AS_PROJECT));
+            MessageBus.sendMessage((int)(MessageCode.OBJECT_CLEAR_SELECTION));
         }
     }
 }

@@ -2,7 +2,7 @@ namespace telrara.Instruments
 {
     using telrara.Buses;
     using telrara.Executors;
-    using telrara.Enums;
+    using telrara.Info;
 
     public class telraraSaveProjectInstrument : CPushButtonInstrument
     {
@@ -26,8 +26,8 @@ namespace telrara.Instruments
             base.select();
 
             // The selection is cleared after saving, as with save-as.
-            MessageBus.sendQuery(new CQuery((int)EQueryProject.qrProjectSave));
-            MessageBus.sendMessage((int)(EMessageObjectSelect.mspObjectClearSelection));
+            MessageBus.sendQuery(new CQuery((int)QueryCode.SAVE_PROJECT));
+            MessageBus.sendMessage((int)(MessageCode.OBJECT_CLEAR_SELECTION));
         } 
     }
 }

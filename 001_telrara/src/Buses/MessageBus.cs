@@ -14,6 +14,11 @@ namespace telrara.Buses
         static Dictionary<int, MessageHandleDelegate> _messageHandlers = new Dictionary<int, MessageHandleDelegate>();
         public delegate void MessageHandleDelegate(object args);
 
+        public static void sendMessage(int messageCode)
+        {
+            sendMessage(messageCode, null);
+        }
+
         public static void sendMessage(int messageCode, object message)
         {
             if (!_messageHandlers.ContainsKey(messageCode))
@@ -71,9 +76,8 @@ namespace telrara.Buses
                 return;
             }
 
-            // Delegate.BeginInvoke works only with a single subscriber. On a multicast delegate it
-            // throws ArgumentException.
-            handler.BeginInvoke(message, null, null);
+            // The handlers run on a thread-pool thread.
+            System.Threading.Tasks.Task.Run(() => handler(message));
         }
 
         public static void sendQuery(IQuery query)

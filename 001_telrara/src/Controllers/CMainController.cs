@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,15 +74,15 @@ namespace telrara.Controllers
                 string file_path = args[1];
                 if (!string.IsNullOrWhiteSpace(file_path) && File.Exists(file_path))
                 {
-                    CQuery q = new CQuery(QueryType.QT_LoadProject);
+                    CQuery q = new CQuery((int)QueryCode.OPEN_PROJECT);
                     q.setParameter("FileName", file_path);
                     MessageBus.sendQuery(q);
                     // A project that exists is loaded instead of creating an empty one.
                     return;
                 }
             }
-            CQuery createEmptyQuery = new CQuery(QueryType.QT_CreateEmptyProject);
-            MessageBus.sendMessage(MessageType.MsgShowView, createEmptyQuery);
+            CQuery createEmptyQuery = new CQuery((int)QueryCode.NEW_PROJECT);
+            MessageBus.sendMessage((int)MessageCode.QUERY, createEmptyQuery);
         }
 
         private bool CheckExistDLLs(List<string> not_found_files)

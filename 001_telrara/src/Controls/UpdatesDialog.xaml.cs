@@ -1,3 +1,4 @@
+using telrara.Info;
 namespace telrara.Controls
 {
     using System;
@@ -33,7 +34,7 @@ namespace telrara.Controls
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Localization is requested on Loaded, after the XAML content has been built.
-            MessageBus.sendQuery((int)CID.LOCALIZED, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
 
         public void setVersion(String version)

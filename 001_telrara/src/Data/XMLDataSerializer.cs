@@ -1,3 +1,4 @@
+using telrara.Project;
 using telrara.Common;
 using System;
 using System.Collections.Generic;

@@ -29,7 +29,18 @@ namespace telrara.Info
         LOG_VIEW_MESSAGE = 15,
         LOG_LAST_STRING_MESSAGE = 16,
         LOG_VIEW_COMMAND = 17,
-        LOG_VIEW_SET_DIALOG_TITLE = 18,        
+        LOG_VIEW_SET_DIALOG_TITLE = 18,
+
+        /// <summary>
+        /// Asks the views to drop their selection (sent before a project is saved, created or an
+        /// object is deleted).
+        /// </summary>
+        OBJECT_CLEAR_SELECTION = 19,
+
+        /// <summary>
+        /// Asks the views to reselect after an object was renamed by the user.
+        /// </summary>
+        SELECT_OBJECTS_CHILD = 20,
 
     }
 

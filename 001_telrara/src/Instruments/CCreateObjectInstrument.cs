@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Executors;
 using telrara.Objects;
@@ -52,7 +53,7 @@ namespace telrara.Instruments
             foreach (var item in _classNames)
             {
                 //получаем объект.
-                CQuery q = new CQuery(QueryCode.PARAMETER_GET_BY_CLASS_NAME, "ClassName", item);
+                CQuery q = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", item);
                 // Objects are created through the message bus query; a null answer skips that
                 // class.
                 MessageBus.sendQuery(q);
@@ -100,7 +101,7 @@ namespace telrara.Instruments
         {
             if (objects != null && objects.Count > 0)
             {
-                MessageBus.sendMessage(MessageCode.MESSAGE_MODEL_CHANGED, null);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
 
                 // The first created object becomes current, not the last.
                 setCurrentObject(objects.First());

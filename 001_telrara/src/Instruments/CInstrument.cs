@@ -2,7 +2,6 @@ using telrara.Buses;
 using telrara.Executors;
 using telrara.Model;
 using telrara.Objects;
-using telrara.Resources;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -48,9 +48,9 @@ namespace telrara.Instruments
             activateInstruments();
 
             //Добавление слушателей.
-            MessageBus.subscribeToMessage(MessageCode.MESSAGE_CURRENT_OBJECT_CHANGED, onCursorChanged);
-            MessageBus.subscribeToMessage(MessageCode.MESSAGE_REQUEST_EXECUTE_INSTRUMENT_FUNCTION, onExecuteInstrumentFunction);
-            MessageBus.subscribeToMessage(MessageCode.MESSAGE_REQUEST_UPDATE_STATE_INSTRUMENT, onUpdateStateInstrument);
+            MessageBus.subscribeToMessage((int)MessageCode.CURSOR_CHANGED, onCursorChanged);
+            MessageBus.subscribeToMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, onExecuteInstrumentFunction);
+            MessageBus.subscribeToMessage((int)MessageCode.UPDATE_STATE_INSTRUMENT, onUpdateStateInstrument);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace telrara.Instruments
                     string[] compNames = ins.getComponentNames();
                     foreach (var comp in compNames)
                     {
-                        CQuery q = new CQuery(QueryCode.PARAMETER_GET_BY_COMPONENT_NAME, "ComponentName", comp);
+                        CQuery q = new CQuery((int)QueryCode.GET_COMPONENT_BY_NAME, "ComponentName", comp);
                         MessageBus.sendQuery(q);
                         object comp_obj = q.getParameter<object>("Component");
                         

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Objects;
 
@@ -37,7 +38,7 @@ namespace telrara.Model
 
             if (isChanged && _isChangeMessageEnabled)
             {
-                MessageBus.sendMessage(MessageCode.MESSAGE_CURRENT_OBJECT_CHANGED, obj);
+                MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, obj);
             }
         }
 

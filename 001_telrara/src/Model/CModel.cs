@@ -3,7 +3,6 @@ using telrara.Common;
 using telrara.Helpers;
 using telrara.Info;
 using telrara.Objects;
-using telrara.Objects.Base;
 using System;
 using System.Collections.Generic;
 

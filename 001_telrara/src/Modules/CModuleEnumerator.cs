@@ -57,9 +57,9 @@ namespace telrara.Modules
             {
                 //загрузка сборки.
                 ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_INFO, "Load: " + fileName);
-                // LoadFile takes an absolute path; Directory.GetFiles returns it as given, so a
-                // relative folderName gives relative paths here.
-                Assembly assembly = Assembly.LoadFile(fileName);
+                // LoadFrom returns the assembly already loaded from that file, so module types are
+                // the ones the program references.
+                Assembly assembly = Assembly.LoadFrom(fileName);
                 if (assembly == null)
                 {
                     ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_INFO, "Load: " + fileName + " fail!");

@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Drawing.Design;
 using System.Collections.Generic;
@@ -136,7 +137,7 @@ namespace telrara.Objects
             // muted notifications stays muted.
             _linkedObject.IsChangeNotificationEnabled = is_notify;
             if (_linkedObject.IsChangeNotificationEnabled)
-                MessageBus.sendMessage (Messages.ObjectsChanged, _linkedObject);
+                MessageBus.sendMessage ((int)MessageCode.UPDATE_PROPERTY_VIEW, _linkedObject);
         }
 
         private double _width_editfield = -1;
@@ -261,7 +262,7 @@ namespace telrara.Objects
                 _onChange(this);
 
             if (_linkedObject != null && _linkedObject.IsChangeNotificationEnabled)
-                MessageBus.sendMessage(Messages.PropertyChanged, this);
+                MessageBus.sendMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, this);
 
             ParameterBus.setParameter("IsModelChanged", true);
         }

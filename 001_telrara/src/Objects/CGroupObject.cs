@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Model;
 using System;
@@ -67,7 +68,7 @@ namespace telrara.Objects
         public void Update()
         {
             UpdateProperties();
-            MessageBus.sendMessage(MessageCode.CHANGED_PROPERTY, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public void removeObject(IObject obj)
@@ -81,7 +82,7 @@ namespace telrara.Objects
             UpdateProperties();
 
             // The message names the removed object, not the group.
-            MessageBus.sendMessage(MessageCode.CHANGED_PROPERTY, obj);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, obj);
         }
 
         public void clear()

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Executors;
 using telrara.Model;
 using System;
@@ -40,7 +41,7 @@ namespace telrara.Objects
             // A user rename asks the tree to reselect, passing no object.
             pName.setOnChangedByUser((object o) =>
             {
-                telrara.Buses.MessageBus.sendMessage(telrara.Buses.MessageCode.SELECT_OBJECTS_CHILD, null);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SELECT_OBJECTS_CHILD, null);
                 return;
             });
             addProperty(pName);
@@ -575,7 +576,7 @@ namespace telrara.Objects
         /// </summary>
         public virtual object cloneSelf()
         {
-            CQuery queryCreateObject = new CQuery(QueryCode.CREATE_OBJECT);
+            CQuery queryCreateObject = new CQuery((int)QueryCode.CREATE_OBJECT);
             queryCreateObject.setParameter("ClassName", GetType().Name);
 
             telrara.Buses.MessageBus.sendQuery(queryCreateObject);

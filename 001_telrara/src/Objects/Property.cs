@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Drawing.Design;
 using System.Reflection;
@@ -240,7 +241,7 @@ namespace telrara.Objects
                 _onChange (this);
 
             if (_linkedObject != null && _linkedObject.IsChangeNotificationEnabled)
-                MessageBus.sendMessage(Messages.PropertyChanged, this);
+                MessageBus.sendMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, this);
 
             // Every change marks the model as modified, even when notifications are turned off.
             ParameterBus.setParameter("IsModelChanged", true);

@@ -1,9 +1,10 @@
+using telrara.Info;
+using telrara.Project;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using telrara.Executors;
 using telrara.Buses;
-using telrara.Factories;
 
 namespace telrara.Objects
 {
@@ -204,7 +205,7 @@ namespace telrara.Objects
 		/// </summary>
 		private IObject createObjectByClassName(string className)
 		{
-			CQuery query = new CQuery(CQuery.EQueryMode.NOT_CACHED);
+			CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT);
 			query.setParameter("ClassName", className);
 			MessageBus.sendQuery(query);
 

@@ -8,16 +8,10 @@ using telrara.Buses;
 using telrara.Info;
 using telrara.Objects;
 using telrara.Project;
-using telrara.Canvas.Objects;
 using telrara.Executors;
-using telrara.Executors.ModelExecutors;
 using telrara.Controls;
-using telrara.Controls.ContextMenuActions;
-using telrara.Controls.ContextMenuActions.Trees;
 using telrara.Controls.PropertyEditors;
 using telrara.Model;
-using telrara.Functions;
-using telrara.Canvas;
 
 namespace telrara.Views
 {

@@ -1,3 +1,4 @@
+using telrara.Info;
 using System.Windows;
 using System.Windows.Controls;
 using telrara.Buses;
@@ -29,7 +30,7 @@ namespace telrara.Controls.Dialogs
             dlgDB.DB = CSelectDBPropery.getDB(this.DBFilePath);
             dlgDB.refresh();
 
-            MessageBus.sendQuery(QueryType.QT_ShowWindowByName, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

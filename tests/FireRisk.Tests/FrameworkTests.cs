@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using telrara.Buses;
+using telrara.Data;
+using telrara.Executors;
+using telrara.Model;
+using telrara.Objects;
+using telrara.Project;
+using Xunit;
+
+namespace FireRisk.Tests
+{
+    /// <summary>
+    /// The framework's jobs, through executors loaded from the module folder as the program loads them.
+    /// </summary>
+    public class FrameworkTests
+    {
+        private static CDataRecord Record(string source, string tag, double time, double value)
+        {
+            return new CDataRecord() { SourceID = source, Tag = tag, RelativeTime = time, Value = value, ParameterName = "T" };
+        }
+
+        [Fact]
+        public void CreateObjectByClassName()
+        {
+            IObject group = TestProgram.Create("CGroupObject");
+            Assert.NotNull(group);
+            Assert.Contains(group, TestProgram.Model.getAllObjects());
+            Assert.Null(TestProgram.Create("NoSuchClass"));
+        }
+
+        [Fact]
+        public void NewProjectClearsModelAndCreatesDefaultObjects()
+        {
+            IObject old = TestProgram.Create("CGroupObject");
+            if (CModel.getDefaultObjectClassNames().Length == 0) CModel.addDefaultObjectClassName("CGroupObject");
+            ParameterBus.setParameter("IsModelChanged", true);
+            // The last step (query 27) moves the cursor through the main window's Dispatcher.
+            TestProgram.SendUpToWpf(2);
+            List<IObject> objects = TestProgram.Model.getAllObjects();
+            Assert.DoesNotContain(old, objects);
+            Assert.Single(objects);
+            Assert.IsType<CGroupObject>(objects[0]);
+            Assert.False(ParameterBus.getParameter<bool>("IsModelChanged"));
+        }
+
+        [Fact]
+        public void DeletingAnObjectRemovesItsChildren()
+        {
+            // Query 13's executor asks through a MessageBox (WPF), so its model step is run here.
+            IObject parent = TestProgram.Create("CGroupObject");
+            IObject child = TestProgram.Create("CGroupObject", parent);
+            IObject other = TestProgram.Create("CGroupObject");
+            TestProgram.Model.removeObject(parent);
+            List<IObject> objects = TestProgram.Model.getAllObjects();
+            Assert.DoesNotContain(parent, objects);
+            Assert.DoesNotContain(child, objects);
+            Assert.Contains(other, objects);
+        }
+
+        [Fact]
+        public void DataRecordsAddReadThresholdRemoveAndCopy()
+        {
+            TestProgram.Send(10);
+            List<IDataRecord> records = new List<IDataRecord>() { Record("D1", "FDS", 0, 20), Record("D1", "FDS", 10, 70), Record("D1", "FDS", 20, 50), Record("D2", "PF", 5, 1) };
+            TestProgram.Send(7, "SectionId", "S", "DataRecords", records);
+
+            List<IDataRecord> d1 = TestProgram.Send(8, "SectionId", "S", "SourceId", "D1").getParameter<List<IDataRecord>>("DataRecords");
+            Assert.Equal(3, d1.Count);
+            Assert.True(TestProgram.Send(9, "SectionId", "S", "SourceId", "D2").getParameter<bool>("IsExistRecords"));
+
+            CQuery greater = TestProgram.Send(19, "SectionId", "S", "SourceId", "D1", "Value", 60.0);
+            Assert.Equal(10.0, greater.getParameter<double>("RelativeTime"));
+            Assert.Equal(20.0, greater.getParameter<double>("MaxCalculationTime"));
+            Assert.Equal(0.0, TestProgram.Send(20, "SectionId", "S", "SourceId", "D1", "Value", 30.0).getParameter<double>("RelativeTime"));
+            Assert.True(double.IsNaN(TestProgram.Send(19, "SectionId", "S", "SourceId", "D1", "Value", 100.0).getParameter<double>("RelativeTime")));
+
+            TestProgram.Send(26, "SourceSectionId", "S", "DestinationSectionId", "C");
+            TestProgram.Send(28, "SectionId", "S", "Tag", "FDS");
+            Assert.Empty(TestProgram.Send(8, "SectionId", "S", "SourceId", "D1").getParameter<List<IDataRecord>>("DataRecords"));
+            Assert.Single(TestProgram.Send(8, "SectionId", "S", "SourceId", "D2").getParameter<List<IDataRecord>>("DataRecords"));
+            Assert.Equal(3, TestProgram.Send(8, "SectionId", "C", "SourceId", "D1").getParameter<List<IDataRecord>>("DataRecords").Count);
+
+            TestProgram.Send(28, "SectionId", "C", "Tag", "");
+            Assert.False(TestProgram.Send(9, "SectionId", "C", "SourceId", "D1").getParameter<bool>("IsExistRecords"));
+        }
+
+        [Fact]
+        public void ProjectPackageRoundTrip()
+        {
+            // The project executor's save and open reach MessageBox (WPF) on their error paths, so
+            // the parts are written and read here the way they write and read them.
+            TestProgram.Send(3);
+            TestProgram.Send(10);
+            IObject parent = TestProgram.Create("CGroupObject");
+            parent.setName("Floor 1");
+            IObject child = TestProgram.Create("CGroupObject", parent);
+            child.setName("Room 1");
+            TestProgram.Send(7, "SectionId", parent.getId(), "DataRecords", new List<IDataRecord>() { Record("D1", "FDS", 1.5, 42.25) });
+
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+            ProjectPackageManager package = new ProjectPackageManager();
+            using (MemoryStream objects = new MemoryStream())
+            {
+                new XmlObjectListSerializer().serialize(TestProgram.Model.getAllObjects(), objects, null);
+                package.saveToNewPackage(file, "/objects.xml", objects);
+            }
+            using (MemoryStream data = new MemoryStream())
+            {
+                new CSVDataSerializer().serialize(TestProgram.Send(24).getParameter<Dictionary<string, List<IDataRecord>>>("Data"), data, null);
+                package.saveToPackageReplaceExisting(file, "/data.csv", data);
+            }
+
+            TestProgram.Send(3);
+            TestProgram.Send(10);
+            using (MemoryStream objects = new MemoryStream())
+            {
+                package.readDataFromPackage(file, "/objects.xml", objects);
+                objects.Position = 0;
+                new XmlObjectListSerializer().deserialize(objects, null);
+            }
+            TestProgram.Send(18);
+            Dictionary<string, List<IDataRecord>> loaded = new Dictionary<string, List<IDataRecord>>();
+            using (MemoryStream data = new MemoryStream())
+            {
+                package.readDataFromPackage(file, "/data.csv", data);
+                data.Position = 0;
+                new CSVDataSerializer().deserialize(loaded, data, null);
+            }
+            TestProgram.Send(25, "Data", loaded);
+            File.Delete(file);
+
+            IObject floor = TestProgram.Model.getAllObjects().Find(o => o.getName() == "Floor 1");
+            IObject room = TestProgram.Model.getAllObjects().Find(o => o.getName() == "Room 1");
+            Assert.Equal(parent.getId(), floor.getId());
+            Assert.Same(floor, room.getParent());
+            IDataRecord record = Assert.Single(TestProgram.Send(8, "SectionId", floor.getId(), "SourceId", "D1").getParameter<List<IDataRecord>>("DataRecords"));
+            Assert.Equal(42.25, record.Value);
+            Assert.Equal(1.5, record.RelativeTime);
+        }
+
+        [Fact]
+        public void OpenRefusesAManifestThatNeedsANewerProgram()
+        {
+            TestProgram.Start();
+            MethodInfo check = typeof(telraraProjectRoutinsExecutor).GetMethod("checkProgramVersion", BindingFlags.NonPublic | BindingFlags.Instance);
+            telraraProjectRoutinsExecutor executor = new telraraProjectRoutinsExecutor();
+            Assert.False((bool)check.Invoke(executor, new object[] { new Dictionary<string, string>() { { "MinProgramVersion", "1.51" } } }));
+            Assert.False((bool)check.Invoke(executor, new object[] { new Dictionary<string, string>() { { "MinProgramVersion", "2.0" } } }));
+            Assert.True((bool)check.Invoke(executor, new object[] { new Dictionary<string, string>() { { "MinProgramVersion", "1.50" } } }));
+        }
+    }
+}
