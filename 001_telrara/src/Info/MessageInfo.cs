@@ -51,7 +51,13 @@ namespace telrara.Info
         MESSAGE_PRIORITY_INFO = 0,
         MESSAGE_PRIORITY_WARNING = 1, 
         MESSAGE_PRIORITY_NON_CRITICAL_ERROR = 2, 
-        MESSAGE_PRIORITY_CRITICAL_ERROR = 3, };
+        MESSAGE_PRIORITY_CRITICAL_ERROR = 3,
+
+        // Other names used for the same levels.
+        Normal = MESSAGE_PRIORITY_INFO,
+        Medium = MESSAGE_PRIORITY_WARNING,
+        High = MESSAGE_PRIORITY_NON_CRITICAL_ERROR,
+        prHight = MESSAGE_PRIORITY_NON_CRITICAL_ERROR, };
 
     /// <summary>
     /// Outcome stored on a query; zero means the query has not reported a result yet.

@@ -621,13 +621,12 @@ namespace Parser.PF
 
                 var names = getRegionsNames(header);
 
-                count = 0;
-                for (; count < names.Length; count++)
+                for (int n = 0; n < names.Length; n++)
                 {
                     var region = new CPFRegion();
                     // Dictionary.Add would throw on a duplicate name. getRegionsNames already
                     // removed duplicates.
-                    region.Name = CStringGlobalStorage.GetString(names[count]);
+                    region.Name = CStringGlobalStorage.GetString(names[n]);
                     regions.Add(region);
                     dict.Add(region.Name, region);
                 }

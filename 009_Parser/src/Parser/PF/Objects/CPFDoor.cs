@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Parser.PF.Interfaces;
-using Parser.Objects;
 using telrara;
 
 namespace Parser.PF.Objects

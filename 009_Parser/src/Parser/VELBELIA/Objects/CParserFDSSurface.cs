@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FDS;
 using FDS.Interfaces;
 using FDS.Objects;
-using FDS.Enums;
 
 namespace Parser.VELBELIA.Objects
 {
