@@ -1,10 +1,8 @@
 namespace telrara.Views
 {
-    using telrara.Base;
     using telrara.Buses;
     using telrara.Data;
     using telrara.Objects;
-    using telrara.Objects.Quantities;
     using Chart;
     using System;
     using System.Collections.Generic;

@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using Nevron.GraphicsCore;
 
 using System.Drawing;
+using MouseButton = System.Windows.Input.MouseButton;
 
 namespace Chart
 {

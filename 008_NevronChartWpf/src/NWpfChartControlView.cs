@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Nevron.Chart;
 using Nevron.Chart.View;
 using Nevron.Chart.Windows;
-using Nevron.Chart.WinForm;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
 using Nevron.GraphicsGL;

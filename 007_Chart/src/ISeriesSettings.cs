@@ -1,0 +1,6 @@
+namespace Chart
+{
+    public interface ISeriesSettings
+    {
+    }
+}
