@@ -736,7 +736,7 @@ namespace rsk.Views
           series.Quantity = source.Quantity;
 
 
-          if (source.ChartSourceType == (int)rsk.Objects.Charts.DataSourceChartType.Parameter)
+          if (source.ChartSourceType == (int)ChartSourceType.Parameter)
           {
             if (chart.IsNormalizeLineVisible)
             {
@@ -795,7 +795,7 @@ namespace rsk.Views
               series.addConstLine(line, false);
             }
           }
-          else if (source.ChartSourceType == (int)rsk.Objects.Charts.DataSourceChartType.CalcPoint)
+          else if (source.ChartSourceType == (int)ChartSourceType.CalcPoint)
           {
             ICalculationPoint cp = source.LinkedObject as ICalculationPoint;
             if (cp != null && !double.IsNaN(cp.BlockTime))

@@ -356,12 +356,12 @@ namespace rsk.Executors
 
                         if (chart is IOFPChart)
                         {
-                            source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.VELBELIA;
+                            source.ChartSourceType = (int)ChartSourceType.VELBELIA;
                         }
                         else
                         if (chart is IEvacuationChart)
                         {
-                            source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.Evacuation;
+                            source.ChartSourceType = (int)ChartSourceType.Evacuation;
                         }
                         else
                         {
@@ -466,12 +466,12 @@ namespace rsk.Executors
 
                         if (chart is IOFPChart)
                         {
-                            source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.VELBELIA;
+                            source.ChartSourceType = (int)ChartSourceType.VELBELIA;
                         }
                         else
                         if (chart is IEvacuationChart)
                         {
-                            source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.Evacuation;
+                            source.ChartSourceType = (int)ChartSourceType.Evacuation;
                         }
                         else
                         {
@@ -489,16 +489,16 @@ namespace rsk.Executors
 
             if (Array.IndexOf(velbelia_quantities, Quantity) != -1)
             {
-                return (int)ProjectEditor.Objects.ChartSourceTypeEnum.VELBELIA;
+                return (int)ChartSourceType.VELBELIA;
             }
 
             if (Array.IndexOf(evac_quantities, Quantity) != -1)
             {
-                return (int)ProjectEditor.Objects.ChartSourceTypeEnum.Evacuation;
+                return (int)ChartSourceType.Evacuation;
             }
 
             // Any quantity not in the two lists, such as MOVE_SPEED_TIME, maps to Unknown.
-            return (int)ProjectEditor.Objects.ChartSourceTypeEnum.Unknown;
+            return (int)ChartSourceType.Unknown;
         }
 
         private void updateDataSourceList(IChart chart, IDataSource sourceObject)
@@ -532,12 +532,12 @@ namespace rsk.Executors
                 // series defines them.
                 if (chart is IOFPChart)
                 {
-                    source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.VELBELIA;
+                    source.ChartSourceType = (int)ChartSourceType.VELBELIA;
                 }
                 else
                 if (chart is IEvacuationChart)
                 {
-                    source.ChartSourceType = (int)ProjectEditor.Objects.ChartSourceTypeEnum.Evacuation;
+                    source.ChartSourceType = (int)ChartSourceType.Evacuation;
                 }
             }
         }

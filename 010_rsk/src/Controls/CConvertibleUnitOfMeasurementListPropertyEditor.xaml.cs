@@ -210,7 +210,7 @@ namespace rsk.Controls
                     }
 
                     p.ToolTip = p.ToFormattedString();
-                    telrara.Buses.MessageBus.sendMessage((int)(telrara.Objects.CProperty<System.Collections.Generic.List<double>>.Events.setValue), p.LinkedObject);
+                    telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, p.LinkedObject);
                 }
             }
         }

@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Wrapper = telrara.Wrappers.Interface;
-using telrara.Interface;
 using telrara.Objects;
 using telrara.Common;
 using System.ComponentModel;
 using telrara.Buses;
 using telrara.Controls.PropertyEditors;
 using rsk.Controls;
-using telrara.Enums;
-using telrara.Wrappers;
 
 namespace rsk.Controls
 {

@@ -7,7 +7,6 @@ using telrara.Objects;
 using telrara.Utils;
 using System.ComponentModel;
 using telrara.Buses;
-using rsk.Managers;
 using System.Runtime.CompilerServices;
 
 

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Objects;
 using System;
@@ -33,7 +34,7 @@ namespace rsk.Controls
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(MessageBusMessages_.SetupDlgWindow, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
 
             CGroupObject group = CurrentObject;
 

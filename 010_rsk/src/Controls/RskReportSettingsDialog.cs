@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using rsk.Objects;
 using rsk.Views;
@@ -98,7 +99,7 @@ namespace rsk.Controls
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery( MessageBusMessages_.SetupDlgWindow, "Window", this  );
+            MessageBus.sendQuery( (int)QueryCode.LOCALIZE_WINDOW, "Window", this  );
         }
 
         public void clear()
@@ -180,7 +181,7 @@ namespace rsk.Controls
         private void btnSettings_Click(object sender, RoutedEventArgs e)
         {
             // Only sends a message; this dialog stays open.
-            MessageBus.sendMessage(MessageBusMessages.ShowInstrument, "rskShowReportSettingsInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskShowReportSettingsInstrument");
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)

@@ -1,10 +1,10 @@
+using telrara.Info;
 namespace rsk.Helpers {
     using telrara.Buses;
     using telrara.Executors;
     using telrara.Objects;
     using Info;
     using Objects;
-    using Results;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -547,11 +547,11 @@ namespace rsk.Helpers {
             // an object, and cached in a static field. Every later call reuses it for points that
             // have no linked room.
             if (_fake_room == null) {
-                CQuery query = new CQuery(QueryTypes.GetObjectByClass, "ClassName", "rskRoom");
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskRoom");
                 MessageBus.sendQuery(query);
                 _fake_room = query.getParameter<IObject>("Object") as IRoom;
                 _fake_room.setName("---");
-                CQuery message = new CQuery(QueryTypes.AddObject);
+                CQuery message = new CQuery((int)QueryCode.DELETE_OBJECT);
                 message.setParameter("Object", _fake_room);
                 message.setParameter("IsShowQueryDialog", false);
                 message.setParameter("IsChangeCursorAfterDeleting", false);

@@ -1,14 +1,10 @@
 using System;
-using telrara.LocalizerEx;
 using telrara.Objects;
 using telrara.Executors;
-using rsk.Buses;
 using rsk.Objects.Charts;
 using rsk.Objects;
 using System.Windows.Media;
 using telrara.Buses;
-using rsk.Buses.sd;
-using rsk.Executors.sd;
 namespace rsk.Objects
 {
     /// <summary>
@@ -17,6 +13,16 @@ namespace rsk.Objects
     /// </summary>
     public class CChartDataSourceObject : CObject, IChartDataSource
     {
+        public override bool isCreatable()
+        {
+            return true;
+        }
+
+        public override string getDefaultName()
+        {
+            return LocalizerBus.getL("DataSource");
+        }
+
         #region メンバ
         protected string _ChartName = String.Empty;
         protected IObject _linkedObject = null;

@@ -169,7 +169,7 @@ namespace rsk.Objects
                 IChartDataSource source = sources[i];
                 // Add returns false for a quantity already seen, so this triggers only when a
                 // second, distinct surface quantity appears.
-                if (source.ChartSourceType == ChartSourceType.Surface && uniqueQuantities.Add(source.Quantity) && uniqueQuantities.Count > 1)
+                if (source.ChartSourceType == (int)ChartSourceType.Surface && uniqueQuantities.Add(source.Quantity) && uniqueQuantities.Count > 1)
                 {
                     needNormalize = true;
                     break;
@@ -195,7 +195,7 @@ namespace rsk.Objects
                 }
 
                 // Если поверхности разных величин, нормализуем значения
-                if (needNormalize && source.ChartSourceType == ChartSourceType.Surface)
+                if (needNormalize && source.ChartSourceType == (int)ChartSourceType.Surface)
                 {
                     double maxValue = getMaxValueForSource(source);
                     normalizeValues(points, maxValue);

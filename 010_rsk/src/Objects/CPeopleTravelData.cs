@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using telrara.Buses;
-using telrara.LocalizerEx;
 using telrara.Objects;
 
 namespace rsk.Objects

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using telrara.Buses;
-using telrara.LocalizerEx;
 using telrara.Objects;
 
 namespace rsk.Objects 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using telrara.Objects;
-using Data;
 using telrara.Data;
 
 namespace rsk.Objects

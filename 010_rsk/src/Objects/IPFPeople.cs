@@ -1,7 +1,6 @@
 using System;
 using telrara.Objects;
 using System.Collections.Generic;
-using Data;
 
 namespace rsk.Objects
 {

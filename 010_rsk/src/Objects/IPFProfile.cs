@@ -1,6 +1,5 @@
 using System;
 using telrara.Objects;
-using Data;
 using telrara.Data;
 
 namespace rsk.Objects

@@ -6,7 +6,7 @@ namespace rsk.Objects
     /// <summary>
     /// An ordered group linked to any IObject.
     /// </summary>
-    public interface IReportImageGroup : IObject, ICloneable, IOrderedObject
+    public interface IReportSurfaceImageGroup : IObject, ICloneable, IOrderedObject
     {
         IObject LinkedObject { get; set; }
     }

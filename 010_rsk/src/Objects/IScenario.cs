@@ -3,7 +3,6 @@ namespace rsk.Objects
     using System.Collections.Generic;
     using telrara.Objects;
     using rsk.Info;
-    using CS2DXF;
     using PathFinderToDXF;
     using telrara.Controls;
 

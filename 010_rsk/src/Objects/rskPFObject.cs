@@ -1,14 +1,10 @@
 using System;
 using telrara.Buses;
-using telrara.LocalizerEx;
 using telrara.Objects;
-using rsk.Buses;
 using rsk.Objects;
-using rsk.Operators.sd.Executors;
 using System.Windows.Media.Media3D;
 using System.Windows.Controls;
 using telrara.Common;
-using rsk.Buses.sd;
 namespace rsk.Objects
 {
     /// <summary>

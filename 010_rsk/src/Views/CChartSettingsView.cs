@@ -1,5 +1,4 @@
 using telrara.Buses;
-using telrara.Messages;
 using telrara.Objects;
 using telrara.Views;
 using rsk.Objects;

@@ -1,8 +1,8 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Objects;
 using telrara.Views;
 using rsk.Controls;
-using rsk.Properties;
 using System;
 using System.Text;
 using System.Threading;
@@ -33,11 +33,11 @@ namespace rsk.Views
         public override void initialize()
         {
             base.initialize();
-            MessageBus.subscribeToMessage(MessageNames.LOG_MESSAGE, onMessage);
-            MessageBus.subscribeToMessage(MessageNames.LAST_LOG_STRING, onLastStringMessage);
-            MessageBus.subscribeToMessage(MessageNames.LOG_VIEW_COMMAND, onLogViewCommand);
+            MessageBus.subscribeToMessage((int)MessageCode.LOG_VIEW_MESSAGE, onMessage);
+            MessageBus.subscribeToMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, onLastStringMessage);
+            MessageBus.subscribeToMessage((int)MessageCode.LOG_VIEW_COMMAND, onLogViewCommand);
             MessageBus.subscribeToMessage(MessageNames.GET_LAST_LOG_STRING, onGetLastLogStringMessage);
-            MessageBus.subscribeToMessage(MessageNames.LOG_MESSAGE_TITLE, (title) =>
+            MessageBus.subscribeToMessage((int)MessageCode.LOG_VIEW_SET_DIALOG_TITLE, (title) =>
             {
                 _overrided_title = title.ToString();
                 if (_logDialog != null)

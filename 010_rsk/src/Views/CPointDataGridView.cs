@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using rsk.Extensions;
 using rsk.Info;
 
 namespace rsk.Views

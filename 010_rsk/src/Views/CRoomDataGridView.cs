@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows;
 using rsk.Controls;
-using rsk.Commands;
 
 namespace rsk.Views
 {

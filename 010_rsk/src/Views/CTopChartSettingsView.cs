@@ -1,5 +1,4 @@
 using telrara.Buses;
-using telrara.Controls.Interfaces;
 using telrara.Objects;
 using telrara.Views;
 using rsk.Objects;

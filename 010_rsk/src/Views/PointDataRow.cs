@@ -1,6 +1,5 @@
 using rsk.Objects;
 using telrara.Objects;
-using rsk.Extensions;
 
 namespace rsk.Views
 {

@@ -1,6 +1,5 @@
 using telrara.Objects;
 using rsk.Objects;
-using rsk.Extensions;
 
 namespace rsk.Views
 {
