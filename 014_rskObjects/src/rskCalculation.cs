@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using telrara.Buses;
 using telrara.Objects;
-using telrara.Projects;
 using telrara.Utils;
 using rsk.Data;
 using rsk.Info;

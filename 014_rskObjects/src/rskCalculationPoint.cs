@@ -7,9 +7,6 @@ using telrara.Objects;
 using rsk.Helpers;
 using rsk.Info;
 using rsk.Objects.Properties.ConvertibleUnits;
-using rskObjects;
-using rskObjects.Properties;
-using RiskCommon;
 
 namespace rsk.Objects
 {

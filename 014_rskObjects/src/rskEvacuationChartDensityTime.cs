@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using telrara.Objects;
 using telrara.Buses;
-using telrara.Commands;
 using telrara.Utils;
 
-using telrara.Objects.Charts;
 using telrara.Objects.Properties;
 
 

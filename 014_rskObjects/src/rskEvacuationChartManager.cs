@@ -29,7 +29,7 @@ namespace rsk.Objects
             if (obj == null)
                 return null;
 
-            IChartManager parent = obj.getObject<IChartManager>();
+            IChartManager parent = obj.getObjectCast<IChartManager>();
             if (parent != null)
                 return parent;
 

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara;
 using telrara.Buses;
 using telrara.Data;
@@ -875,7 +876,7 @@ namespace rsk.Objects
 			maximum_distance_between_prop_fieldarea.setOnChangedByUser((arg) =>
 			{
 				OnMaximumDistanceBetweenFireDetectors_FieldAreaChange();
-				MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+				MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 			});
 
 			addProperty(maximum_distance_between_prop_fieldarea);
@@ -1077,7 +1078,7 @@ namespace rsk.Objects
 				getProperty("RoomArea").setOnChangedByUser((x) => {
 					CalcMaximumDistanceBetweenFireDetectors_FieldArea();
 					OnMaximumDistanceBetweenFireDetectors_FieldAreaChange();
-					MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+					MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 				});
 
 				CDoubleProperty room_height_prop = new CDoubleProperty("RoomHeight", this, "_RoomHeight");
@@ -1108,7 +1109,7 @@ namespace rsk.Objects
 				getProperty("FireAlarms").setOnChangedByUser((x) => {
 					CalcMaximumDistanceBetweenFireDetectors_FieldArea();
 					OnMaximumDistanceBetweenFireDetectors_FieldAreaChange();
-					MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+					MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 				});
 
 				helper_z.Remove(getProperty("FireAlarms"));
@@ -1131,7 +1132,7 @@ namespace rsk.Objects
 				getProperty("PointControlsFireAlarms").setOnChangedByUser((x) => {
 					CalcMaximumDistanceBetweenFireDetectors_FieldArea();
 					OnMaximumDistanceBetweenFireDetectors_FieldAreaChange();
-					MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+					MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 				});
 
 				helper_z.Remove(getProperty("PointControlsFireAlarms"));
@@ -1290,7 +1291,7 @@ namespace rsk.Objects
 					if(CheckClassFPO())
 					{
 						CalculateTimeReachThresholdValue();
-						MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+						MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 					}
 					else
 					{
@@ -1370,7 +1371,7 @@ namespace rsk.Objects
 			string SourceID = CStringGlobalStorage.GetString("AREA_HRR");
 			string Tag = CStringGlobalStorage.GetString("FDS");
 
-			CQuery query = new CQuery((int)QueryTypes.Q_DEL_DATA_RECORDS_BY_TAG);
+			CQuery query = new CQuery((int)QueryCode.REMOVE_RECORDS);
 			query.setParameter("SectionId", SectionId);
 			query.setParameter("SourceID", SourceID);
 			query.setParameter("Tag", Tag);
@@ -1669,7 +1670,7 @@ namespace rsk.Objects
 				TimeReachThresholdValue = double.NaN;
 
 				ClearAREA_HRR();
-				MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+				MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 			}
 		}
 		private void UpdateTne(object arg)
@@ -1679,7 +1680,7 @@ namespace rsk.Objects
 				// Only the start time is recomputed. The threshold time is kept because delays do
 				// not affect it.
 				EvacuationStartTime = GetTneSeconds();
-				MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+				MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 			}
 		}
 		#endregion
@@ -1716,7 +1717,7 @@ namespace rsk.Objects
 			onDetectorTypeChanged(null);
 
 			if (IsChangeNotificationEnabled)
-				MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+				MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		/// <summary>
@@ -1865,7 +1866,7 @@ namespace rsk.Objects
 			// Sends MSG_OBJECT_CHANGED, not a contents message, because visibility and structure
 			// changed.
 			if (IsChangeNotificationEnabled)
-				MessageBus.sendMessage((int)Messages.MSG_OBJECT_CHANGED, this);
+				MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 		#endregion
 
@@ -2507,7 +2508,7 @@ namespace rsk.Objects
 		private void onSelectSurface(object args)
 		{
 			ClearAREA_HRR();
-			MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		public List<KeyValuePair<string, object>> getFDSDevicesItems()
@@ -2549,7 +2550,7 @@ namespace rsk.Objects
 			// A new device invalidates the threshold time and the stored area data.
 			TimeReachThresholdValue = double.NaN;
 			ClearAREA_HRR();
-			MessageBus.sendMessage((int)Messages.MSG_OBJECT_CONTENTS_CHANGED, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		public void CalculateTimeReachThresholdValue()
@@ -2591,7 +2592,7 @@ namespace rsk.Objects
 			{
 				string SectionId = scenario.getId();
 				string SourceID = dev.FDSObjectId;
-				CQuery query_1 = new CQuery((int)QueryTypes.Q_GET_FDS_DATA_RECORDS);
+				CQuery query_1 = new CQuery((int)QueryCode.GET_RECORDS);
 				query_1.setParameter("SectionId", SectionId);
 				query_1.setParameter("SourceId", SourceID);
 				query_1.setParameter("LinkedObject", dev);
@@ -2664,7 +2665,7 @@ namespace rsk.Objects
 			// Tmax is filled but not used in this method.
 			start_time_det.GetTneForClassFPO(scenario.ClassFPO, out Tmax);
 
-			CQuery query_2 = new CQuery((int)QueryTypes.Q_GET_FDS_DATA_RECORDS);
+			CQuery query_2 = new CQuery((int)QueryCode.GET_RECORDS);
 			query_2.setParameter("SectionId", SectionId1);
 			query_2.setParameter("SourceId", SourceID1);
 			MessageBus.sendQuery(query_2);
@@ -3284,7 +3285,7 @@ namespace rsk.Objects
 					return res;
 				string SectionId = scenario.getId();
 
-				CQuery query_1 = new CQuery((int)QueryTypes.Q_GET_FDS_DATA_RECORDS);
+				CQuery query_1 = new CQuery((int)QueryCode.GET_RECORDS);
 				query_1.setParameter("SectionId", SectionId);
 				query_1.setParameter("SourceId", SourceId);
 				query_1.setParameter("LinkedObject", dev);
@@ -3305,7 +3306,7 @@ namespace rsk.Objects
 					return res;
 				string SectionId = scenario.getId();
 
-				CQuery query_1 = new CQuery((int)QueryTypes.Q_GET_DATA_RECORDS);
+				CQuery query_1 = new CQuery((int)QueryCode.GET_RECORDS);
 				query_1.setParameter("SectionId", SectionId);
 				query_1.setParameter("SourceId", SourceId);
 				query_1.setParameter("LinkedObject", time_detect);
@@ -3345,7 +3346,7 @@ namespace rsk.Objects
 					{
 						string SectionId = scenario.getId();
 
-						CQuery query_1 = new CQuery((int)QueryTypes.Q_EXIST_DATA_RECORDS);
+						CQuery query_1 = new CQuery((int)QueryCode.CHECK_EXIST_RECORDS);
 						query_1.setParameter("SectionId", SectionId);
 						query_1.setParameter("SourceId", SourceId);
 						query_1.setParameter("LinkedObject", dev);
@@ -3364,7 +3365,7 @@ namespace rsk.Objects
 				{
 					string SectionId = scenario.getId();
 
-					CQuery query_1 = new CQuery((int)QueryTypes.Q_EXIST_DATA_RECORDS);
+					CQuery query_1 = new CQuery((int)QueryCode.CHECK_EXIST_RECORDS);
 					query_1.setParameter("SectionId", SectionId);
 					query_1.setParameter("SourceId", SourceId);
 					query_1.setParameter("LinkedObject", time_detect);

@@ -289,7 +289,7 @@ namespace rsk.Objects
             if (obj == null)
                 return null;
 
-            IFDSDeviceManager parent = obj.getObject<IFDSDeviceManager>();
+            IFDSDeviceManager parent = obj.getObjectCast<IFDSDeviceManager>();
             if (parent != null)
                 return parent;
 
@@ -554,7 +554,7 @@ namespace rsk.Objects
                 // quantity; otherwise returns the stored value, which may be empty.
                 if(String.IsNullOrEmpty (_UserAxisYName))
                 {
-                    List<FDSDeviceData > datas = ConfigBus.getParameter<List<FDSDeviceData>>(ConfigParameters.YAxisForNonStandardDevices, DefaultYAxisForNonStandardDevices.Values);
+                    List<FDSDeviceData > datas = ConfigBus.getParameter<List<FDSDeviceData>>("YAxisForNonStandardDevices", DefaultYAxisForNonStandardDevices.Values);
                     FDSDeviceData data = datas.Find(d => d.Quantity == _quantity);
                     if (data != null)
                         return data.Description;

@@ -32,7 +32,7 @@ namespace rsk.Objects
             if (obj == null)
                 return null;
 
-            IImportFDSObjectManager parent = obj.getObject<IImportFDSObjectManager>();
+            IImportFDSObjectManager parent = obj.getObjectCast<IImportFDSObjectManager>();
             if (parent != null)
                 return parent;
 

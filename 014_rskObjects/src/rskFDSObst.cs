@@ -26,7 +26,7 @@ namespace rsk.Objects
         public string FDSObjectId
         {
             get => _name;
-            set => setPropertyValue(ref _name, value, nameof(Name));
+            set => setPropertyValue(ref _name, value, "Name");
         }
 
         public string ID

@@ -26,7 +26,7 @@ namespace rsk.Objects
         {
             get => _name;
             // Writes go through the name setter. This overload takes no field reference.
-            set => setPropertyValue(nameof(Name), value);
+            set => setPropertyValue("Name", value);
         }
 
         public string ReacID

@@ -21,7 +21,7 @@ namespace rsk.Objects
         {
             get => _name;
             // Shares the object name field and raises change notices under Name.
-            set => setPropertyValue(ref _name, value, nameof(Name));
+            set => setPropertyValue(ref _name, value, "Name");
         }
 
         public double SPREAD_RATE

@@ -26,7 +26,7 @@ namespace rsk.Objects
         {
             get => _name;
             // Reads and writes the shared name field and raises notices under Name.
-            set => setPropertyValue(ref _name, value, nameof(Name));
+            set => setPropertyValue(ref _name, value, "Name");
         }
 
         public string SURF_ID

@@ -1,10 +1,8 @@
+using telrara.Info;
 using telrara;
 using telrara.Buses;
 using telrara.Objects;
 using Chart;
-using riskBaseClasses;
-using riskBaseClasses.Functions;
-using rsk.Buses;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -295,7 +293,7 @@ namespace rsk.Objects
         {
             getProperty("b").IsVisible = this._FireType == LocalizerBus.getL("LinearFireType");
             if (IsChangeNotificationEnabled)
-                MessageBus.sendMessage(MessageType.OBJECT__PROPERTY_CHANGED, this);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
             Update_tmax();
         }
 
@@ -410,7 +408,7 @@ namespace rsk.Objects
             tmax = Calc_tmax();
 
             if (IsChangeNotificationEnabled)
-                MessageBus.sendMessage(MessageType.OBJECT__PROPERTY_CHANGED, this);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
             
             if(IsChangeNotificationEnabled)
                 MessageBus.sendMessage((int)CustomMessageType.FIRE_DYNAMICS__INITIAL_FIRE_CHANGED, null);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using telrara.Objects;
 using telrara.Buses;
 using telrara.Data;
-using riskBaseClasses;
 
 namespace rsk.Objects
 {

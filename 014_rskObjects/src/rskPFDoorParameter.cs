@@ -122,6 +122,15 @@ namespace rsk.Objects {
 
         public bool IsVirtual { get; set; }
 
+        /// <summary>
+        /// A door parameter has no exit results and charts only its people count.
+        /// </summary>
+        public double JamTimeExit { get; set; } = double.NaN;
+
+        public string ChartName { get; set; } = "PeopleCountDoors";
+
+        public string Quantity { get { return "PEOPLE_COUNT_DOORS"; } }
+
         #endregion property
     }
 }

@@ -2,8 +2,6 @@ using telrara;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Objects;
-using riskBaseClasses;
-using rsk.Buses;
 using System;
 
 namespace rsk.Objects

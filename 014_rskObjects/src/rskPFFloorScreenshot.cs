@@ -1,8 +1,8 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 
 using telrara.Buses;
-using telrara.CoreClasses;
 using telrara.Objects;
 
 namespace rsk.Objects
@@ -339,7 +339,7 @@ namespace rsk.Objects
                 "CenterY"
             })
                 getProperty(s).IsReadOnly = ip.getValue();
-            MessageBus.sendMessage(MessageType.addOrUpdateObject, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 
         }
 
@@ -372,7 +372,7 @@ namespace rsk.Objects
                 setPropertyVisible("TimeStepCount", false);
                 setPropertyVisible("ExportPeriod", false);
             }
-            MessageBus.sendMessage(MessageType.addOrUpdateObject, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public bool isUsePeriod()

@@ -1,5 +1,4 @@
 using telrara.Buses;
-using telrara.CoreClasses;
 using telrara.Objects;
 
 namespace rsk.Objects

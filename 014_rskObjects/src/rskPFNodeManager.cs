@@ -1,8 +1,6 @@
 using telrara;
 using telrara.Buses;
 using telrara.Objects;
-using riskBaseClasses;
-using rsk.Buses;
 using System;
 
 namespace rsk.Objects

@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 
@@ -63,7 +64,7 @@ namespace rsk.Objects
             T regionManager = getChildCast<T>();
             if (regionManager == null)
             {
-                CQuery q = new CQuery(CQuery.CREATE_LOGIC_OBJECT, CQuery.CLASSNAME, class_name);
+                CQuery q = new CQuery((int)QueryCode.CREATE_OBJECT, CQuery.CLASSNAME, class_name);
                 MessageBus.sendQuery(q);
 
                 regionManager = q.getParameter<T>(CQuery.OBJECT, default(T));
@@ -95,7 +96,7 @@ namespace rsk.Objects
             if (obj == null)
                 return null;
 
-            IImportObjectsManager parent = obj.getObject<IImportObjectsManager>();
+            IImportObjectsManager parent = obj.getObjectCast<IImportObjectsManager>();
             if (parent != null)
                 return parent;
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using telrara.Events;
 using telrara.Objects;
 
 using telrara.Buses;
 using telrara.Utils;
-using telrara.Editor;
 using rsk.Data;
 
 namespace rsk.Objects
@@ -373,6 +371,20 @@ namespace rsk.Objects
                 setPropertyValue("JamTime", value);
             }
         }
+        /// <summary>
+        /// The floor of the scenario's floor manager with this occupant's floor index.
+        /// </summary>
+        public IPFFloor Floor
+        {
+            get
+            {
+                IPFFloorManager floorManager = getObjectCast<IScenario>()?.getChildCast<IPFFloorManager>();
+                return floorManager?.getChildsCast<IPFFloor>().Find(floor => floor.FloorIndex == _floorIndex);
+            }
+        }
+
+        public bool IsAddToReport { get; set; } = true;
+
         /// <summary>
         /// Индекс этажа
         /// </summary>

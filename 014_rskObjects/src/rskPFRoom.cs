@@ -67,7 +67,7 @@ namespace rsk.Objects
             if (obj == null)
                 return null;
 
-            IPFObjectsManager parent = obj.getObject<IPFObjectsManager>();
+            IPFObjectsManager parent = obj.getObjectCast<IPFObjectsManager>();
             if (parent != null)
                 return parent;
 

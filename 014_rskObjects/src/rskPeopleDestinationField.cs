@@ -1,10 +1,10 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
 using telrara.Buses;
-using telrara.CoreClasses;
 using telrara.Objects;
 
 namespace rsk.Objects
@@ -108,7 +108,7 @@ namespace rsk.Objects
             // their values.
             setPropertyReadOnly("AxisMinValue", _isAutoScale);
             setPropertyReadOnly("AxisMaxValue", _isAutoScale);
-            MessageBus.sendMessage(MessageType.addOrUpdateObject, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public override bool isCreatable()

@@ -1,8 +1,5 @@
 using telrara.Buses;
-using telrara.Editor;
-using telrara.Events;
 using telrara.Objects;
-using rsk.Managers;
 using rsk.Objects.Properties;
 using telrara.Utils;
 

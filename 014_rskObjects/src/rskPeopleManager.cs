@@ -1,7 +1,6 @@
 using telrara.Objects;
 using telrara.Buses;
 using telrara.Data;
-using riskBaseClasses;
 
 namespace rsk.Objects
 {

@@ -1,6 +1,4 @@
 using telrara.Buses;
-using telrara.Editor;
-using telrara.Events;
 using telrara.Objects;
 using rsk.Objects;
 

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Executors;
@@ -269,7 +270,7 @@ namespace rsk.Objects
             setPropertyVisible("ReportChartWidth_cm", value);
             setPropertyVisible("ReportChartHeight_cm", !value);
             // Notifies listeners so the property grid redraws with the new visibility.
-            MessageBus.sendMessage((int)OMessageType.ObjectPropertyChanged, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
 
@@ -380,11 +381,11 @@ namespace rsk.Objects
         {
             base.afterSetParent();
             // Orders only new charts (-1) placed under an evacuation or VELBELIA report manager.
-            if (Order == -1 && Parent != null)
+            if (Order == -1 && getParent() != null)
             {
-                if (Parent is IReportChartManagerEvac || Parent is IReportChartManagerVELBELIA)
+                if (getParent() is IReportChartManagerEvac || getParent() is IReportChartManagerVELBELIA)
                 {
-                    var orderObjects = Parent.getChildsCast<IOrderedObject>();
+                    var orderObjects = getParent().getChildsCast<IOrderedObject>();
                     // Max throws on an empty list, but the chart itself is already a child here;
                     // e.g. siblings with orders 1 and 4 give order 5, and a lone new chart (max
                     // -1) gets 1.

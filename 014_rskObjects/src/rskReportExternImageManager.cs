@@ -1,11 +1,7 @@
 using System;
 
 using telrara.Buses;
-using telrara.DataTypes;
-using telrara.Drawables;
-using telrara.Enums;
 using telrara.Executors;
-using telrara.Geometry;
 using telrara.Objects;
 
 namespace rsk.Objects

@@ -1,16 +1,12 @@
+using telrara.Info;
 using System;
 using System.Drawing;
 using System.IO;
 
 using telrara.Buses;
-using telrara.DataTypes;
-using telrara.Drawables;
-using telrara.Enums;
 using telrara.Executors;
-using telrara.Geometry;
 using telrara.Objects;
 
-using rsk.Executors;
 using rsk.Helpers;
 using telrara.Helpers;
 
@@ -93,11 +89,11 @@ namespace rsk.Objects
                 // added.
                 if (validFileCount > 0)
                 {
-                    MessageBus.sendMessage(EMessage.UI_ChangeStructure);
+                    MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS);
 
                     if (lastImageObj != null)
                     {
-                        MessageBus.sendQuery(EQuery.SelectObject, "Object", lastImageObj);
+                        MessageBus.sendQuery((int)QueryCode.SET_CURRENT_OBJECT, "Object", lastImageObj);
                     }
                 }
             }
@@ -137,7 +133,7 @@ namespace rsk.Objects
             IObject lastCreatedObj = null;
             try
             {
-                CQuery createImage = new CQuery(EQuery.CreateObjectByName, "ClassName", "CDrawingBitmap");
+                CQuery createImage = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "CDrawingBitmap");
                 MessageBus.sendQuery(createImage);
 
                 lastCreatedObj = createImage.getParameter<IObject>("Object");

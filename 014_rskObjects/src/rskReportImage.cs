@@ -57,6 +57,13 @@ namespace rsk.Objects {
 
         protected string _sourcePath = string.Empty;
 
+        /// <summary>
+        /// The image is shown from SourcePath; there is no bitmap in memory.
+        /// </summary>
+        public System.Drawing.Image SourceImage {
+            get { return null; }
+        }
+
         public string SourcePath {
             get { return _sourcePath; }
             set {

@@ -1,14 +1,9 @@
 using System;
 
 using telrara.Buses;
-using telrara.DataTypes;
-using telrara.Drawables;
-using telrara.Enums;
 using telrara.Executors;
-using telrara.Geometry;
 using telrara.Objects;
 
-using rsk.Executors;
 using rsk.Helpers;
 using telrara.Helpers;
 

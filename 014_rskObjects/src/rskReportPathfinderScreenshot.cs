@@ -4,14 +4,9 @@ using System.Drawing;
 using System.IO;
 
 using telrara.Buses;
-using telrara.DataTypes;
-using telrara.Drawables;
-using telrara.Enums;
 using telrara.Executors;
-using telrara.Geometry;
 using telrara.Objects;
 
-using rsk.Executors;
 using rsk.Helpers;
 using telrara.Helpers;
 

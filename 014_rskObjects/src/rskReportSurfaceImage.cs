@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
 using telrara.Objects;
-using telrara.Objects.Creation;
-using telrara.Objects.IO;
 using telrara.Project;
 using telrara.Buses;
 using telrara.Objects.Properties;
-using base_tools;
 using System.IO;
-using telrara.Event;
-using telrara.Defaults;
-using telrara.Buses.DataBus;
 
 namespace rsk.Objects
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using telrara.Objects;
-using telrara.Objects.Creation;
-using telrara.Objects.IO;
 using telrara.Buses;
 
 namespace rsk.Objects

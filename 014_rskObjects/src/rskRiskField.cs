@@ -1,16 +1,13 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using telrara.Objects;
-using telrara.Objects.Creation;
-using telrara.Objects.IO;
 using telrara.Buses;
 
-using base_tools;
 
 using System.Globalization;
 using System.IO;
-using telrara.Event;
 using rsk.Objects.Properties;
 
 
@@ -293,7 +290,7 @@ namespace rsk.Objects
             setPropertyReadOnly("AxisMaxValue", _isAutoScale);
 
             // The property editor is told to redraw so the changed read-only flags become visible.
-            MessageBus.sendMessage(MessageTypes.SMR_PropertyEditorChanged, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
     #endregion   // Инициализация

@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using telrara.Buses;
@@ -313,7 +314,7 @@ namespace rsk.Objects
                 }
             }
 
-            MessageBus.sendMessage(Messages.PROPERTY_CHANGED, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public double getKdrIndustrial()
@@ -516,7 +517,7 @@ namespace rsk.Objects
 
             setPropertiesVisibleUpdate();
 
-            MessageBus.sendMessage(Messages.PROPERTIES_VISIBLE_CHANGED, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
 
             IsChangeNotificationEnabled = true;
         }

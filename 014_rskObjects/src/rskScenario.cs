@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -291,7 +292,7 @@ namespace rsk.Objects
                 if (calculation != null)
                 {
                     setPropertiesVisibleByMethodic(calculation.getCalculationMethodic());
-                    MessageBus.sendMessage(MessageBus.VISRESIDENCE_VERIFICATION_CHANGED, this);
+                    MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
                     // The numeric message id is sent as a literal next to the named one.
                     MessageBus.sendMessage(4099, this);
                 }
@@ -333,7 +334,7 @@ namespace rsk.Objects
                 if (calculation != null)
                 {
                     setPropertiesVisibleByMethodic(calculation.getCalculationMethodic());
-                    MessageBus.sendMessage(MessageBus.RESIDENCE_VERIFICATION_CHANGED, this);
+                    MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
                 }
             });
             addProperty(methodPropertyParams);
@@ -345,7 +346,7 @@ namespace rsk.Objects
             boolProp.WidthEditField = 20.0;
             boolProp.setOnChangedByUser((arg) =>
             {
-                MessageBus.sendMessage(MessageBus.RESIDENCE_VERIFICATION_CHANGED, this);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
             });
             addProperty(boolProp);
 
@@ -355,7 +356,7 @@ namespace rsk.Objects
             boolProp.WidthEditField = 20.0;
             boolProp.setOnChangedByUser((arg) =>
             {
-                MessageBus.sendMessage(MessageBus.RESIDENCE_VERIFICATION_CHANGED, this);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
             });
             addProperty(boolProp);
 
@@ -621,7 +622,7 @@ namespace rsk.Objects
 
         private void onEPCalcMethodChanged(object obj)
         {
-            MessageBus.sendMessage(MessageBus.RESIDENCE_VERIFICATION_CHANGED, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
             MessageBus.sendMessage(MessageBus.END_OF_OBSERVATION_CHANGED, this);
         }
         #endregion //Handlers
@@ -736,7 +737,7 @@ namespace rsk.Objects
 
         public override void beforeRemove(List<IObject> removingObjects)
         {
-            CQuery query = new CQuery((int)QueryType.RESOURCE_SECTION_DELETE);
+            CQuery query = new CQuery((int)QueryCode.REMOVE_RECORDS);
             // Resources stored under this scenario's id are deleted with it.
             query.setParameter("SectionId", getId());
             MessageBus.sendQuery(query);
@@ -888,7 +889,7 @@ namespace rsk.Objects
             // if the package copy below fails.
             result.replaceClonePrototypeLinks();
 
-            var q = new CQuery((int)QueryType.COPY_AUX_OBJECTS);
+            var q = new CQuery((int)QueryCode.DUBLICATE_DATA_SECTION);
             q.setParameter("SourceSectionId", getId());
             q.setParameter("DestinationSectionId", result.getId());
             MessageBus.sendQuery(q);
@@ -1468,7 +1469,7 @@ namespace rsk.Objects
             //! Создание точек распределения, если они отсутствуют
             if (this.getChildCast<IPeopleDestinationField>() == null)
             {
-                CQuery query = new CQuery((int)QueryType.GET_OBJECT_FACTORY, "ClassName", "rskPeopleDestinationField");
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPeopleDestinationField");
                 MessageBus.sendQuery(query);
                 IObject pd = query.getParameter("Object", (IPeopleDestinationField)null) as IObject;
                 // Notifications are off while attaching, so adding the child does not mark the
@@ -1480,7 +1481,7 @@ namespace rsk.Objects
 
             if (this.getChildCast<IScenarioRoomManager>() == null)
             {
-                CQuery query = new CQuery((int)QueryType.GET_OBJECT_FACTORY, "ClassName", "rskScenarioRoomManager");
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskScenarioRoomManager");
                 MessageBus.sendQuery(query);
                 IObject pm = query.getParameter("Object", (IScenarioRoomManager)null) as IObject;
                 pm.IsChangeNotificationEnabled = false;

@@ -38,9 +38,12 @@ namespace telrara.Buses
         /// Отчеты
         /// </summary>
         protected static List<IReportSetting> _reportSettings = new List<IReportSetting>();
-        private static CEvacuationPathsColors _EvacuationPathsColors = new CEvacuationPathsColors();
+        // The colour settings are built on first use: they hold WPF colours.
+        private static CEvacuationPathsColors _evacuationPathsColors;
+        private static CEvacuationPathsColors _EvacuationPathsColors { get { return _evacuationPathsColors ??= new CEvacuationPathsColors(); } }
 
-        private static CChartLineSettings _ChartLineSettings = new CChartLineSettings();
+        private static CChartLineSettings _chartLineSettings;
+        private static CChartLineSettings _ChartLineSettings { get { return _chartLineSettings ??= new CChartLineSettings(); } set { _chartLineSettings = value; } }
 
         /// <summary>
         /// Does nothing for a blank name. A missing file keeps the current parameters but still

@@ -14,6 +14,12 @@ namespace telrara.Buses
         static Dictionary<int, MessageHandleDelegate> _messageHandlers = new Dictionary<int, MessageHandleDelegate>();
         public delegate void MessageHandleDelegate(object args);
 
+        /// <summary>
+        /// Sent by a scenario when its end of observation (evacuation start) changes; nothing
+        /// subscribes.
+        /// </summary>
+        public const int END_OF_OBSERVATION_CHANGED = 4107;
+
         public static void sendMessage(int messageCode)
         {
             sendMessage(messageCode, null);

@@ -163,7 +163,7 @@ namespace telrara.Common
         /// </summary>
         /// <param name="version">Массив с версией проекта</param>
         /// <returns>true - Версия ниже, false - Версия верная</returns>
-        public static bool IsProgramVersionLower(int[] version)
+        public static bool IsProgramVersionLower(params int[] version)
         {
             bool res = false;
             try

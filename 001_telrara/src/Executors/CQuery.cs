@@ -36,6 +36,19 @@ namespace telrara.Executors
     /// <summary>
     /// Конструктор
     /// </summary>
+    /// <summary>
+    /// Names of the parameters of query 1 (create an object).
+    /// </summary>
+    public const string CLASSNAME = "ClassName";
+    public const string OBJECT = "Object";
+
+    /// <summary>
+    /// rsk queries: the measure unit of a quantity ("Quantity"), and the block times recomputed for a
+    /// changed device ("Device").
+    /// </summary>
+    public const int GET_UOM = 4134;
+    public const int RECALCULATE_OFPVALUES = 4128;
+
     public CQuery()
     {
     }

@@ -210,12 +210,12 @@ namespace telrara.Objects
             }
         }
 
-        public void setPropertyVisible(string propertyName, bool isVisible)
+        public void setPropertyVisible(string propertyName, bool newIsVisible)
         {
             IProperty prop = getProperty(propertyName);
             if (prop == null) return;
 
-            prop.IsVisible = isVisible;
+            prop.IsVisible = newIsVisible;
         }
 
         public void setPropertyReadOnly(string propertyName, bool isReadOnly)

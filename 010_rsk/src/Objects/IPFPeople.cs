@@ -62,5 +62,10 @@ namespace rsk.Objects
         double START_X { get; set; }
         double START_Y { get; set; }
         double START_Z { get; set; }
+        /// <summary>
+        /// The floor the occupant is on, and whether the occupant counts in the report.
+        /// </summary>
+        IPFFloor Floor { get; }
+        bool IsAddToReport { get; }
     }
 }
