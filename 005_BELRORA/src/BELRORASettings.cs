@@ -1,3 +1,4 @@
+using telrara.Buses;
 namespace BELRORA
 {
   using System.Windows;

@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Documents;
 using BELRORA.Helpers;
-using LiveCharts.Helpers;
 
 namespace BELRORA
 {

@@ -65,16 +65,12 @@ namespace BELRORA
             foreach (KeyValuePair<double, double> pair in Ramp)
             {
                 if (pair.Key > T)
-                    return Ramp.Last().Value;
-                if (index == -1 && T >= pair.Key)
                 {
                     right = pair;
                     index = pairIdx;
+                    break;
                 }
-                if (index == -1)
-                {
-                    left = pair;
-                }
+                left = pair;
                 pairIdx++;
             }
             if (index != -1)
@@ -84,7 +80,8 @@ namespace BELRORA
                 double right_value = right.Value;
                 return left_value + (right_value - left_value) * fact;
             }
-            return 0;
+            // Times at or after the last point keep its value.
+            return Ramp.Last().Value;
         }
     }
 }

@@ -1,3 +1,4 @@
+using telrara.Helpers;
 using System;
 using System.Diagnostics;
 using System.Windows;

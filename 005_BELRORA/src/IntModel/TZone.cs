@@ -1,3 +1,4 @@
+using telrara.Buses;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using FdsXmlLibrary;
 using BELRORA.Helpers;
 using System.Collections.Generic;
 

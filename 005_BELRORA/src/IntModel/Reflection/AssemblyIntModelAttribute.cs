@@ -1,5 +1,7 @@
 using System;
 
+[assembly: BELRORA.IntModel.Reflection.AssemblyIntModel("1.0")]
+
 namespace BELRORA.IntModel.Reflection
 {
   /// <summary>
