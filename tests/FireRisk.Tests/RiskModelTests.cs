@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using rsk.Objects;
 using telrara.Objects;
@@ -100,6 +101,153 @@ namespace FireRisk.Tests
             scenario.EvacuationPossibility = point.EvacuationPossibility;
             scenario.calculateRiskValue();
             Assert.Equal(0.04 * 0.5 * (1 - point.EvacuationPossibility), scenario.IndividualRisk, 12);
+        }
+
+        [Fact]
+        public void EvacuationTimeAtThePointsDoor()
+        {
+            IScenario scenario = NewScenario();
+            IObject pf = scenario.getChild<IPFObjectsManager>();
+            IPFDoor door = (IPFDoor)TestProgram.Create("rskPFDoor", pf);
+            door.PFName = "Floor 0->Door00";
+            door.Width = 2;
+            List<IPFPeople> peoples = new List<IPFPeople>();
+            foreach (double time in new[] { 30.0, 45 })
+            {
+                IPFPeople people = (IPFPeople)TestProgram.Create("rskPFPeople", pf.getChildCast<IPFPeopleManager>());
+                people.PeopleTravel.Add(time, (IObject)door);
+                people.BehaviorIndex = 0;
+                peoples.Add(people);
+            }
+            ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
+            Assert.True(double.IsNaN(rsk.Helpers.TableHelpers.GetEvacuationTime(peoples, point, null, null)));
+            point.LinkedDoor = (IObject)door;
+            Assert.Equal(45, rsk.Helpers.TableHelpers.GetEvacuationTime(peoples, point, null, null));
+
+
+            // The table by behaviour: its start time, then per point "evacuation time (Pe)", then
+            // the lowest Pe; 120 + 45 s fits in 0.8 of the 300 s block time.
+            IPFBehavior behavior = (IPFBehavior)CreateChain(pf, "rskPFBehaviorManager", "rskPFBehavior")[1];
+            behavior.BehaviorIndex = 0;
+            behavior.StartEvacuationTime = 120;
+            point.BlockTime = 300;
+            List<List<string>> table = rsk.Helpers.TableHelpers.MakeTableHeaderPoints((IObject)scenario);
+            Assert.Equal(new[] { "120", "45 (0.999)", "0.999" }, table[2].Skip(2));
+
+        }
+
+        [Fact]
+        public void IndustrialScenarioRoomFromItsPoints()
+        {
+            IScenario scenario = NewScenario();
+            IObject calculation = ((IObject)scenario).getObjectCast<ICalculation>() as IObject;
+            calculation.setPropertyValue("CalculationMethod", telrara.Buses.LocalizerBus.getL("IndustrialBuildings"));
+            IRoom room = (IRoom)TestProgram.Create("rskRoom", TestProgram.Model.getFirstObject<IRoomManager>());
+            room.IsExitsExists = true;
+            // The add-room instrument copies the manager's coefficients; no system is selected.
+            room.KdrIndustry = 0.5;
+            IScenarioRoom scenarioRoom = (IScenarioRoom)CreateChain((IObject)scenario, "rskScenarioRoomManager", "rskScenarioRoom")[1];
+            scenarioRoom.LinkedRoom = room;
+            TestProgram.Create("rskPFPeople", scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
+
+            // Movement 140 s after a 60 s start against 0.8 x 240 s; the second point moves for
+            // longer than that and gets 0.001.
+            List<double> possibilities = new List<double>();
+            foreach (double evacuationTime in new[] { 200.0, 300 })
+            {
+                ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
+                point.LinkedRoom = room;
+                point.BlockTime = 240;
+                point.StartEvacuationTime = 60;
+                point.EvacuationTime = evacuationTime;
+                point.updateEvacuationPossibility();
+                possibilities.Add(point.EvacuationPossibility);
+            }
+            Assert.Equal(0.999 * (192 - 140) / 60, possibilities[0], 12);
+            Assert.Equal(0.001, possibilities[1], 6);
+
+            // Enj from the lowest point Pe and the doors' 0.03; Lnj with D = 1 - (1 - 0.5)(1 - 0).
+            scenarioRoom.updateCalculatedProperties();
+            double enj = 1 - (1 - possibilities[1]) * (1 - 0.03);
+            Assert.Equal(enj, scenarioRoom.EvacuationPossibility, 12);
+            Assert.Equal((1 - enj) * (1 - 0.5), scenarioRoom.Lnj, 12);
+        }
+
+        [Fact]
+        public void FireDoorVariantRiskWeighsItsScenarios()
+        {
+            IScenario first = NewScenario();
+            IObject scenarioManager = ((IObject)first).getParent();
+            IScenario second = (IScenario)CreateChain(scenarioManager, "rskScenario")[0];
+            first.EvacuationPossibility = 0.5;
+            second.EvacuationPossibility = 0.9;
+            rskFireDoorsCompositeScenario variant = (rskFireDoorsCompositeScenario)CreateChain(scenarioManager, "rskCompositeScenarioManager", "rskFireDoorsCompositeScenario")[1];
+            variant.FireDoor = telrara.Buses.LocalizerBus.getL("1_Door");
+            // The variants view gives one door two slots; an empty slot leaves Q unknown.
+            variant.AddScenarioLinked(first);
+            variant.AddScenarioLinked(null);
+            variant.UpdateQ();
+            Assert.True(double.IsNaN(variant.Q));
+
+            // One door: closed 0.3 of the time (first scenario), open 0.7 (second).
+            variant.SetScenario(1, second);
+            Assert.Equal(0.3, variant.GetProbability(0));
+            variant.UpdateQ();
+            Assert.Equal(0.3 * 0.04 * 0.5 * 0.5 + 0.7 * 0.04 * 0.5 * 0.1, variant.Q, 12);
+        }
+
+        [Fact]
+        public void EvacuationStartTimeByClassAndDetector()
+        {
+            IScenario scenario = NewScenario();
+            rskEvacuationStartTimeDetect detect = (rskEvacuationStartTimeDetect)((IObject)scenario).getChildCast<IEvacuationStartTimeDetect>();
+            ((IObject)scenario).setPropertyValue("ClassFPO", "Ф1.1 " + rsk.Data.DataClassesFPO.Values["Ф1.1"]);
+            Assert.Equal(360, detect.GetTneSeconds());
+            ((IObject)scenario).setPropertyValue("ClassFPO", "Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"]);
+            Assert.Equal(180, detect.GetTneSeconds());
+
+            // With alarm and warning systems: detection, the detector's inertia, the warning
+            // delay and 30 s of preliminary actions, capped by the class limit.
+            detect.BuildingIsEquippedAPS_SOUE = true;
+            detect.setPropertyValue("DetectorType", telrara.Buses.LocalizerBus.getL("FlameDetector"));
+            detect.TimeReachThresholdValue = 30;
+            Assert.Equal(30 + 20 + 0 + 30, detect.GetTneSeconds());
+            detect.TimeReachThresholdValue = 150;
+            Assert.Equal(180, detect.GetTneSeconds());
+        }
+
+        [Fact]
+        public void SavedModelComesBackWithLinksAndMigrations()
+        {
+            IScenario scenario = NewScenario();
+            ICalculation calculation = (ICalculation)((IObject)scenario).getObjectCast<ICalculation>();
+            // Older projects kept the FPO class, as a short code, on the calculation.
+            calculation.ClassFPO = "Ф2.1";
+            IObject door = TestProgram.Create("rskPFDoor", scenario.getChild<IPFObjectsManager>());
+            door.setName("Door00");
+            ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
+            point.LinkedDoor = door;
+            point.BlockTime = 300;
+
+            // Written and read as the project executor's save and open do.
+            using (MemoryStream objects = new MemoryStream())
+            {
+                new XmlObjectListSerializer().serialize(TestProgram.Model.getAllObjects(), objects, null);
+                TestProgram.Send(3);
+                objects.Position = 0;
+                new XmlObjectListSerializer().deserialize(objects, null);
+            }
+            TestProgram.Send(18);
+            TestProgram.Send(22);
+
+            ICalculationPoint loadedPoint = (ICalculationPoint)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)point).getId());
+            Assert.NotSame(point, loadedPoint);
+            Assert.Equal(300, loadedPoint.BlockTime);
+            Assert.Equal(door.getId(), loadedPoint.LinkedDoor.getId());
+            Assert.Same(TestProgram.Model.getAllObjects().Find(o => o.getId() == door.getId()), loadedPoint.LinkedDoor);
+            IScenario loadedScenario = ((IObject)loadedPoint).getObjectCast<IScenario>();
+            Assert.Equal("Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"], loadedScenario.ClassFPO);
+            Assert.Equal(string.Empty, ((IObject)loadedScenario).getObjectCast<ICalculation>().ClassFPO);
         }
     }
 }
