@@ -6,7 +6,6 @@ using telrara.Objects;
 using telrara.Views;
 
 using Chart;
-using rsk.Mathematics;
 using rsk.Objects;
 
 namespace rsk.Views

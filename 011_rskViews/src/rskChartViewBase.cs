@@ -10,10 +10,6 @@ using System.ComponentModel.Design;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Views;
-using telrara.Menus;
-using telrara.Events;
-using telrara.Logger;
-using telrara.Layout;
 using telrara.Executors;
 using rsk.Objects;
 

@@ -10,18 +10,14 @@ using Nevron.Chart;
 using Nevron.Chart.Wpf;
 using Nevron.GraphicsCore;
 using Nevron.Dom;
-using Nevron.System.ComponentModel;
 using System.Windows.Media;
 using System.Windows;
 
 using telrara;
 using telrara.Views;
 using telrara.Objects;
-using telrara.Cursor;
-using telrara.Commands;
 
 using telrara.Buses;
-using riskBase.Buses;
 
 namespace rsk.Views
 {

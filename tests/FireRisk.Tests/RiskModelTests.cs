@@ -189,7 +189,7 @@ namespace FireRisk.Tests
             variant.UpdateQ();
             Assert.True(double.IsNaN(variant.Q));
 
-            // One door: closed 0.3 of the time (first scenario), open 0.7 (second).
+            // One door: open 0.3 of the time (first scenario), closed 0.7 (second).
             variant.SetScenario(1, second);
             Assert.Equal(0.3, variant.GetProbability(0));
             variant.UpdateQ();

@@ -6,7 +6,7 @@ namespace telrara.Utils
         /// Exponentiation by squaring, so about log2(n) multiplications: 3^5 = 3 * (9^2) = 243.
         /// Overflow wraps silently, and a negative n never reaches the base cases.
         /// </summary>
-        public static int Power(int x, int n)
+        public static int Power(this int x, int n)
         {
             if (n == 0)
                 return 1;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace MultiSelectComboBoxWithGetCalcValue
+namespace rsk.Views.Controls.MultiSelectComboBoxWithGetCalcValue
 {
     /// <summary>
     /// Interaction logic for MultiSelectComboBoxWithGetCalcValue.xaml

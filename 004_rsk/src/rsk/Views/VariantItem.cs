@@ -5,7 +5,6 @@ using System.ComponentModel;
 
 using telrara.Buses;
 using telrara.Objects;
-using security;
 using System.Windows;
 
 namespace rsk.Views

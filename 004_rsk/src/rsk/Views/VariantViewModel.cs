@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Linq;
-using security;
 using telrara.Buses;
 using telrara.Objects;
 

@@ -6,7 +6,6 @@ namespace rsk.Views
     using telrara.Helpers;
     using telrara.Objects;
     using Nevron.Chart;
-    using Nevron.Chart.WPF;
     using rsk.Objects;
     using telrara.Utils;
     using System;

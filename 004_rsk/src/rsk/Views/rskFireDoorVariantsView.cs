@@ -1,12 +1,11 @@
-using Nevron.Chart.WPF;
 using Nevron.Chart;
 using System.Data;
 using rsk.Objects;
-using telrara.Resources;
 using rsk.Info;
 using rsk.Views;
 using telrara.Controls.PropertyEditors;
 using telrara.Buses;
+using telrara.Info;
 
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -68,7 +67,7 @@ namespace rsk.Views
             // Both commands are handed to the view model here, so linkWithControl must not run
             // before initialize or Tabs will be read from a null view model.
             _variantViewModel = new VariantViewModel(DoDeleteVariant, DoAddVariant);
-            MessageBus.subscribeToMessage(CMessageType.EXPERIMENT_FIRE_DOOR_STATE_IS_CHANGED, o =>
+            MessageBus.subscribeToMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, o =>
             {
                 var p = o as IProperty;
                 // Only a change to the "FireDoor" property alters the door count, and with it the
@@ -193,7 +192,7 @@ namespace rsk.Views
                 IObject tmp = item.Variant;
                 // The manager is taken before deletion, while the variant is still attached to it.
                 ICompositeScenarioManager manager = (ICompositeScenarioManager)tmp.getObject<ICompositeScenarioManager>();
-                CQuery cq = new CQuery(CQueryType.DELETE_OBJECT, "Object", tmp);
+                CQuery cq = new CQuery((int)QueryCode.DELETE_OBJECT, "Object", tmp);
                 // Deletes without a confirmation dialog and keeps the cursor where it is, so the
                 // tab view stays on the manager.
                 cq.setParameter("IsShowQueryDialog", false);
@@ -203,7 +202,7 @@ namespace rsk.Views
                 ReorderingVariants(manager);
             }
 
-            MessageBus.sendMessage(CMessageType.MODEL_IS_CHANGED, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>
@@ -213,7 +212,7 @@ namespace rsk.Views
         private void DoAddVariant(object parameter)
         {
             // Добавляем новый вариант
-            CQuery cq = new CQuery(CQueryType.CREATE_OBJECT, "ClassName", "rskFireDoorsCompositeScenario");
+            CQuery cq = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFireDoorsCompositeScenario");
             MessageBus.sendQuery(cq);
             // The created object is returned through the query's "Object" parameter once sendQuery
             // completes.
@@ -225,7 +224,7 @@ namespace rsk.Views
             ReorderingVariants(manager);
 
             CreateTabItem(itemToAdd);
-            MessageBus.sendMessage(CMessageType.MODEL_IS_CHANGED, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>

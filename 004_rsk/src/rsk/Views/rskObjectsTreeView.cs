@@ -113,7 +113,6 @@ namespace rsk.Views
 			switch (cmethodic)
 			{
 			case CalculationMethodic.VELBELIA:
-			case CalculationMethodic.VELBELIAExp:
 				// A new list is built on each call, so the VELBELIA-only kinds never change the list
 				// the base returns.
 				List<string> lst = new List<string>(base.getClassNamesList());

@@ -1,7 +1,6 @@
 using telrara.Buses;
 using telrara.Helpers;
 using rsk.Views;
-using security;
 using System.Windows.Controls;
 
 

@@ -3,7 +3,6 @@ namespace rsk.Views.Controls.Dialogs
     using System.Collections.Generic;
     using System.Windows;
     using telrara.Buses;
-    using telrara.Buses.Contracts;
 
     /// <summary>
     /// Логика взаимодействия для KoefficientPropertyDialog.xaml
@@ -24,7 +23,7 @@ namespace rsk.Views.Controls.Dialogs
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(AcceptableMessages.ApllyViewSecurityPolitics, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
 using telrara.Objects;
-using consts 	= telrara.Meta;
-using cons = telrara.Meta;
 
 
 namespace rsk.Views.Controls.PropertyEditor

@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
 using telrara.Objects;
-using consts 	= telrara.Meta;
-using cons = telrara.Meta;
 
 
 namespace rsk.Views.Controls.PropertyEditor

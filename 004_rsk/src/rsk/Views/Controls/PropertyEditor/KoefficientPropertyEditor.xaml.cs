@@ -10,7 +10,6 @@ using telrara.Common;
 using telrara.Buses;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
-using telrara.Controls.Views;
 
 namespace rsk.Views.Controls.PropertyEditor
 {

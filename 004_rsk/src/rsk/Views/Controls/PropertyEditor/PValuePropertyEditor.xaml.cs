@@ -9,7 +9,6 @@ using telrara.Common;
 using telrara.Buses;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
-using telrara.Controls.Views;
 
 namespace rsk.Views.Controls.PropertyEditor
 {
@@ -63,6 +62,41 @@ namespace rsk.Views.Controls.PropertyEditor
                     Value = tb.Text;
                 }
             }
+        }
+
+        /// <summary>
+        /// Ppr from the hours a day that people are in the building: Ppr = t / 24 (12 h gives
+        /// 0.5). Text that is not a number leaves the value unchanged.
+        /// </summary>
+        private void btnBrowse_Click(object sender, RoutedEventArgs e)
+        {
+            TextBox txtHours = new TextBox() { Margin = new Thickness(5) };
+            Button btnOk = new Button() { Content = LocalizerBus.getL("OK"), Margin = new Thickness(5), HorizontalAlignment = HorizontalAlignment.Right };
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(new Label() { Content = LocalizerBus.getL("HiD") });
+            panel.Children.Add(txtHours);
+            panel.Children.Add(btnOk);
+            Window win = new Window()
+            {
+                Title = LocalizerBus.getL("Property") + ": " + PropertyName,
+                Content = panel,
+                ResizeMode = ResizeMode.NoResize,
+                SizeToContent = SizeToContent.Height,
+                WindowStyle = WindowStyle.ToolWindow,
+                Width = 240,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Owner = ParameterBus.getParameter<Window>("MainWindow", null),
+            };
+            btnOk.Click += (s, args) =>
+            {
+                double hours;
+                if (CCommonFunctions.TryStrToDouble(txtHours.Text, out hours))
+                    Value = (hours / 24).ToString();
+                win.Close();
+            };
+            MessageBus.sendQuery(21, "Window", win);
+            win.ShowDialog();
+            OnPropertyChanged("Value");
         }
 
         private void txtValue_LostFocus(object sender, RoutedEventArgs e)
