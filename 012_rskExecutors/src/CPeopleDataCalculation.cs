@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using telrara.Executors;
 using Parser.PF.Objects;
-using rsk.Common;
 using rsk.Data;
 using rsk.Objects;
 using System.Windows.Media.Media3D;
@@ -105,10 +104,10 @@ namespace rsk.Executors {
 					}
 					switch (position.Terrain)
 					{
-						case CPFOccupantPosition.TerrainType.Stair:
+						case CPFOccupantPosition.TerrainType.stair:
 							minVelocity = is_up ? minVelocityStairUp : minVelocityStairDown;
 							break;
-						case CPFOccupantPosition.TerrainType.Ramp:
+						case CPFOccupantPosition.TerrainType.ramp:
 							minVelocity = is_up ? minVelocityRampUp : minVelocityRampDown;
 							break;
 					}

@@ -1,10 +1,9 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ChartFX.WPF;
 using telrara.Objects;
-using telrara.Services;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Executors;
@@ -244,8 +243,8 @@ namespace rsk.Executors
 
                 double value = device.MaxParameterValue;
                 CQuery query = new CQuery(device.IsInverse
-                    ? rsk.Executors.Info.ExecutorCodeInfo.getBlockTimeMaxInverseValue
-                    : rsk.Executors.Info.ExecutorCodeInfo.getBlockTimeMaxValue);
+                    ? (int)QueryCode.GET_RELATIVE_TIME_VALUE_LOWER
+                    : (int)QueryCode.GET_RELATIVE_TIME_VALUE_GREATER);
                 query.setParameter(rsk.Executors.Info.ParameterType.SectionId, scenario.getId());
                 query.setParameter(rsk.Executors.Info.ParameterType.SourceId, device.FDSObjectId);
                 query.setParameter(rsk.Executors.Info.ParameterType.Value, value);
@@ -299,7 +298,7 @@ namespace rsk.Executors
                                 if (!point.AutoMaxVisibilityDistance)
                                     device.MaxParameterValue = point.MaxVisibilityDistance;
 
-                                CQuery query = new CQuery(rsk.Executors.Info.ExecutorCodeInfo.getBlockTimeMaxInverseValue);
+                                CQuery query = new CQuery((int)QueryCode.GET_RELATIVE_TIME_VALUE_LOWER);
                                 query.setParameter(rsk.Executors.Info.ParameterType.SectionId, scenario.getId());
                                 query.setParameter(rsk.Executors.Info.ParameterType.SourceId, device.FDSObjectId);
                                 query.setParameter(rsk.Executors.Info.ParameterType.Value, device.MaxParameterValue);
@@ -396,8 +395,8 @@ namespace rsk.Executors
 
                     double value = device.MaxParameterValue;
                     CQuery queryLocal = new CQuery(device.IsInverse
-                        ? rsk.Executors.Info.ExecutorCodeInfo.getBlockTimeMaxInverseValue
-                        : rsk.Executors.Info.ExecutorCodeInfo.getBlockTimeMaxValue);
+                        ? (int)QueryCode.GET_RELATIVE_TIME_VALUE_LOWER
+                        : (int)QueryCode.GET_RELATIVE_TIME_VALUE_GREATER);
                     queryLocal.setParameter(rsk.Executors.Info.ParameterType.SectionId, scenario.getId());
                     queryLocal.setParameter(rsk.Executors.Info.ParameterType.SourceId, device.FDSObjectId);
                     queryLocal.setParameter(rsk.Executors.Info.ParameterType.Value, value);

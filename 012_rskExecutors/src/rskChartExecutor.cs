@@ -197,7 +197,7 @@ namespace rsk.Executors
 
             if (chart == null)
             {
-                CQuery createChartQuery = new CQuery((int)OperationCode.createObject, "ClassName", "rskVELBELIAChart");
+                CQuery createChartQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskVELBELIAChart");
                 createChartQuery.setParameter("Parent", manager);
                 createChartQuery.setParameter("Name", chartName);
                 MessageBus.sendQuery(createChartQuery);
@@ -247,7 +247,7 @@ namespace rsk.Executors
                 return chart;
 
             //create chart
-            CQuery createChartQuery = new CQuery((int)OperationCode.createObject, "ClassName", ClassName);
+            CQuery createChartQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", ClassName);
             createChartQuery.setParameter("Parent", manager);
             createChartQuery.setParameter("Name", chartName);
             MessageBus.sendQuery(createChartQuery);
@@ -319,7 +319,7 @@ namespace rsk.Executors
                 IChartDataSource source = findDataSource(chart, point);
                 if (source == null)
                 {
-                    CQuery query = new CQuery((int)OperationCode.createObject, "ClassName", "rskPointChartDataSource");
+                    CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                     query.setParameter("Parent", chart);
                     query.setParameter("Name", ((IObject)point).getName());
                     MessageBus.sendQuery(query);
@@ -438,7 +438,7 @@ namespace rsk.Executors
                 IChartDataSource source = findDataSource(chart, people);
                 if (source == null)
                 {
-                    CQuery query = new CQuery((int)OperationCode.createObject, "ClassName", "rskPointChartDataSource");
+                    CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                     query.setParameter("Parent", chart);
                     query.setParameter("Name", ((IObject)people).getName());
                     MessageBus.sendQuery(query);
@@ -516,7 +516,7 @@ namespace rsk.Executors
             IChartDataSource source = findDataSource(chart, sourceObject);
             if (source == null)
             {
-                CQuery query = new CQuery((int)OperationCode.createObject, "ClassName", "rskPointChartDataSource");
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                 query.setParameter("Parent", chart);
                 query.setParameter("Name", ((IObject)sourceObject).getName());
                 MessageBus.sendQuery(query);

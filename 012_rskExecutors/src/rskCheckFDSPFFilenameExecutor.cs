@@ -1,5 +1,5 @@
+using telrara.Info;
 using telrara.Buses;
-using telrara.Collections;
 using telrara.Executors;
 using telrara.Helpers;
 using telrara.Objects;
@@ -145,15 +145,15 @@ namespace rsk.Executors
 
             if (issues.Count > 0)
             {
-                MessageBus.sendMessage(MessageType.INFORM, "--- Проверка допустимых символов -----------------------------------------------");
-                MessageBus.sendMessage(MessageType.INFORM, $"В файле {fileName} обнаружены недопустимые символы. Результаты для этих измерителей могут быть неверными.");
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "--- Проверка допустимых символов -----------------------------------------------");
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"В файле {fileName} обнаружены недопустимые символы. Результаты для этих измерителей могут быть неверными.");
                 string message;
                 foreach (var issue in issues)
                 {
                     message = $"Строка \"{issue.Line}\"";
-                    MessageBus.sendMessage(MessageType.INFORM, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                 }
-                MessageBus.sendMessage(MessageType.INFORM, "-----------------------------------------------------------------------------------------");
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "-----------------------------------------------------------------------------------------");
             }
             query.setParameter("Success", success);
         }
@@ -190,7 +190,7 @@ namespace rsk.Executors
             window.Width = 350;
             window.Height = 450;
 
-            MessageBus.sendQuery(QueryCodes.SHOW_MODAL, "Window", window);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", window);
             bool? result = window.ShowDialog();
             if (result.GetValueOrDefault())
             {

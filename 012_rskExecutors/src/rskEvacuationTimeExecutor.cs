@@ -1,6 +1,6 @@
+using telrara.Info;
 using telrara.Executors;
 using telrara.Objects;
-using rsk.Executors.Properties;
 using rsk.Objects;
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace rsk.Executors
             base.initialize();
             addOperationCode(OperationCode.rskEvacuationTimeExecutor.Updateevacuationtimevalues);
             addOperationCode(OperationCode.rskEvacuationTimeExecutor.Clearevacuationtimevalues);
-            MessageBus.subscribeToMessage(TelraraExecutors.MessageTypeProjectChange, o =>
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_OPEN_FINISHED, o =>
             {
                 // Any project change triggers a full recalculation of all scenarios, so the
                 // evacuation values follow edits without an explicit request.

@@ -10,9 +10,9 @@ namespace rsk.Executors
     using System.Windows;
     using System.Windows.Threading;
     using telrara.Buses;
+    using telrara.Info;
     using telrara.Common;
     using telrara.Controls;
-    using telrara.Database.Common;
     using telrara.Executors;
     using telrara.Objects;
     using telrara.Utils;
@@ -76,7 +76,7 @@ namespace rsk.Executors
         private void importData(IQuery query)
         {
             // Отобразим в заголовке время, прошедшее со старта моделирования.
-            MessageBus.sendMessage(eMessageType.Timer, LocalizerBus.getL("ImportDataTitle"));
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_SET_DIALOG_TITLE, LocalizerBus.getL("ImportDataTitle"));
 
             // Reset before each run so a cancel from an earlier import does not abort this one.
             this._IsOperationCanceled = false;
@@ -105,7 +105,7 @@ namespace rsk.Executors
                         if (MessageBox.Show("В программе отключено создание новых точек при импорте. Вы хотите включить создание точек?", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             ConfigBus.setParameter("NeedImportNewPoint", true);
-                            MessageBus.sendMessage(eMessageType.CurrentToolItemWasInitialized, "rskNeedImportNewPointInstrument");
+                            MessageBus.sendMessage((int)MessageCode.UPDATE_STATE_INSTRUMENT, "rskNeedImportNewPointInstrument");
                         }
                     }
                 }
@@ -122,7 +122,7 @@ namespace rsk.Executors
                             IScenario s = scenarios[i];
                             importData(s, scenariosProgressbarHelper, query);
                             String unknoken = Environment.NewLine + Environment.NewLine;
-                            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, unknoken);
+                            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, unknoken);
 
                             // An empty Background-priority Invoke lets the WPF dispatcher process
                             // pending input and rendering. This is how a Cancel button press
@@ -169,9 +169,9 @@ namespace rsk.Executors
             {
                 CLogViewCommand cmd = new CLogViewCommand();
                 cmd.IsClosingEnabled = true;
-                MessageBus.sendMessage(eMessageType.OutputLogInViewGUI, cmd);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_COMMAND, cmd);
                 MessageBus.sendQuery(eOperationType.SelectTheFirstActiveError);
-                MessageBus.sendMessage(eMessageType.RefreshView, null);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
                 MessageBus.sendMessage(eMessageType.GUIChanged, null);
             }
         }
@@ -193,7 +193,7 @@ namespace rsk.Executors
             }
 
             String message = String.Format(LocalizerBus.getL("importDataStarted"), scenario.getName());
-            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
             // Full imports use two progress steps, fire then evacuation. "VELBELIA" and "Evacuation"
             // imports run only one of the two halves, so they use one step.
             Int32 progressbarStepCount = 2;
@@ -205,7 +205,7 @@ namespace rsk.Executors
 
             CLogViewCommand cmd = new CLogViewCommand();
             cmd.IsClosingEnabled = false;
-            MessageBus.sendMessage(eMessageType.OutputLogInViewGUI, cmd);
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_COMMAND, cmd);
 
             using (ProgressBarHelper phd = progressBarHelper.CreateSubProgressBarHelper(progressbarStepCount))
             {
@@ -253,7 +253,7 @@ namespace rsk.Executors
                 calculationPoints[i].updateComboBoxProperties();
             }
 
-            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, String.Empty);
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, String.Empty);
 
             CQuery queryCalcIndicator = new CQuery(eOperationType.CalcIndicator);
             queryCalcIndicator.setParameter("Scenario", scenario);
@@ -263,7 +263,7 @@ namespace rsk.Executors
 
             MessageBus.sendQuery(queryCalcIndicator);
 
-            MessageBus.sendMessage(eMessageType.GridWasChanged, null);
+            MessageBus.sendMessage(MessageNames.UPDATE_TABLE_VIEWS, null);
         }
 
         /// <summary>
@@ -278,14 +278,14 @@ namespace rsk.Executors
             }
 
             String message = LocalizerBus.getL("importFDSDataStarted");
-            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
             String fdsFileName = scenario.FdsFileName;
 
             if (String.IsNullOrWhiteSpace(fdsFileName))
             {
                 message = String.Format(LocalizerBus.getL("FDSFileNameIsEmpty"));
-                MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                 return;
             }
@@ -295,7 +295,7 @@ namespace rsk.Executors
             if (!File.Exists(fdsFileName))
             {
                 message = String.Format(LocalizerBus.getL("fdsFileNotFound"), fdsFileName.Replace(@"\\?\", ""));
-                MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                 return;
             }
@@ -396,13 +396,13 @@ namespace rsk.Executors
                 if (deviceFiles.Count == 0)
                 {
                     message = String.Format(LocalizerBus.getL("fdsDevsFileNotFound"), deviceFile1.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                     isSuccessfully = false;
                 }
 
 
                 // Удаление ранее загруженных точек.
-                query = new CQuery(eOperationType.RemoveObjectsByTag);
+                query = new CQuery((int)QueryCode.REMOVE_RECORDS);
                 query.setParameter("SectionId", scenario.getId());
                 query.setParameter("Tag", "FDS");
                 MessageBus.sendQuery(query);
@@ -481,7 +481,7 @@ namespace rsk.Executors
                         else
                         {
                             message = String.Format(LocalizerBus.getL("hrrFileNotFound"), hrrFile1.Replace(@"\\?\", ""));
-                            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                             isSuccessfully = false;
                         }
 
@@ -490,14 +490,14 @@ namespace rsk.Executors
                             if (ConfigBus.getParameter<Boolean>("IsImportSlicesAutomatically", false))
                             {
                                 message = LocalizerBus.getL("importFrames");
-                                MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                                 String fileName = ConfigBus.getParameter<string>("SmokeViewPath", ConfigBus.SmokeViewPathDefaultPath);
 
                                 if (String.IsNullOrWhiteSpace(fileName) || !File.Exists(fileName))
                                 {
                                     message = LocalizerBus.getL("SmokeViewExeNotFound");
-                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                                 }
                                 else
                                 {
@@ -537,7 +537,7 @@ namespace rsk.Executors
                 }
             }
 
-            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
         }
 
         /// <summary>
@@ -559,14 +559,14 @@ namespace rsk.Executors
                 base.Model.removeObjects(people.ConvertAll<IObject>((o => { return (IObject)o; })));
 
                 String message = Environment.NewLine + LocalizerBus.getL("ImportPFDataStarted");
-                MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                 String pfFileName = scenario.PfFileName;
 
                 if (String.IsNullOrWhiteSpace(pfFileName))
                 {
                     message = String.Format(LocalizerBus.getL("PFFileNameIsEmpty"));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                     return;
                 }
@@ -577,7 +577,7 @@ namespace rsk.Executors
                 if (!File.Exists(pfFileName))
                 {
                     message = String.Format(LocalizerBus.getL("pfFileNotFound"), pfFileName.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                     return;
                 }
@@ -588,7 +588,7 @@ namespace rsk.Executors
                 if (!File.Exists(doorsFile1))
                 {
                     message = String.Format(LocalizerBus.getL("doorsFileNotFound"), doorsFile1.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                     return;
                 }
@@ -599,7 +599,7 @@ namespace rsk.Executors
                 if (!File.Exists(zonesFile1))
                 {
                     message = String.Format(LocalizerBus.getL("roomsFileNotFound"), zonesFile1.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                     return;
                 }
@@ -612,7 +612,7 @@ namespace rsk.Executors
                 if (!File.Exists(occupantsFile1))
                 {
                     message = String.Format(LocalizerBus.getL("occupantsFileNotFound"), occupantsFile1.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                     return;
                 }
 
@@ -622,12 +622,12 @@ namespace rsk.Executors
                 if (!File.Exists(commonFileName1))
                 {
                     message = String.Format(LocalizerBus.getL("commonPFFileNotFound"), commonFileName1.Replace(@"\\?\", ""));
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                     return;
                 }
 
                 //Удаление ранее созданных объектов.
-                IQuery query = new CQuery(eOperationType.RemoveObjectsByTag);
+                IQuery query = new CQuery((int)QueryCode.REMOVE_RECORDS);
                 query.setParameter("SectionId", scenario.getId());
                 query.setParameter("Tag", "PF");
                 MessageBus.sendQuery(query);
@@ -654,7 +654,7 @@ namespace rsk.Executors
                 if (fileVersion < 7)
                 {
                     message = String.Format(LocalizerBus.getL("PFFileNotSupportedVersion"), fileVersion);
-                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                     return;
                 }
 
@@ -768,7 +768,7 @@ namespace rsk.Executors
                                 if (!isAllInOne && otherFiles.Count == 0)
                                 {
                                     message = LocalizerBus.getL("OccupantsDetailedFilesNotFound");
-                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                                     isSuccessfully = false;
                                 }
 
@@ -788,7 +788,7 @@ namespace rsk.Executors
                                 if (isAllInOne)
                                 {
                                     message = String.Format(LocalizerBus.getL("ImportFileProcess"), "*_occupants_detailed.csv", 0);
-                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                                     query = new CQuery(eOperationType.LoadPFDataFile);
                                     query.setParameter("Scenario", scenario);
@@ -799,7 +799,7 @@ namespace rsk.Executors
                                     MessageBus.sendQuery(query);
 
                                     message = String.Format(LocalizerBus.getL("ImportFileProcessEnd"), occupantsDetailedFile);
-                                    MessageBus.sendMessage(eMessageType.OutputInformationInLog, message);
+                                    MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, message);
                                 }
                                 else
                                 {
@@ -814,7 +814,7 @@ namespace rsk.Executors
                                             // is logged as 2/4*100 = 50.
                                             Int32 percent = (Int32)(k / (Single)max * 100);
                                             message = String.Format(LocalizerBus.getL("ImportFileProcess"), "*_occupants_*.csv", percent);
-                                            MessageBus.sendMessage(eMessageType.OutputInformationInLog, message);
+                                            MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, message);
 
 
                                             query = new CQuery(eOperationType.LoadPFDataFile);
@@ -872,7 +872,7 @@ namespace rsk.Executors
                                         String warningMessages = LocalizerBus.getL("DecreaseCSVfrequency");
                                         sb.AppendLine(warningMessages);
 
-                                        MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, sb.ToString());
+                                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, sb.ToString());
                                     }
                                     // Door distances are recalculated from the newly loaded path
                                     // data after ClearDoorDistancesData cleared the old values.
@@ -884,7 +884,7 @@ namespace rsk.Executors
                                     if (!File.Exists(summaryFile))
                                     {
                                         message = String.Format(LocalizerBus.getL("summaryPFFileNotFound"), summaryFile.Replace(@"\\?\", ""));
-                                        MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                                         isSuccessfully = false;
                                     }
                                     else
@@ -900,14 +900,14 @@ namespace rsk.Executors
                                     if (ConfigBus.getParameter("IsImportPathfinderScreenshotsAutomatically", false))
                                     {
                                         message = LocalizerBus.getL("CreatingPathfinderScreenshots");
-                                        MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
 
                                         String pathfinderResultsEXE_Path = ConfigBus.getParameter<string>("PathfinderResultsEXE_Path", PFUtils.DefaultPathfinderResultsEXE_Path);
 
                                         if (String.IsNullOrWhiteSpace(pathfinderResultsEXE_Path) || !File.Exists(pathfinderResultsEXE_Path))
                                         {
                                             message = LocalizerBus.getL("PathfinderResultsEXENotFound");
-                                            MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                                            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
                                         }
                                         else
                                         {
@@ -949,11 +949,11 @@ namespace rsk.Executors
                                                 }
                                                 if (message2.Count > 0)
                                                 {
-                                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, string.Empty);
-                                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, "Проверка имён объектов");
-                                                    message2.ForEach(msg2 => MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, $"Header:Attention;{msg2}"));
-                                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, "Проверка имён объектов завершена");
-                                                    MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, string.Empty);
+                                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Empty);
+                                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "Проверка имён объектов");
+                                                    message2.ForEach(msg2 => MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"Header:Attention;{msg2}"));
+                                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "Проверка имён объектов завершена");
+                                                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Empty);
                                                 }
                                                 ThreadHelper.DoEvents();
                                             }
@@ -1003,7 +1003,7 @@ namespace rsk.Executors
 
                 #endregion
 
-                MessageBus.sendMessage(eMessageType.NewDataForLogInGUI, message);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
             }
         }
     }

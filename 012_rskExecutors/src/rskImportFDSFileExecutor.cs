@@ -22,6 +22,7 @@ using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows;
 using IFDSSourceObject = FDS.Interfaces.IFDSObject;
+using CCommonFunctions = telrara.Common.CCommonFunctions;
 
 namespace rsk.Executors
 {
@@ -343,7 +344,7 @@ namespace rsk.Executors
             // is recreated from the file instead of updated.
             List<IFDSReac> reacs = new List<IFDSReac>();
             scenario.getAllChildsCast(reacs);
-            CQuery updateReacQuery = new CQuery(CCommonOperationCode.operationRemoveObject);
+            CQuery updateReacQuery = new CQuery((int)QueryCode.DELETE_OBJECT);
             foreach (IFDSReac reac in reacs)
             {
                 updateReacQuery.setParameter("Object", reac);
@@ -918,7 +919,7 @@ namespace rsk.Executors
             }
             if (objectsToDelete.Count > 0)
             {
-                CQuery lQuery = new CQuery(CCommonOperationCode.operationRemoveObject);
+                CQuery lQuery = new CQuery((int)QueryCode.DELETE_OBJECT);
                 lQuery.setParameter("Objects", objectsToDelete);
                 MessageBus.sendQuery(lQuery);
             }
@@ -1004,7 +1005,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSDevice rskFDSDevice = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_DEVICE);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_DEVICE);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSDevice = createObjectQuery.getParameter<IFDSDevice>(GlobalConstants.OBJECT, null);
             if (rskFDSDevice == null)
@@ -1198,7 +1199,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSSurface rskFDSSurface = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_SURFACE);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_SURFACE);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSSurface = createObjectQuery.getParameter<IFDSSurface>(GlobalConstants.OBJECT, null);
             if (rskFDSSurface == null)
@@ -1247,7 +1248,7 @@ namespace rsk.Executors
                 IFDSSurfaceGroup rskFDSSurfaceGroup = fdsSurfaceManager.getChildCast<IFDSSurfaceGroup>(group => group.getName().Equals(axisName, StringComparison.InvariantCultureIgnoreCase));
                 if (rskFDSSurfaceGroup == null)
                 {
-                    CQuery createGroupQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_SURFACE_GROUP);
+                    CQuery createGroupQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_SURFACE_GROUP);
                     MessageBus.sendQuery(createGroupQuery);
                     rskFDSSurfaceGroup = createGroupQuery.getParameter<IFDSSurfaceGroup>(GlobalConstants.OBJECT, null);
                     if (rskFDSSurfaceGroup != null)
@@ -1281,7 +1282,7 @@ namespace rsk.Executors
                 return null;
 
             IFDS3DSurface rskFDSSurface = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_3DSURFACE);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_3DSURFACE);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSSurface = createObjectQuery.getParameter<IFDS3DSurface>(GlobalConstants.OBJECT, null);
             if (rskFDSSurface == null)
@@ -1481,7 +1482,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSMesh rskFDSMesh = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_MESH);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_MESH);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSMesh = createObjectQuery.getParameter<IFDSMesh>(GlobalConstants.OBJECT, null);
             if (rskFDSMesh == null)
@@ -1534,7 +1535,7 @@ namespace rsk.Executors
             if (string.IsNullOrWhiteSpace(idProperty.Value.Trim(trimChars)))
                 return null;
             IFDSReac rskFDSReac = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_REAC);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_REAC);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSReac = createObjectQuery.getParameter<IFDSReac>(GlobalConstants.OBJECT, null);
             if (rskFDSReac == null)
@@ -1612,7 +1613,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSVent rskFDSVent = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_VENT);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_VENT);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSVent = createObjectQuery.getParameter<IFDSVent>(GlobalConstants.OBJECT, null);
             if (rskFDSVent == null)
@@ -1664,7 +1665,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSObst rskFDSObst = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_OBST);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_OBST);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSObst = createObjectQuery.getParameter<IFDSObst>(GlobalConstants.OBJECT, null);
             if (rskFDSObst == null)
@@ -1717,7 +1718,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSSurf rskFDSSurf = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_SURF);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_SURF);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSSurf = createObjectQuery.getParameter<IFDSSurf>(GlobalConstants.OBJECT, null);
             if (rskFDSSurf == null)
@@ -1765,7 +1766,7 @@ namespace rsk.Executors
                 return null;
 
             IFDSMatl rskFDSMatl = null;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_MATL);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_MATL);
             MessageBus.sendQuery(createObjectQuery);
             rskFDSMatl = createObjectQuery.getParameter<IFDSMatl>(GlobalConstants.OBJECT, null);
             if (rskFDSMatl == null)
@@ -1818,7 +1819,7 @@ namespace rsk.Executors
             IFDSDevice hrrDevice = fdsDevices.FirstOrDefault(device => device.FDSObjectId == CRSKFDSProperties.HRRDeviceName);
             if (hrrDevice != null)
                 return;
-            CQuery createObjectQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.FDS_DEVICE);
+            CQuery createObjectQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.FDS_DEVICE);
             MessageBus.sendQuery(createObjectQuery);
             hrrDevice = createObjectQuery.getParameter<IFDSDevice>(GlobalConstants.OBJECT, null);
             if (hrrDevice == null)
@@ -1879,7 +1880,7 @@ namespace rsk.Executors
             
             if (rskDataRecords.Count > 0)
             {
-                CQuery importDataRecordsQuery = new CQuery(CCommonOperationCode.operationCalculationImportData);
+                CQuery importDataRecordsQuery = new CQuery((int)QueryCode.ADD_DATA_RECORDS);
                 importDataRecordsQuery.setParameter(GlobalConstants.DATA_RECORDS, rskDataRecords);
                 importDataRecordsQuery.setParameter(GlobalConstants.SECTION_ID, scenarioID);
                 MessageBus.sendQuery(importDataRecordsQuery);
@@ -2092,7 +2093,7 @@ namespace rsk.Executors
                         continue; // не нужно добавлять расчетные точки
                     }
 
-                    CQuery lQuery = new CQuery(CCommonOperationCode.operationCreateObjectByClassName, "ClassName", CClassNames.CALC_POINT);
+                    CQuery lQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", CClassNames.CALC_POINT);
                     MessageBus.sendQuery(lQuery);
                     rsk = lQuery.getParameter<ICalculationPoint>(GlobalConstants.OBJECT);
 

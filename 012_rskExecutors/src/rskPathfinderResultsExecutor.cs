@@ -1,3 +1,4 @@
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -153,7 +154,7 @@ namespace rsk.Executors
                         }
                         else
                         {
-                            MessageBus.sendMessage((int)ErrorIndex.InformationMessage,
+                            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE,
                                                    "Файл " + scenarioRawVisualizationPath.Replace(LongPathHelper.LongPathPrefix, "") + " не найден! Создание изображений невозможно. Сохраните файл визуализации результатов .pfrv в программе просмотра результатов и повторите импорт." + Environment.NewLine);
                         }
                     }
@@ -204,7 +205,7 @@ namespace rsk.Executors
 
             if (!File.Exists(visRawFilePath))
             {
-                MessageBus.sendMessage((int)ErrorIndex.InformationMessage,
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE,
                                      "Файл " + visRawFilePath.Replace(LongPathHelper.LongPathPrefix, "") + " не найден! Создание изображений невозможно. Сохраните файл визуализации результатов .pfrv в программе просмотра результатов и повторите импорт." + Environment.NewLine);
                 return;
             }

@@ -1,3 +1,4 @@
+using telrara.Info;
 using telrara.Buses;
 using telrara.Common;
 using telrara.Controls;
@@ -102,7 +103,7 @@ namespace rsk.Executors
                 var surfaceImagesManager = scenario.getChildCast<IReportImage3DSurfaceManager>();
                 if (surfaceImagesManager == null)
                 {
-                    var query2 = new CQuery((int)OperationCode.CreateObject, "ClassName", "rskReportImage3DSurfaceManager");
+                    var query2 = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportImage3DSurfaceManager");
                     query2.setParameter("Parent", reportImagesManager);
                     MessageBus.sendQuery(query2);
                     surfaceImagesManager = query2.getParameter<IReportImage3DSurfaceManager>("Object");
@@ -184,7 +185,7 @@ namespace rsk.Executors
             foreach (var imagePath in imagePaths)
             {
                 #region addFromPath
-                var query = new CQuery((int)OperationCode.CreateObject,
+                var query = new CQuery((int)QueryCode.CREATE_OBJECT,
                     "ClassName", className);
                 query.setParameter("Parent", manager);
                 MessageBus.sendQuery(query);
@@ -204,7 +205,7 @@ namespace rsk.Executors
                     x => x.getName() == currentObject.getName());
                 if (gr == null)
                 {
-                    var query2 = new CQuery((int)OperationCode.CreateObject,
+                    var query2 = new CQuery((int)QueryCode.CREATE_OBJECT,
                         "ClassName", "rskReportPathfinderScreenshotManager");
                     query2.setParameter("Parent", manager);
                     MessageBus.sendQuery(query2);
@@ -246,7 +247,7 @@ namespace rsk.Executors
             foreach (var imagePath in imagePaths)
             {
                 #region addFromPath
-                var query = new CQuery((int)OperationCode.CreateObject,
+                var query = new CQuery((int)QueryCode.CREATE_OBJECT,
                     "ClassName", className);
                 query.setParameter("Parent", manager);
                 MessageBus.sendQuery(query);
@@ -269,7 +270,7 @@ namespace rsk.Executors
                         grs => grs.LinkedObject == currentObject);
                     if (gr == null)
                     {
-                        var query2 = new CQuery((int)OperationCode.CreateObject,
+                        var query2 = new CQuery((int)QueryCode.CREATE_OBJECT,
                             "ClassName", "rskReportSurfaceImageGroup");
                         query2.setParameter("Parent", manager);
                         MessageBus.sendQuery(query2);
@@ -332,7 +333,7 @@ namespace rsk.Executors
             foreach (var imagePath in imagePaths)
             {
                 #region addFromPath
-                var query = new CQuery((int)OperationCode.CreateObject,
+                var query = new CQuery((int)QueryCode.CREATE_OBJECT,
                     "ClassName", className);
                 query.setParameter("Parent", manager);
                 MessageBus.sendQuery(query);
@@ -355,7 +356,7 @@ namespace rsk.Executors
                         grs => grs.LinkedObject == currentObject);
                     if (gr == null)
                     {
-                        var query2 = new CQuery((int)OperationCode.CreateObject,
+                        var query2 = new CQuery((int)QueryCode.CREATE_OBJECT,
                             "ClassName", "rskReportSurfaceImageGroup");
                         query2.setParameter("Parent", manager);
                         MessageBus.sendQuery(query2);

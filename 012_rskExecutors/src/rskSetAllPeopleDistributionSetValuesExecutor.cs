@@ -1,10 +1,9 @@
+using telrara.Info;
 using System;
 using telrara.Executors;
 using rsk.Objects;
 using telrara.Objects;
-using telrara.Messages;
 using telrara.Buses;
-using telrara.Loggers;
 
 namespace rsk.Executors
 {
@@ -58,7 +57,7 @@ namespace rsk.Executors
             var distr = this._model.Cursor.Object as IRoomPeopleDistribution;
 
             if (distr != null)
-                MessageBus.sendMessage(MsgCmn.CHANGED_OBJECT_PROPERTIES, distr);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, distr);
         }
     }
 }

@@ -1,10 +1,9 @@
+using telrara.Info;
 using System;
 using telrara.Executors;
 using rsk.Objects;
 using telrara.Objects;
-using telrara.Messages;
 using telrara.Buses;
-using telrara.Loggers;
 
 namespace rsk.Executors
 {
@@ -41,7 +40,7 @@ namespace rsk.Executors
             
             // The message carries a bool saying whether the cursor is on a scenario, not the
             // scenario object.
-            MessageBus.sendMessage(MsgCmn.CHANGED_OBJECT_PROPERTIES, this._model.Cursor.Object is IScenario);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, this._model.Cursor.Object is IScenario);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace rsk.Executors
             // none does, the dialog shows empty text.
             var errors = new StringBuilder();
                         
-            MessageBus.sendMessage(telrara.Messages.MsgCmn.REQUEST_ERROR_READING, errors);
+            MessageBus.sendMessage(rsk.MessageNames.GET_LAST_LOG_STRING, errors);
 
             ShowLastLog(errors.ToString());
         }

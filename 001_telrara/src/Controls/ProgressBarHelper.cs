@@ -90,7 +90,7 @@ namespace telrara.Controls
       progressBarHelper.OnDisposeHandler -= new OnDisposeDelegate(OnDispose);
     }
 
-    public ProgressBarHelper(int count, double current, double maximum, ProgressDialog progressBarHelper)
+    public ProgressBarHelper(int count = 1, double current = 0, double maximum = 100, ProgressDialog progressBarHelper = null)
     {
       Count = count;
       Current = current;

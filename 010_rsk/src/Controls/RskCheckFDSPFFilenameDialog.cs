@@ -18,7 +18,7 @@ namespace rsk.Controls
         public ListCollectionView OverrideDevices { get; set; } 
         public List<GridData> PathData { get; set; } = new List<GridData>();
 
-        public RskCheckFDSPFFilenameDialog( ListCollectionView  collectionView )
+        public RskCheckFDSPFFilenameDialog( ListCollectionView  collectionView = null )
         {
             InitializeComponent();
 
