@@ -39,6 +39,7 @@ namespace rsk.Executors
             this.addOperationCode(4100);
             this.addOperationCode(4101);
             this.addOperationCode(4148);
+            this.addOperationCode(4150);
         }
 
         public override bool isCreatable()
@@ -73,7 +74,30 @@ namespace rsk.Executors
                 case 4148:
                     updateOccupantsResourcesList(query);
                     break;
+                case 4150:
+                    getOccupantsPositions(query);
+                    break;
             }
+        }
+
+        /// <summary>
+        /// "Positions": the tracks of the scenario's occupants, one list per occupant in file
+        /// order, read from the occupant files of its Pathfinder objects (listed by 4148).
+        /// </summary>
+        private void getOccupantsPositions(IQuery query)
+        {
+            IScenario currentScenario = query.getParameter<IScenario>("Scenario", null);
+            IObject PFObjectsManager = currentScenario == null ? null : currentScenario.getChildCast<IPFObjectsManager>() as IObject;
+            CResourceListProperty resourceProp = PFObjectsManager == null ? null : PFObjectsManager.getProperty<CResourceListProperty>();
+            if (resourceProp == null)
+                return;
+            var positions = new Dictionary<int, List<PF.Objects.CPFOccupantPosition>>();
+            foreach (string occupantFile in resourceProp.getResourcePaths())
+            {
+                if (File.Exists(occupantFile))
+                    new PF.CParserPF().parse_alloccupants_positions(occupantFile, positions);
+            }
+            query.setParameter("Positions", positions.Values.ToList());
         }
 
         private void getPathFinderFileVersion(IQuery query)

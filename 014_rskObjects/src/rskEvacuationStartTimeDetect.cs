@@ -2561,7 +2561,7 @@ namespace rsk.Objects
 			MessageBus.sendQuery(query);
 		}
 
-		private void OnMaximumDistanceBetweenFireDetectors_FieldAreaChange()
+		public void OnMaximumDistanceBetweenFireDetectors_FieldAreaChange()
 		{
 			rskEvacuationStartTimeDetect start_time_det = this;
 			// The results and the cached image are cleared first. Every exit below leaves them
