@@ -6,20 +6,12 @@ namespace rsk.Executors
     using telrara.Executors;
     using telrara.Helpers;
     using telrara.Objects;
-    using telrara.Objects.Board;
-    using telrara.Objects.Images;
     using telrara.Objects.Properties;
-    using telrara.Objects.Projections;
     using telrara.Report;
-    using telrara.Settings;
     using telrara.Utils;
     using AutoCad;
-    using NevronUtils;
-    using Pathfinder;
-    using Pathfinder.UIControls;
     using PathFinderToDXF;
     using rsk.Data;
-    using rsk.Excel;
     using rsk.Helpers;
     using rsk.Info;
     using rsk.Objects;
@@ -615,7 +607,7 @@ namespace rsk.Executors
 
                     for (byte j = 0; j < count; j++)
                     {
-                        double door_probablity = variant.GetProbability(i + j);
+                        double door_probablity = variant.GetProbability(i * count + j);
 
                         row_contents.Add(rsk.Helpers.FireDoorVariantHelper.IsDoorOpen(open_mask, j) ? telrara.Buses.LocalizerBus.getL("IsOpened") : telrara.Buses.LocalizerBus.getL("IsClosed"));
                         row_contents.Add(door_probablity.ToString("0.##"));

@@ -7,27 +7,15 @@ using System.Text;
 using System.Windows;
 using System.Windows.Forms;
 using telrara.Buses;
-using telrara.Calc;
 using telrara.Controls;
-using telrara.Events;
 using telrara.Executors;
-using telrara.FDS;
 using telrara.Helpers;
-using telrara.Math;
-using telrara.Matrix;
 using telrara.Objects;
-using telrara.Philosophy;
-using telrara.Philosophy.Visitors;
 using telrara.Report;
 using AutoCad;
 using Newtonsoft.Json;
 using rsk.Data;
-using rsk.Execute;
 using rsk.Objects;
-using rsk.Philosophy;
-using rsk.Properties;
-using rsk.Report;
-using rskExecutors.Properties;
 
 namespace rsk.Executors
 {
@@ -340,7 +328,7 @@ namespace rsk.Executors
                 }
                 ///2. Таблица с соответсвиями групп в FIREM и групп мобильности.
                 {
-                    CReportObject table = CreateTable_MobilityGroupPF_Match_MobilityGroup(scenario);
+                    IReportObject table = CreateTable_MobilityGroupPF_Match_MobilityGroup(scenario);
                     table.ReplaceKey = "<mobilitygrouppf_match_mobilitygroup>";
                     document.add(table);
                 }         
@@ -364,14 +352,14 @@ namespace rsk.Executors
 
                 /// Таблица с данными о расчетных профилях
                 {
-                    CReportObject table = createPointsEvacuationProfileTable(scenario);
+                    IReportObject table = createPointsEvacuationProfileTable(scenario);
                     table.ReplaceKey = "<points_evacuation_profile_table>";
                     document.add(table);
                 }
 
                 /// Таблица с данными по расчетным профилям
                 {
-                    CReportObject table = createEvacuationPossibilityProfileTable(scenario);
+                    IReportObject table = createEvacuationPossibilityProfileTable(scenario);
                     table.ReplaceKey = "<evacuation_possibility_profile_table>";
                     document.add(table);
                 }
@@ -384,14 +372,14 @@ namespace rsk.Executors
 
                 /// Таблица 1 с данными о времени движения к выходам
                 {
-                    CReportObject table = createTimeMoveToExistsTable(scenario);
+                    IReportObject table = createTimeMoveToExistsTable(scenario);
                     table.ReplaceKey = "<time_move_to_exists>"; ;
                     document.add(table);
                 }
 
                 /// Таблица с данными очередей на путях и выходах.
                 {
-                    CReportObject table = createPeopleJamTimeTable(scenario);
+                    IReportObject table = createPeopleJamTimeTable(scenario);
                     table.ReplaceKey = "<people_jamtime_table>";
                     document.add(table);
                 }
@@ -403,7 +391,7 @@ namespace rsk.Executors
                     // without it stay valid.
                     if (document.KeyExist(key))
                     {
-                        CReportObject table = createMaxJamTimePathsTableTable(scenario);
+                        IReportObject table = createMaxJamTimePathsTableTable(scenario);
                         table.ReplaceKey = key;
                         document.add(table);
                     }
@@ -423,7 +411,7 @@ namespace rsk.Executors
 
                 /// Таблица с данными по расчетным профилям.
                 {
-                    CReportObject table = createRoomsTimeTable(scenario);
+                    IReportObject table = createRoomsTimeTable(scenario);
                     table.ReplaceKey = "<rooms_table>";
                     document.add(table);
                 }
@@ -432,7 +420,7 @@ namespace rsk.Executors
 
                 /// Таблица с данными по расчетным профилям.
                 {
-                    CReportObject table = createProfileResultsTable(scenario);
+                    IReportObject table = createProfileResultsTable(scenario);
                     table.ReplaceKey = "<profiles_results_table>";
                     document.add(table);
                 }
@@ -441,7 +429,7 @@ namespace rsk.Executors
 
                 /// Таблица с данными по типам поведения.
                 {
-                    CReportObject table = createBehaviorResultsTable(scenario);
+                    IReportObject table = createBehaviorResultsTable(scenario);
                     table.ReplaceKey = "<behaviors_results_table>";
                     document.add(table);
                 }

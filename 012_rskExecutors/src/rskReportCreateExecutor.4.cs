@@ -7,10 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-using rsk.ChartViews.Common;
 using Nevron.Presentation;
 
-using telraraSpireWordReport;
 using telrara.Executors;
 using telrara.Report;
 using telrara.Buses;

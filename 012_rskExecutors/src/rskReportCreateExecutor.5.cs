@@ -10,14 +10,10 @@ using telrara.Controls;
 using telrara.Executors;
 using telrara.Helpers;
 using telrara.Objects;
-using telrara.Records;
 using telrara.Report;
-using telrara.Report.SpireWord;
 using telrara.Utils;
 using telrara.Views;
 
-using rsk.Images;
-using rsk.Models;
 using rsk.Objects;
 using rsk.Views;
 
@@ -532,7 +528,7 @@ namespace rsk.Executors {
                         row_data = new String[] {
                             String.Empty,
                             room.getName(),
-                            room_dist.qnmString,
+                            room_dist.get_qnmString(),
                             room.getPString(),
                             room_dist.getRimString(),
                         };

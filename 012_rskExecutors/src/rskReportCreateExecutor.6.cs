@@ -10,10 +10,8 @@ using telrara.Buses;
 using telrara.Helpers;
 using telrara.Model;
 using telrara.Objects;
-using telrara.Parsers;
 using telrara.Report;
 using telrara.Views;
-using telrara.CommandExecutors;
 
 using Parser;
 
@@ -22,11 +20,9 @@ using Chart;
 using Nevron.Chart;
 using Nevron.Chart.Wpf;
 using Nevron.GraphicsCore;
-using Nevron.PdfCore;
 
 using rsk.Info;
 using rsk.Objects;
-using rsk.Objects.Exporters;
 using rsk.Controls;
 using rsk.Views;
 using rsk.Helpers;

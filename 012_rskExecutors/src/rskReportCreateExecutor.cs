@@ -1,13 +1,8 @@
 namespace rsk.Executors
 {
     using telrara.Report;
-    using telrara.Report.IO;
-    using telrara.Report.Model;
-    using telrara.Report.Model.Variables;
-    using telrara.Vlc;
     using rsk.Info;
     using rsk.Objects;
-    using rsk.Vlc;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -18,12 +13,7 @@ namespace rsk.Executors
     using System.Drawing.Imaging;
     using System.IO.Compression;
     using Microsoft.Win32;
-    using Nevron.Chart.WPF;
-    using telrara.Report.Report;
-    using Chart.Renderer;
     using System.Windows.Interop;
-    using telrara.OpenGL;
-    using rsk.Vlc.Report;
 
     public partial class rskReportCreateExecutor : telrara.Executors.CExecutor
     {

@@ -35,9 +35,9 @@ namespace telrara.Report
         void SetStyles(List<object> styles);
         void DeleteSection(object section);
         /// <summary>
-        /// Inserts a copy of the section at the given index.
+        /// Inserts a copy of the section at the given block index; left out, at the end.
         /// </summary>
-        void AddCloneSection(object section, int index);
+        void AddCloneSection(object section, int index = -1);
         void AddVersion();
         void AddVersionToProperties();
         

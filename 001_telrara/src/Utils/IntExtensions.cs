@@ -17,5 +17,14 @@ namespace telrara.Utils
                 return x * Power(x * x, n / 2);
             return Power(x * x, n / 2);
         }
+
+        /// <summary>
+        /// The colour of a packed ARGB value (alpha, red, green, blue from the high byte down),
+        /// made opaque.
+        /// </summary>
+        public static System.Drawing.Color FromRGB(this int argb)
+        {
+            return System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(argb));
+        }
     }
 }

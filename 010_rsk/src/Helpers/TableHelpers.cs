@@ -32,7 +32,7 @@ namespace rsk.Helpers {
         /// result is NaN when no linked region or door name is found, or when no travel record
         /// reaches that object.
         /// </summary>
-        public static double GetEvacuationTime(List<IPFPeople> peoples, ICalculationPoint point, List<IPFDoor> doors, List<IPFRegion> regions) {
+        public static double GetEvacuationTime(List<IPFPeople> peoples, ICalculationPoint point, List<IPFDoor> doors = null, List<IPFRegion> regions = null) {
             double evacuation_time = double.NaN;
             IObject linked_door = point.LinkedDoor as IPFDoor;
             string linked_door_name = point.LinkedDoorName;
