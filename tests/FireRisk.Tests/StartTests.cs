@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using telrara.Executors;
 using telrara.Instruments;
@@ -24,6 +26,26 @@ namespace FireRisk.Tests
             return modules;
         }
 
+        /// <summary>
+        /// Runs the action and then takes back the message subscriptions it made, so that the
+        /// modules initialized here (a log window among them) don't answer other tests' messages.
+        /// </summary>
+        private static void WithoutNewSubscriptions(Action action)
+        {
+            IDictionary handlers = (IDictionary)typeof(telrara.Buses.MessageBus).GetField("_messageHandlers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Dictionary<object, object> saved = handlers.Keys.Cast<object>().ToDictionary(key => key, key => handlers[key]);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                handlers.Clear();
+                foreach (KeyValuePair<object, object> pair in saved)
+                    handlers[pair.Key] = pair.Value;
+            }
+        }
+
         private static string RepoFile(string path)
         {
             DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
@@ -35,9 +57,10 @@ namespace FireRisk.Tests
         public void EveryOperationCodeHasOneExecutor()
         {
             Dictionary<int, string> owners = new Dictionary<int, string>();
-            foreach (IExecutor executor in Scan<IExecutor>())
+            List<IExecutor> executors = Scan<IExecutor>();
+            WithoutNewSubscriptions(() => executors.ForEach(executor => executor.initialize()));
+            foreach (IExecutor executor in executors)
             {
-                executor.initialize();
                 foreach (int code in executor.getOperationCodes())
                 {
                     Assert.False(owners.ContainsKey(code), code + ": " + executor.GetType().Name + " and " + (owners.ContainsKey(code) ? owners[code] : ""));
@@ -54,16 +77,15 @@ namespace FireRisk.Tests
             HashSet<string> names = new HashSet<string>(XDocument.Load(RepoFile("FireRisk/MainWindow.xaml")).Descendants()
                 .Select(e => (string)e.Attribute(x + "Name")).Where(n => n != null));
             List<string> linked = new List<string>();
-            foreach (IInstrument instrument in Scan<IInstrument>())
+            List<IInstrument> instruments = Scan<IInstrument>();
+            List<IView> views = Scan<IView>();
+            WithoutNewSubscriptions(() =>
             {
-                instrument.initialize();
-                linked.AddRange(instrument.getComponentNames());
-            }
-            foreach (IView view in Scan<IView>())
-            {
-                view.initialize();
-                linked.AddRange(view.getComponentNames());
-            }
+                instruments.ForEach(instrument => instrument.initialize());
+                views.ForEach(view => view.initialize());
+            });
+            instruments.ForEach(instrument => linked.AddRange(instrument.getComponentNames()));
+            views.ForEach(view => linked.AddRange(view.getComponentNames()));
             Assert.Contains("btnNewProject", linked);
             Assert.Empty(linked.Where(n => !names.Contains(n)).Distinct());
         }
