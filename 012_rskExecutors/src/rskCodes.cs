@@ -93,6 +93,23 @@ namespace rsk.Executors
         public const int EndPacketObjectsCreation = 4172;
     }
 
+    public static class Opcode
+    {
+        public const int CalculationMethodChanged = 4101;
+        public const int GetFdsDeviceDefaultValue = Info.ExecutorCodeInfo.getMaxVELBELIAValue;
+        public const int RskCalculateForAllScenario = 4118;
+        public const int OverrideMaxParameterValue = 4143;
+        public const int GetNamesOverrideMaxParameterValue = Info.ExecutorCodeInfo.getVELBELIAMaxNames;
+    }
+
+    public static class CodeOperationsRSK
+    {
+        /// <summary>
+        /// The query the object tree sends for its context menu (rskObjectsTreeView).
+        /// </summary>
+        public const int MenuObjectTreeView_ContextMenu = 4135;
+    }
+
     public static class CCommonOperationCode
     {
         /// <summary>

@@ -1,6 +1,5 @@
 using Nevron.Presentation;
 using rsk.Info;
-using rsk.IO;
 using rsk.Objects;
 using System;
 using System.Collections.Generic;
@@ -11,13 +10,9 @@ using System.Windows;
 using System.Windows.Controls;
 using telrara.Buses;
 using telrara.Controls;
-using telrara.Errors;
 using telrara.Executors;
-using telrara.Global;
-using telrara.Localization;
-using telrara.Logging;
+using telrara.Info;
 using telrara.Objects;
-using telrara.Properties;
 using telrara.Utils;
 using Utils = telrara.Utils.Utils;
 
@@ -33,7 +28,7 @@ namespace rsk.Executors
         public override void initialize()
         {
             base.initialize();
-            addOperationCode((uint)CodeOperationsRSK.MenuObjectTreeView_ContextMenu);
+            addOperationCode(CodeOperationsRSK.MenuObjectTreeView_ContextMenu);
         }
 
         public override bool isCreatable()
@@ -47,7 +42,7 @@ namespace rsk.Executors
                 return;
             switch (query.OperationCode)
             {
-                case (uint)CodeOperationsRSK.MenuObjectTreeView_ContextMenu:
+                case CodeOperationsRSK.MenuObjectTreeView_ContextMenu:
                     {
                         createObjectTreeContextMenu(query);
                         break;
@@ -82,7 +77,7 @@ namespace rsk.Executors
 
             if (obj is ICompositeScenarioManager)
 			{
-                addMenuItem(menu, "AddVariant", (_1, _2) => MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddVariantInstrument"),
+                addMenuItem(menu, "AddVariant", (_1, _2) => MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddVariantInstrument"),
                     "pack://application:,,,/FireRisk;component/Images/AddVariant.png");
 			}
 
@@ -305,11 +300,11 @@ namespace rsk.Executors
                 // The calculation runs on the model's first IEvacuationStartTimeDetect, whatever
                 // object was right-clicked. That is why this item also appears on scenarios. The
                 // ModelStateChanged message is sent only when such an object exists.
-                var manager = _model.getFirstObject<IEvacuationStartTimeDetect>();
+                var manager = (IEvacuationStartTimeDetect)_model.getFirstObject<IEvacuationStartTimeDetect>();
                 if (manager != null)
                 {
                     manager.CalculateTimeReachThresholdValue();
-                    MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.ModelStateChanged, this);
+                    MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
                 }
             },
                 "pack://application:,,,/FireRisk;component/Images/Update.png"
@@ -437,39 +432,39 @@ namespace rsk.Executors
 
         private void onAddFDSDevice(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddFDSDeviceInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddFDSDeviceInstrument");
         }
 
         private void onAddChartToReport(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage,
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION,
                     "rskAddChartToReportInstrument");
         }
 
         private void onAddAllChartsToReport(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage,
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION,
                  "rskAddAllChartsToReportInstrument");
         }
 
         private void onAddIndividualChartToReport(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddIndividualChartToReportInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddIndividualChartToReportInstrument");
         }
 
         private void onShowChartSettings(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskShowChartSettingsInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskShowChartSettingsInstrument");
         }
 
         private void onAddScenario(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddScenarioInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddScenarioInstrument");
         }
 
         private void onAddRoom(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddRoomInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddRoomInstrument");
         }
         
         /// <summary>
@@ -502,42 +497,42 @@ namespace rsk.Executors
         
         private void onAddPeopleGroup(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddPeopleGroupInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddPeopleGroupInstrument");
         }
 
         private void onGroupRenameObjects(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskRenameObjectsInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskRenameObjectsInstrument");
         }
 
         private void onAddPoint(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddPointInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddPointInstrument");
         }
 
         private void onImportData(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskImportDataInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskImportDataInstrument");
         }
 
         private void onImportVELBELIAData(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskImportVELBELIADataInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskImportVELBELIADataInstrument");
         }
 
         private void onImportEvacuationData(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskImportEvacuationDataInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskImportEvacuationDataInstrument");
         }
 
         private void onExportSmokeViewImages(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskExportSmokeViewImagesInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskExportSmokeViewImagesInstrument");
         }
 
         private void onAddAllImagesToReport(object sender, RoutedEventArgs e)
         {
-             MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAddAllImagesToReportInstrument");
+             MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAddAllImagesToReportInstrument");
         }          
         
         /// <summary>
@@ -563,27 +558,27 @@ namespace rsk.Executors
 
         private void onDeleteItemClick(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "telraraDeleteObjectInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "telraraDeleteObjectInstrument");
         }
 
         private void onDeleteChildsItemClick(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "telraraDeleteChildsObjectInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "telraraDeleteChildsObjectInstrument");
         }
 
         private void onDublicate(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskDublicateObjectInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskDublicateObjectInstrument");
         }
 
         private void onDublicatePoint(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskDublicatePointInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskDublicatePointInstrument");
         }
 
         private void onAutomaticGenerationFieldsForWorstVELBELIA(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage((uint)telrara.CommandLine.CodeInstruments.SendCustomMessage, "rskAutomaticGenerationFieldsForWorstVELBELIAInstrument");
+            MessageBus.sendMessage((int)MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "rskAutomaticGenerationFieldsForWorstVELBELIAInstrument");
         }
 
         /// <summary>

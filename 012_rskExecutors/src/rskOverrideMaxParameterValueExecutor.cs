@@ -5,20 +5,12 @@ using telrara.Executors;
 using telrara.Helpers;
 using telrara.Model;
 using telrara.Objects;
-using telrara.Serializers;
 using Parser;
-using rsk.Chart.SLD;
 using rsk.Controls;
 using rsk.Data;
-using rsk.Helpers.FDSData;
 using rsk.Info;
-using rsk.LossCalculator;
-using rsk.OpenCv;
-using rsk.OpenCv.PlanIntegrity;
-using rsk.Projects;
-using rsk.Report.Model;
-using rsk.Serializers;
-using rsk.Serializers.FDSData;
+using rsk.Objects;
+using telrara.Info;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -86,7 +78,7 @@ namespace rsk.Executors
         {
             base.initialize();
             addOperationCode(Opcode.OverrideMaxParameterValue);
-            MessageBus.subscribeToMessage(Opcode.ProjectOpenFinished, OnProjectOpenFinished);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_OPEN_FINISHED, OnProjectOpenFinished);
             MessageBus.subscribeToMessage(Opcode.CalculationMethodChanged, onCalculationMethodChanged);
         }
 
@@ -286,7 +278,7 @@ namespace rsk.Executors
                 var view = new ListCollectionView(override_devices_data);
                 view.GroupDescriptions.Add(new PropertyGroupDescription("ScenarioName"));
                 override_max_parameter_value_control.OverrideDevices = view;
-                MessageBus.sendQuery(new CQuery(Opcode.ShowWindow, "Window", window));
+                MessageBus.sendQuery(new CQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", window));
                 // ShowDialog blocks until the window closes. A result of null or false (cancel or
                 // close) leaves USE_SETPOINT as set by the first loop.
                 var result = window.ShowDialog();
@@ -306,7 +298,7 @@ namespace rsk.Executors
                 if (device.USE_SETPOINT) device.MaxParameterValue = device.SETPOINT;
             }
 
-            MessageBus.sendMessage(Opcode.VRefresh, _model.Cursor.Object);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, _model.Cursor.Object);
         }
 
         /// <summary>
@@ -493,7 +485,7 @@ namespace rsk.Executors
                     override_max_parameter_value_control_4columns.VisibilityOverrideMaxParameterValue = Visibility.Collapsed;
                 }
 
-                MessageBus.sendQuery(new CQuery(Opcode.ShowWindow, "Window", window));
+                MessageBus.sendQuery(new CQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", window));
                 var result = window.ShowDialog();
                 // Remembered so that the recalculation applies the visibility choices only when
                 // the user confirmed with OK.
@@ -550,7 +542,7 @@ namespace rsk.Executors
                 // The dialog is closed again here so that it is closed even when the action
                 // throws. UpdateAfterCalculation is always sent, even if the calculation failed.
                 progressDialog.Close();
-                MessageBus.sendMessage(Opcode.UpdateAfterCalculation, null);
+                MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
             }
         }
 
@@ -660,7 +652,7 @@ namespace rsk.Executors
                 var view = new ListCollectionView(override_devices_data);
                 view.GroupDescriptions.Add(new PropertyGroupDescription("ScenarioName"));
                 override_max_parameter_value_control.OverrideRadiusControlZones = view;
-                MessageBus.sendQuery(new CQuery(Opcode.ShowWindow, "Window", window));
+                MessageBus.sendQuery(new CQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", window));
                 var result = window.ShowDialog();
                 if (result == true)
                 {

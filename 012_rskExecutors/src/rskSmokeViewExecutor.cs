@@ -3,9 +3,9 @@ using telrara.Common;
 using telrara.Executors;
 using telrara.Helpers;
 using telrara.Objects;
-using telrara.Parameters;
 using telrara.Utils;
 using Parser.VELBELIA;
+using CCommonFunctions = telrara.Common.CCommonFunctions;
 using rsk.Controls;
 using rsk.Objects;
 using rsk.SmokeView;
@@ -1597,7 +1597,7 @@ namespace rsk.Executors
             double maxCriticalSMVValue;
             // The default thresholds come from the quantity. A set MaxParameterValue fills in
             // whichever default is missing.
-            rskRiskSliceExecutor.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
+            rskFDSSurface.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
             if (double.IsNaN(surface.MaxParameterValue))
             {
                 settings.MinCriticalValue = minCriticalSMVValue;
@@ -1831,7 +1831,7 @@ namespace rsk.Executors
 
             double minCriticalSMVValue;
             double maxCriticalSMVValue;
-            rskRiskSliceExecutor.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
+            rskFDSSurface.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
             settings.MinCriticalValue = minCriticalSMVValue;
             settings.MaxCriticalValue = maxCriticalSMVValue;
 
@@ -3073,7 +3073,7 @@ namespace rsk.Executors
 
             double minCriticalSMVValue;
             double maxCriticalSMVValue;
-            rskRiskSliceExecutor.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
+            rskFDSSurface.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
             if (double.IsNaN(surface.MaxParameterValue))
             {
                 settings.MinCriticalValue = minCriticalSMVValue;
@@ -3287,7 +3287,7 @@ namespace rsk.Executors
 
             double minCriticalSMVValue;
             double maxCriticalSMVValue;
-            rskRiskSliceExecutor.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
+            rskFDSSurface.getCriticalValues(surface.Quantity, out minCriticalSMVValue, out maxCriticalSMVValue);
             settings.MinCriticalValue = minCriticalSMVValue;
             settings.MaxCriticalValue = maxCriticalSMVValue;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Parser.PF.Objects;
 using Parser.VELBELIA;
@@ -305,6 +306,106 @@ namespace FireRisk.Tests
             CQuery query = TestProgram.Send((int)QueryTypes.Q_GET_HRRPUV_SLICE_ELEMENT_VALUES, "Object", detector);
             Assert.Equal(new[] { 0f, 10, 20 }, query.getParameter<rsk.VELBELIA.ISliceElementsValues>("ElementsValues", null).GetTimes());
             Assert.Equal(new object[] { 5, 5, 1.0, 3 }, new object[] { query.getParameter<int>("Width", 0), query.getParameter<int>("Height", 0), query.getParameter<double>("CellWidthM", 0), query.getParameter<int>("R", 0) });
+        }
+
+        /// <summary>
+        /// The viewer's script, .ini and viewpoint for a horizontal temperature slice (4142 starts
+        /// the viewer on them; its process and message box need Windows, so the writer is called
+        /// as 4142 calls it).
+        /// </summary>
+        [Fact]
+        public void SmokeViewScriptAndViewpointForASlice()
+        {
+            IScenario scenario = AddScenario();
+            scenario.FdsFileName = Write("smv.fds", "&HEAD CHID='smv' /\n");
+            scenario.VELBELIACalculationTime = 20;
+            IFDSSurface surface = AddSlice(scenario, "TEMPERATURE", "smv_0001_01.sf", 20, 100);
+            surface.AxisName = "PBZ";
+            surface.SurfacePosition = 2;
+            surface.TimeStepCount = 3;
+            var executor = new rsk.Executors.rskSmokeViewExecutor();
+            string script = (string)executor.GetType().GetMethod("createSmokeViewScript", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(IFDSObject) })
+                .Invoke(executor, new object[] { surface });
+
+            string[] lines = File.ReadAllLines(script);
+            Assert.Equal(new[] { "RENDERDIR", ".\\" + surface.RenderDirectory, "LOADINIFILE", Path.GetFileName(Path.ChangeExtension(script, "ini")) }, lines.Take(4));
+            Assert.Equal(new[] { "SETVIEWPOINT", "view 2", "SETTIMEVAL", "0", "RENDERONCE", "TEMPERATURE_00000", "SETTIMEVAL", "10" }, lines.SkipWhile(l => l != "SETVIEWPOINT").Take(8));
+            Assert.Equal(new[] { "TEMPERATURE_00020", "UNLOADALL", "EXIT" }, lines.TakeLast(3));
+
+            // A 4 x 4 x 3 domain seen from above: the eye over the centre, the scene turned 90
+            // degrees, the 60-degree view, and the slice's legend.
+            string[] ini = File.ReadAllLines(Path.ChangeExtension(script, "ini"));
+            Assert.Equal(new[] { "VIEWPOINT5", " 0 -1 2" }, ini.Take(2));
+            Assert.Equal(" 60.000000 0.000000 0.000000 0", ini[3]);
+            Assert.Equal(" 0.500000 0.500000 0.375000", ini[4]);
+            Assert.Equal(" 0.000000 90.000000", ini[5]);
+            Assert.Equal(" view 2", ini[12]);
+            Assert.Contains("V_SLICE", ini);
+            Assert.Contains("USERTICKS", ini);
+        }
+
+        private static IPFFloorScreenshot AddFloorScreenshot(IScenario scenario)
+        {
+            IPFFloorScreenshot floor = (IPFFloorScreenshot)TestProgram.Create("rskPFFloorScreenshot", scenario.getChild<IPFObjectsManager>().getChildCast<IPFFloorScreenshotManager>());
+            ((IObject)floor).setName("Floor 1");
+            floor.CutBoxMinX = 0; floor.CutBoxMaxX = 40; floor.CutBoxMinY = 0; floor.CutBoxMaxY = 20; floor.CutBoxMinZ = 0; floor.CutBoxMaxZ = 3;
+            floor.CenterX = 20; floor.CenterY = 10; floor.Fov = 60;
+            floor.MaxTime = 300; floor.TimeStepCount = 4;
+            return floor;
+        }
+
+        /// <summary>
+        /// The floor screenshot of 4131: the views file beside the results and the viewer's command
+        /// line (a script stands in for the viewer and records its arguments).
+        /// </summary>
+        [Fact]
+        public void PathfinderFloorScreenshotViewsAndCommandLine()
+        {
+            IScenario scenario = AddScenario();
+            scenario.PfFileName = Write("shot.pth", "");
+            string pfrv = Write("shot.pfrv", "");
+            string args = Path.Combine(Path.GetDirectoryName(pfrv), "args.txt");
+            string viewer = Write("viewer.sh", "#!/bin/sh\nprintf '%s\\n' \"$@\" > '" + args + "'\n");
+            File.SetUnixFileMode(viewer, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            ConfigBus.setParameter("PathfinderResultsEXE_Path", viewer);
+            IPFFloorScreenshot floor = AddFloorScreenshot(scenario);
+
+            // The plan images are loaded once per run through a progress bar that needs WPF; the
+            // screenshot does not use them.
+            var executor = new rsk.Executors.rskPathfinderResultsExecutor();
+            executor.initialize();
+            executor.GetType().GetField("_pathFinderImages", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(executor, System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(PathFinderToDXF.PathFinderImages)));
+            executor.execute(new CQuery(rsk.Executors.OperationCode.ImportPathfinderResults, "Object", floor));
+
+            var view = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.ChangeExtension(pfrv, null) + "_views.json"))[0];
+            Assert.Equal("GeneratedView", (string)view["name"] ?? (string)view["Name"]);
+            string[] line = File.ReadAllLines(args);
+            Assert.Equal(new[] { "-screenshot", "-ssname" }, line.Take(2));
+            Assert.Equal(new[] { "-sswidth", "640", "-ssheight", "480", "-ssviews", "GeneratedView", "-sstbegin", "0", "-sstend", "300", "-ssdt", "100", pfrv }, line.Skip(3));
+        }
+
+        /// <summary>
+        /// 4144 with all files of a floor: one report image per screenshot of that floor, timed
+        /// from its name, in a group named after the floor. (Slice images load their bitmap through
+        /// GDI+, which the test host lacks.)
+        /// </summary>
+        [Fact]
+        public void ReportImagesOfAFloor()
+        {
+            IScenario scenario = AddScenario();
+            scenario.PfFileName = Write("rep.pth", "");
+            IPFFloorScreenshot floor = AddFloorScreenshot(scenario);
+            string dir = Path.Combine(Path.GetDirectoryName(scenario.PfFileName), rsk.Helpers.PFUtils.GetScreenshotFolder(scenario));
+            Directory.CreateDirectory(dir);
+            foreach (string name in new[] { "Floor 1 t=0", "Floor 1 t=100", "Floor 2 t=0" })
+                File.WriteAllBytes(Path.Combine(dir, rsk.Helpers.PFUtils.GetScreenshotFileName(scenario, name.Substring(0, 7)) + name.Substring(10) + ".png"), new byte[0]);
+
+            TestProgram.Send(rsk.Executors.OperationCode.ReportImage, "Object", floor, "IsAddAllFilesForCurrent", true);
+
+            IObject group = (IObject)Assert.Single(((IObject)scenario).getChildCast<IReportImageManager>().getChildsCast<IReportPathfinderScreenshotManager>());
+            Assert.Equal("Floor 1", group.getName());
+            Assert.Equal(new[] { 0.0, 100 }, group.getChildsCast<IReportPathfinderScreenshot>().Select(i => i.FrameTime).OrderBy(t => t));
         }
     }
 }

@@ -11,9 +11,9 @@ using Xunit;
 namespace FireRisk.Tests
 {
     /// <summary>
-    /// Starts the program's query side once, as the main controller does: the model on the
-    /// ParameterBus, the module folder (this output folder) for executors and objects, then the
-    /// query controller that loads every executor found there.
+    /// Starts the program's query side once, as the start and the main controller do: its
+    /// settings, the model on the ParameterBus, the module folder (this output folder) for
+    /// executors and objects, then the query controller that loads every executor found there.
     /// </summary>
     public static class TestProgram
     {
@@ -24,6 +24,7 @@ namespace FireRisk.Tests
             if (_started) return;
             _started = true;
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            ConfigBus.loadConfig(AppContext.BaseDirectory + "FireRisk.settings.xml");
             ParameterBus.setParameter("Model", new CModel());
             ParameterBus.setParameter("ProgramVersion", 1);
             ParameterBus.setParameter("ProgramSubversion", 50);

@@ -76,14 +76,14 @@ namespace telrara.Common
         /// <summary>
         /// Invariant culture always writes "." as the decimal separator.
         /// </summary>
-        public static string ToDoubleString(double value, string format = "")
+        public static string ToDoubleString(this double value, string format = "")
         {
             if (string.IsNullOrWhiteSpace(format))
                 return value.ToString(CultureInfo.InvariantCulture);
             return value.ToString(format, CultureInfo.InvariantCulture);
         }
 
-        public static string getFixedLineString(string str, int length)
+        public static string getFixedLineString(this string str, int length)
         {
             // Right-aligns in a fixed width: "42" at 5 gives "   42"; too long keeps the right
             // end, "123456" at 4 gives "3456".
