@@ -6,7 +6,6 @@ using telrara.Instruments;
 using telrara.Buses;
 using telrara.Executors;
 using Microsoft.Win32;
-using telrara.Exceptions;
 using rsk.Objects;
 
 namespace rsk.Instruments
@@ -96,7 +95,7 @@ namespace rsk.Instruments
         {
             if (objects != null && objects.Count > 0)
             {
-                MessageBus.sendMessage(telrara.MessageType.ModelDataChanged);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
                 setCurrentObject(objects.First());
             }
 

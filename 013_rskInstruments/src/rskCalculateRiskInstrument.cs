@@ -5,8 +5,6 @@ using telrara.Executors;
 using telrara.Helpers;
 using telrara.Instruments;
 using telrara.Objects;
-using rsk.Drawing;
-using rsk.ScenarioController;
 using System.Windows;
 using System.Windows.Controls;
 using rsk.Objects;
@@ -15,7 +13,6 @@ using System.Security.AccessControl;
 using System.Security.Claims;
 using System.Security.Principal;
 using System.Windows.Threading;
-using telrara.Exceptions;
 using System.Threading.Tasks;
 
 namespace rsk.Instruments
@@ -71,7 +68,7 @@ namespace rsk.Instruments
                 start.CalculateTimeReachThresholdValue();
                 // Sent only after the threshold time is computed, so views refresh with the new
                 // value.
-                MessageBus.sendMessage((int)MessageType.ModelDataChanged, this);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, this);
             }
         }
 

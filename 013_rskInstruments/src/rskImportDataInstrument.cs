@@ -11,11 +11,9 @@ using telrara.Buses;
 using rsk.Objects;
 using telrara.Helpers;
 using telrara.Controls;
-using telrara.Services;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Linq;
-using telrara.Log;
 
 namespace rsk.Instruments
 {
@@ -40,7 +38,7 @@ namespace rsk.Instruments
             // subclasses set ImportDataName before calling this.
             if (String.IsNullOrEmpty(ImportDataName))
             {
-                MessageBus.subscribeToMessage(MessageTypes.MT_UPDATE_ALL_VIEWS, onUpdateAllViews);
+                MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, onUpdateAllViews);
             }
         }
 
@@ -128,7 +126,7 @@ namespace rsk.Instruments
             // Stored before the refresh so the toolbar icon shows this kind.
             ConfigBus.setParameter("LastImportDataName", curName);
 
-            MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_VIEWS);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
 
             base.select();
 

@@ -55,7 +55,7 @@ namespace rsk.Instruments
                 MessageBus.sendQuery(cmdImportFireCSV);
             }
             
-            MessageBus.sendMessage(telrara.MessageType.ModelDataChanged);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace rsk.Instruments
 
             // Sent even if the import query produced no change, so views always reload after a
             // chosen file.
-            MessageBus.sendMessage(telrara.MessageType.ModelDataChanged);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
         }
     }
 }

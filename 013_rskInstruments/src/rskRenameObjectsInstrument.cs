@@ -7,9 +7,7 @@ using telrara.Common;
 using telrara.Executors;
 using telrara.Helpers;
 using telrara.Instruments;
-using telrara.Localization;
 using telrara.Objects;
-using telrara.Services;
 
 using rsk.Controls;
 using rsk.Objects;
@@ -39,7 +37,7 @@ namespace rsk.Instruments
             RskRenameObjectsDialog.ShowRenameObjectsDialog(_model.Cursor.Object);
 
             // Sent regardless of the dialog outcome.
-            MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_VIEWS);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
         }
     }
 }

@@ -11,7 +11,6 @@ using telrara.Controls;
 using telrara.Executors;
 using telrara.Instruments;
 using telrara.Objects;
-using telrara.Exceptions;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -141,7 +140,7 @@ namespace rsk.Instruments
                     // The dialog is closed again here so it never stays open if the calculation
                     // throws.
                     progressDialog.Close();
-                    MessageBus.sendMessage(telrara.MessageType.ModelDataChanged);
+                    MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
                 }
 
                 // The report is built after the calculation, from the data it has just filled in.

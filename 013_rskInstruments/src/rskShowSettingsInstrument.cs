@@ -38,7 +38,7 @@ namespace rsk.Instruments
 
             //если менялся язык - обновляем интерфейс
             MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_CHARTS);
-            MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_VIEWS);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
         }
     }
 
@@ -63,7 +63,7 @@ namespace rsk.Instruments
 
             //если менялся язык - обновляем интерфейс
             MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_CHARTS);
-            MessageBus.sendMessage(MessageTypes.MT_UPDATE_ALL_VIEWS);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using telrara;
 using telrara.Instruments;
-using telrara.Services;
 
 using System.Diagnostics;
 using System.Reflection;

@@ -15,6 +15,10 @@ namespace rsk.Objects
     {
         /// <summary>The fire load changed: redraw the chart pane.</summary>
         public const int FIRE_LOADING__CHANGED = 4097;
+        /// <summary>Risk was calculated; nothing subscribes.</summary>
+        public const int DataCalculated = 4177;
+        /// <summary>New data awaits calculation: enables Calculate risk; nothing sends it.</summary>
+        public const int DataNotCalculated = 4178;
     }
 
     /// <summary>Message codes.</summary>

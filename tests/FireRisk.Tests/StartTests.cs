@@ -74,8 +74,8 @@ namespace FireRisk.Tests
         public void MainWindowHoldsEveryLinkedControl()
         {
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            HashSet<string> names = new HashSet<string>(XDocument.Load(RepoFile("FireRisk/MainWindow.xaml")).Descendants()
-                .Select(e => (string)e.Attribute(x + "Name")).Where(n => n != null));
+            Dictionary<string, string> names = XDocument.Load(RepoFile("FireRisk/MainWindow.xaml")).Descendants()
+                .Where(e => e.Attribute(x + "Name") != null).ToDictionary(e => (string)e.Attribute(x + "Name"), e => e.Name.LocalName);
             List<string> linked = new List<string>();
             List<IInstrument> instruments = Scan<IInstrument>();
             List<IView> views = Scan<IView>();
@@ -87,7 +87,17 @@ namespace FireRisk.Tests
             instruments.ForEach(instrument => linked.AddRange(instrument.getComponentNames()));
             views.ForEach(view => linked.AddRange(view.getComponentNames()));
             Assert.Contains("btnNewProject", linked);
-            Assert.Empty(linked.Where(n => !names.Contains(n)).Distinct());
+            Assert.Empty(linked.Where(n => !names.ContainsKey(n)).Distinct());
+            // The control types the instruments and views cast to, by the names' prefixes.
+            Dictionary<string, string[]> types = new Dictionary<string, string[]>
+            {
+                { "btn", new[] { "Button", "ToggleButton" } }, { "mnu", new[] { "MenuItem" } }, { "bmnu", new[] { "MenuItem" } },
+                { "grd", new[] { "DataGrid" } }, { "stp", new[] { "StackPanel" } }, { "tb", new[] { "ToolBar" } }, { "trv", new[] { "TreeView" } },
+                { "tab", new[] { "TabControl" } }, { "img", new[] { "Image" } }, { "cb", new[] { "CheckBox" } }, { "pbr", new[] { "PropertyBar" } },
+                { "spr", new[] { "Separator" } }, { "n", new[] { "NChartControl" } },
+            };
+            Assert.Empty(linked.Distinct().Where(n => !types[new string(n.TakeWhile(char.IsLower).ToArray())].Contains(names[n])));
+            Assert.Equal("ToggleButton", names["btnNeedImportNewPoint"]);
         }
     }
 }
