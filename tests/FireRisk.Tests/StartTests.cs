@@ -68,6 +68,10 @@ namespace FireRisk.Tests
                 }
             }
             for (int code = 1; code <= 31; code++) Assert.True(owners.ContainsKey(code), "query " + code);
+            // Every query the instruments send under their code names reaches an executor.
+            foreach (Type codes in new[] { typeof(rsk.CommandType), typeof(rsk.Instruments.Query2Types), typeof(rsk.Instruments.Query3Types) })
+                foreach (FieldInfo code in codes.GetFields())
+                    Assert.True(owners.ContainsKey((int)code.GetValue(null)), codes.Name + "." + code.Name);
         }
 
         [Fact]
