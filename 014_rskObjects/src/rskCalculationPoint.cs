@@ -427,8 +427,16 @@ namespace rsk.Objects
 
         public List<KeyValuePair<string, object>> getRoomsItems()
         {
+            return getRoomsItems(this);
+        }
+
+        /// <summary>
+        /// The rooms of the calculation that obj belongs to.
+        /// </summary>
+        internal static List<KeyValuePair<string, object>> getRoomsItems(IObject obj)
+        {
             var list = new List<KeyValuePair<string, object>>();
-            ICalculation calc = getObjectCast<ICalculation>();
+            ICalculation calc = obj.getObjectCast<ICalculation>();
             if (calc == null) return list;
             var objs = new List<IRoom>();
             calc.getAllChildsCast(objs);

@@ -30,7 +30,7 @@ namespace rsk.Objects
                 DisplayName = "RoomName",
                 WidthEditField = 200
             };
-            roomProperty.setGetItemsFunctions(getRoomsItems);
+            roomProperty.setGetItemsFunctions(() => rskCalculationPoint.getRoomsItems(this));
             addProperty(roomProperty);
 
             CBoolProperty autoProperty = new CBoolProperty("AutoMaxVisibilityDistance", this, "_auto_maxVisibilityDistance")
@@ -76,23 +76,6 @@ namespace rsk.Objects
         {
             base.afterLoad();
             setPropertyReadOnly("MaxVisibilityDistance", _auto_maxVisibilityDistance);
-        }
-
-        /// <summary>
-        /// The rooms of the calculation.
-        /// </summary>
-        private List<KeyValuePair<string, object>> getRoomsItems()
-        {
-            List<KeyValuePair<string, object>> list = new List<KeyValuePair<string, object>>();
-            ICalculation calc = getObjectCast<ICalculation>();
-            if (calc == null) return list;
-            List<IRoom> rooms = new List<IRoom>();
-            calc.getAllChildsCast(rooms);
-            foreach (IRoom room in rooms)
-            {
-                list.Add(new KeyValuePair<string, object>(room.getName(), room));
-            }
-            return list;
         }
 
         /// <summary>
