@@ -620,7 +620,7 @@ namespace telrara.Executors
                 {
                     if (package.PartExists(new Uri("/manifest.txt", UriKind.Relative)))
                     {
-                        Stream manifStream = package.GetPart(new Uri("/manifest.txt", UriKind.Relative)).GetStream();
+                        Stream manifStream = new MemoryStream(); package.GetPart(new Uri("/manifest.txt", UriKind.Relative)).GetStream().CopyTo(manifStream);
                         manifStream.Position = 0;
                         using (StreamReader reader = new StreamReader(manifStream))
                         {
@@ -659,7 +659,7 @@ namespace telrara.Executors
 
                 using (ZipPackage package = (ZipPackage)Package.Open(fileName, FileMode.Open, FileAccess.Read))
                 {
-                    Stream objStream = package.GetPart(new Uri("/objects.xml", UriKind.Relative)).GetStream();
+                    Stream objStream = new MemoryStream(); package.GetPart(new Uri("/objects.xml", UriKind.Relative)).GetStream().CopyTo(objStream);
                     objStream.Position = 0;
                     ObjectListSerializer serializer = new XmlObjectListSerializer();
                     serializer.deserialize(objStream, onLoadObjectsProgress);
@@ -679,7 +679,7 @@ namespace telrara.Executors
                         PackagePart dataPart = package.GetPart(new Uri("/data.xml", UriKind.Relative));
                         if (dataPart != null)
                         {
-                            Stream dataStream = dataPart.GetStream();
+                            Stream dataStream = new MemoryStream(); dataPart.GetStream().CopyTo(dataStream);
                             dataStream.Position = 0;
                             DataSerializer dataSerializer = new XMLDataSerializer();
                             dataSerializer.deserialize(data, dataStream, onLoadDataProgress);
@@ -694,7 +694,7 @@ namespace telrara.Executors
                         PackagePart dataPart = package.GetPart(new Uri("/data.csv", UriKind.Relative));
                         if (dataPart != null)
                         {
-                            Stream dataStream = dataPart.GetStream();
+                            Stream dataStream = new MemoryStream(); dataPart.GetStream().CopyTo(dataStream);
                             dataStream.Position = 0;
                             DataSerializer dataSerializer = new CSVDataSerializer();
                             dataSerializer.deserialize(data, dataStream, onLoadDataProgress);

@@ -61,7 +61,7 @@ namespace rsk.Executors
         /// <param name="query">Query</param>
         private void clearEvacuationTimeValues(IQuery query)
         {
-            IScenario scenario = query.getParameter<IScenario>(Parameter.rskEvacuationTimeExecutor.Scenario);
+            IScenario scenario = query.getParameter<IScenario>(Parameter.rskEvacuationTimeExecutor.Scenario, null);
             // A given scenario is cleared alone; without one, every scenario in the model is
             // cleared.
             if (scenario != null)
@@ -140,7 +140,7 @@ namespace rsk.Executors
         /// <param name="query">Query mit optionaler Scenario</param>
         private void updateEvacuationTimeValues(IQuery query)
         {
-            IScenario scenario = query.getParameter<IScenario>(Parameter.rskEvacuationTimeExecutor.Scenario);
+            IScenario scenario = query.getParameter<IScenario>(Parameter.rskEvacuationTimeExecutor.Scenario, null);
             List<IScenario> scenarios = new List<IScenario>();
             if (scenario != null)
             {

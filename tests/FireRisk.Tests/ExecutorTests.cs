@@ -191,14 +191,16 @@ namespace FireRisk.Tests
             }
         }
 
-        [Fact]
-        public void EvacuationTimesFromPathfinderData()
+        /// <summary>
+        /// A door of the scenario that its occupants pass at the given times, with jams of a
+        /// tenth of each time, and a point linked to it.
+        /// </summary>
+        private static ICalculationPoint AddDoorPasses(IScenario scenario, params double[] times)
         {
-            IScenario scenario = AddScenario();
             IPFDoor door = (IPFDoor)TestProgram.Create("rskPFDoor", scenario.getChild<IPFObjectsManager>());
             ((IObject)door).setName("Door00");
             door.PFName = "Floor 0->Door00";
-            foreach (double time in new[] { 30.0, 45 })
+            foreach (double time in times)
             {
                 IPFPeople people = (IPFPeople)TestProgram.Create("rskPFPeople", scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
                 people.PeopleTravel.Add(time, (IObject)door);
@@ -206,14 +208,28 @@ namespace FireRisk.Tests
             }
             ICalculationPoint point = (ICalculationPoint)RiskModelTests.CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             point.LinkedDoor = (IObject)door;
+            return point;
+        }
 
-            // The latest pass through the point's door; the longest jam of any occupant.
-            TestProgram.Send(4116, "Scenario", scenario);
+        [Fact]
+        public void EvacuationTimesFromPathfinderData()
+        {
+            IScenario scenario = AddScenario();
+            IScenario other = (IScenario)RiskModelTests.CreateChain(((IObject)scenario).getParent(), "rskScenario", "rskImportObjectsManager",
+                "rskPFObjectsManager", "rskPFPeopleManager", "rskPointManager")[0];
+            ICalculationPoint point = AddDoorPasses(scenario, 30, 45);
+            ICalculationPoint otherPoint = AddDoorPasses(other, 60);
+
+            // Without a scenario, as Calculate risk and the Pathfinder import send it: every
+            // scenario. The latest pass through the point's door; the longest jam of any occupant.
+            TestProgram.Send(4116);
+            Assert.Equal(new[] { 45, 4.5, 4.5 }, new[] { point.EvacuationTime, point.WaitingTime, scenario.WaitingTime });
+            Assert.Equal(60, otherPoint.EvacuationTime);
+
+            TestProgram.Send(4117, "Scenario", other);
+            Assert.True(double.IsNaN(otherPoint.EvacuationTime) && double.IsNaN(other.WaitingTime));
             Assert.Equal(45, point.EvacuationTime);
-            Assert.Equal(4.5, point.WaitingTime);
-            Assert.Equal(4.5, scenario.WaitingTime);
-
-            TestProgram.Send(4117, "Scenario", scenario);
+            TestProgram.Send(4117);
             Assert.True(double.IsNaN(point.EvacuationTime) && double.IsNaN(point.WaitingTime) && double.IsNaN(scenario.WaitingTime));
         }
 

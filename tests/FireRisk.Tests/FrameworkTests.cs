@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Executors;
 using telrara.Model;
 using telrara.Objects;
-using telrara.Project;
 using Xunit;
 
 namespace FireRisk.Tests
@@ -84,60 +82,6 @@ namespace FireRisk.Tests
 
             TestProgram.Send(28, "SectionId", "C", "Tag", "");
             Assert.False(TestProgram.Send(9, "SectionId", "C", "SourceId", "D1").getParameter<bool>("IsExistRecords"));
-        }
-
-        [Fact]
-        public void ProjectPackageRoundTrip()
-        {
-            // The project executor's save and open reach MessageBox (WPF) on their error paths, so
-            // the parts are written and read here the way they write and read them.
-            TestProgram.Send(3);
-            TestProgram.Send(10);
-            IObject parent = TestProgram.Create("CGroupObject");
-            parent.setName("Floor 1");
-            IObject child = TestProgram.Create("CGroupObject", parent);
-            child.setName("Room 1");
-            TestProgram.Send(7, "SectionId", parent.getId(), "DataRecords", new List<IDataRecord>() { Record("D1", "FDS", 1.5, 42.25) });
-
-            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
-            ProjectPackageManager package = new ProjectPackageManager();
-            using (MemoryStream objects = new MemoryStream())
-            {
-                new XmlObjectListSerializer().serialize(TestProgram.Model.getAllObjects(), objects, null);
-                package.saveToNewPackage(file, "/objects.xml", objects);
-            }
-            using (MemoryStream data = new MemoryStream())
-            {
-                new CSVDataSerializer().serialize(TestProgram.Send(24).getParameter<Dictionary<string, List<IDataRecord>>>("Data"), data, null);
-                package.saveToPackageReplaceExisting(file, "/data.csv", data);
-            }
-
-            TestProgram.Send(3);
-            TestProgram.Send(10);
-            using (MemoryStream objects = new MemoryStream())
-            {
-                package.readDataFromPackage(file, "/objects.xml", objects);
-                objects.Position = 0;
-                new XmlObjectListSerializer().deserialize(objects, null);
-            }
-            TestProgram.Send(18);
-            Dictionary<string, List<IDataRecord>> loaded = new Dictionary<string, List<IDataRecord>>();
-            using (MemoryStream data = new MemoryStream())
-            {
-                package.readDataFromPackage(file, "/data.csv", data);
-                data.Position = 0;
-                new CSVDataSerializer().deserialize(loaded, data, null);
-            }
-            TestProgram.Send(25, "Data", loaded);
-            File.Delete(file);
-
-            IObject floor = TestProgram.Model.getAllObjects().Find(o => o.getName() == "Floor 1");
-            IObject room = TestProgram.Model.getAllObjects().Find(o => o.getName() == "Room 1");
-            Assert.Equal(parent.getId(), floor.getId());
-            Assert.Same(floor, room.getParent());
-            IDataRecord record = Assert.Single(TestProgram.Send(8, "SectionId", floor.getId(), "SourceId", "D1").getParameter<List<IDataRecord>>("DataRecords"));
-            Assert.Equal(42.25, record.Value);
-            Assert.Equal(1.5, record.RelativeTime);
         }
 
         [Fact]

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using rsk.Objects;
+using telrara.Data;
 using telrara.Objects;
+using telrara.Project;
 using Xunit;
 
 namespace FireRisk.Tests
@@ -216,8 +218,14 @@ namespace FireRisk.Tests
             Assert.Equal(180, detect.GetTneSeconds());
         }
 
+        /// <summary>
+        /// Save, then open. The project executor's save (14, 16) and open (17) name MessageBox and
+        /// the file dialogs, which the test host can't compile, so the package is written and read
+        /// through the steps they call: the object and data serializers, the package manager, and
+        /// queries 24, then 3, 10, 18, 22 and 25.
+        /// </summary>
         [Fact]
-        public void SavedModelComesBackWithLinksAndMigrations()
+        public void SavedProjectOpensWithLinksDataAndMigrations()
         {
             IScenario scenario = NewScenario();
             ICalculation calculation = (ICalculation)((IObject)scenario).getObjectCast<ICalculation>();
@@ -228,26 +236,54 @@ namespace FireRisk.Tests
             ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             point.LinkedDoor = door;
             point.BlockTime = 300;
+            IDataRecord saved = new CDataRecord() { SourceID = "T1", Tag = "FDS", ParameterName = "C", RelativeTime = 1.5, Value = 42.25 };
+            TestProgram.Send(7, "SectionId", ((IObject)scenario).getId(), "DataRecords", new List<IDataRecord>() { saved });
 
-            // Written and read as the project executor's save and open do.
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".rsk");
+            ProjectPackageManager package = new ProjectPackageManager();
             using (MemoryStream objects = new MemoryStream())
             {
                 new XmlObjectListSerializer().serialize(TestProgram.Model.getAllObjects(), objects, null);
-                TestProgram.Send(3);
+                package.saveToNewPackage(file, "/objects.xml", objects);
+            }
+            using (MemoryStream data = new MemoryStream())
+            {
+                new CSVDataSerializer().serialize(TestProgram.Send(24).getParameter<Dictionary<string, List<IDataRecord>>>("Data"), data, null);
+                package.saveToPackageReplaceExisting(file, "/data.csv", data);
+            }
+
+            TestProgram.Send(3);
+            TestProgram.Send(10);
+            List<int> progress = new List<int>();
+            using (MemoryStream objects = new MemoryStream())
+            {
+                package.readDataFromPackage(file, "/objects.xml", objects);
                 objects.Position = 0;
-                new XmlObjectListSerializer().deserialize(objects, null);
+                new XmlObjectListSerializer().deserialize(objects, progress.Add);
             }
             TestProgram.Send(18);
             TestProgram.Send(22);
+            Dictionary<string, List<IDataRecord>> loaded = new Dictionary<string, List<IDataRecord>>();
+            using (MemoryStream data = new MemoryStream())
+            {
+                package.readDataFromPackage(file, "/data.csv", data);
+                data.Position = 0;
+                new CSVDataSerializer().deserialize(loaded, data, progress.Add);
+            }
+            TestProgram.Send(25, "Data", loaded);
+            File.Delete(file);
 
+            Assert.Equal(100, progress.Last());
             ICalculationPoint loadedPoint = (ICalculationPoint)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)point).getId());
             Assert.NotSame(point, loadedPoint);
             Assert.Equal(300, loadedPoint.BlockTime);
-            Assert.Equal(door.getId(), loadedPoint.LinkedDoor.getId());
             Assert.Same(TestProgram.Model.getAllObjects().Find(o => o.getId() == door.getId()), loadedPoint.LinkedDoor);
             IScenario loadedScenario = ((IObject)loadedPoint).getObjectCast<IScenario>();
+            Assert.Equal(((IObject)scenario).getId(), ((IObject)loadedScenario).getId());
             Assert.Equal("Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"], loadedScenario.ClassFPO);
             Assert.Equal(string.Empty, ((IObject)loadedScenario).getObjectCast<ICalculation>().ClassFPO);
+            IDataRecord record = Assert.Single(TestProgram.Send(8, "SectionId", ((IObject)loadedScenario).getId(), "SourceId", "T1").getParameter<List<IDataRecord>>("DataRecords"));
+            Assert.Equal(new object[] { "FDS", "C", 1.5, 42.25 }, new object[] { record.Tag, record.ParameterName, record.RelativeTime, record.Value });
         }
     }
 }
