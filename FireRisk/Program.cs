@@ -20,6 +20,16 @@ namespace FireRisk
         [STAThread]
         public static void Main()
         {
+            Initialize();
+            new BELRORA.App().Run(new MainWindow());
+        }
+
+        /// <summary>
+        /// Everything before the main window: settings, the program's parameters, the module
+        /// folders and the default objects of a new project.
+        /// </summary>
+        public static void Initialize()
+        {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             ConfigBus.loadConfig(ConfigFileName);
 
@@ -38,13 +48,17 @@ namespace FireRisk
             CInstrumentController.addModuleFolder("exepath");
             CObjectFactory.addModuleFolder("exepath");
 
-            // The calculation root and the managers created under it in a new project.
+            // The calculation root and the managers created under it in a new project, then the
+            // project settings and the report manager at the root, and its report. Each one is
+            // parented on the one before, so the variants' manager follows the scenario manager.
             CModel.addDefaultObjectClassName("rskCalculation");
             CModel.addDefaultObjectClassName("rskScenarioManager");
+            CModel.addDefaultObjectClassName("rskCompositeScenarioManager");
             CModel.addDefaultObjectClassName("rskRoomManager");
             CModel.addDefaultObjectClassName("rskPeopleGroupManager");
-
-            new BELRORA.App().Run(new MainWindow());
+            CModel.addDefaultObjectClassName("rskProjectSettings");
+            CModel.addDefaultObjectClassName("rskReportManager");
+            CModel.addDefaultObjectClassName("rskReport");
         }
     }
 }

@@ -2,6 +2,7 @@ using telrara.Objects;
 using telrara.Instruments;
 using telrara.Buses;
 using telrara.Executors;
+using telrara.Controls;
 using Microsoft.Win32;
 
 namespace rsk.Instruments
@@ -34,10 +35,13 @@ namespace rsk.Instruments
 
             string fileName = openFileDialog.FileName;
 
-            CQuery query = new CQuery((int)rsk.CommandType.ImportPathFinderCSV);
-            query.setParameter("FileName", fileName);
+            using (var progressBar = new ProgressBarHelper())
+            {
+                CQuery query = new CQuery((int)rsk.CommandType.ImportPathFinderCSV, "ProgressBarHelper", progressBar);
+                query.setParameter("FileName", fileName);
 
-            MessageBus.sendQuery(query);
+                MessageBus.sendQuery(query);
+            }
 
             // Sent even if the import query produced no change, so views always reload after a
             // chosen file.

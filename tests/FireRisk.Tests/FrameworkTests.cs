@@ -29,21 +29,6 @@ namespace FireRisk.Tests
         }
 
         [Fact]
-        public void NewProjectClearsModelAndCreatesDefaultObjects()
-        {
-            IObject old = TestProgram.Create("CGroupObject");
-            if (CModel.getDefaultObjectClassNames().Length == 0) CModel.addDefaultObjectClassName("CGroupObject");
-            ParameterBus.setParameter("IsModelChanged", true);
-            // The last step (query 27) moves the cursor through the main window's Dispatcher.
-            TestProgram.SendUpToWpf(2);
-            List<IObject> objects = TestProgram.Model.getAllObjects();
-            Assert.DoesNotContain(old, objects);
-            Assert.Single(objects);
-            Assert.IsType<CGroupObject>(objects[0]);
-            Assert.False(ParameterBus.getParameter<bool>("IsModelChanged"));
-        }
-
-        [Fact]
         public void DeletingAnObjectRemovesItsChildren()
         {
             // Query 13's executor asks through a MessageBox (WPF), so its model step is run here.

@@ -47,6 +47,33 @@ namespace FireRisk.Tests
         }
 
         [Fact]
+        public void NewProjectHoldsTheStartsDefaultObjects()
+        {
+            IObject old = TestProgram.Create("CGroupObject");
+            telrara.Buses.ParameterBus.setParameter("IsModelChanged", true);
+            // The last step (query 27) moves the cursor through the main window's Dispatcher.
+            TestProgram.SendUpToWpf(2);
+            telrara.Model.IModel model = TestProgram.Model;
+            Assert.DoesNotContain(old, model.getAllObjects());
+            Assert.False(telrara.Buses.ParameterBus.getParameter<bool>("IsModelChanged"));
+
+            IObject calculation = model.getFirstObject<ICalculation>();
+            IObject scenarioManager = model.getFirstObject<IScenarioManager>();
+            IObject variants = model.getFirstObject<ICompositeScenarioManager>();
+            IObject reportManager = model.getFirstObject<IReportManager>();
+            Assert.Equal(new IObject[] { null, calculation, scenarioManager, calculation, calculation, null, null, reportManager },
+                new[] { calculation, scenarioManager, variants, model.getFirstObject<IRoomManager>(), model.getFirstObject<IPeopleGroupManager>(),
+                    model.getFirstObject<IProjectSettings>(), reportManager, model.getFirstObject<IReport>() }.Select(o => o.getParent()));
+
+            // Add variant, with the scenario manager current.
+            rsk.Instruments.rskAddVariantInstrument addVariant = new rsk.Instruments.rskAddVariantInstrument() { Model = model };
+            addVariant.initialize();
+            model.Cursor.Object = scenarioManager;
+            addVariant.select();
+            Assert.Same(variants, model.getFirstObject<IFireDoorsCompositeScenario>().getParent());
+        }
+
+        [Fact]
         public void EveryModelClassIsCreatedByName()
         {
             TestProgram.Start();

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using telrara.Buses;
 using telrara.Executors;
 using telrara.Model;
@@ -11,9 +10,9 @@ using Xunit;
 namespace FireRisk.Tests
 {
     /// <summary>
-    /// Starts the program's query side once, as the start and the main controller do: its
-    /// settings, the model on the ParameterBus, the module folder (this output folder) for
-    /// executors and objects, then the query controller that loads every executor found there.
+    /// Starts the program's query side once: the start's own settings, parameters, module folders
+    /// and default objects, then the model on the ParameterBus and the query controller that loads
+    /// every executor of the output folder, as the main controller does.
     /// </summary>
     public static class TestProgram
     {
@@ -23,17 +22,8 @@ namespace FireRisk.Tests
         {
             if (_started) return;
             _started = true;
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            ConfigBus.loadConfig(AppContext.BaseDirectory + "FireRisk.settings.xml");
+            global::FireRisk.Program.Initialize();
             ParameterBus.setParameter("Model", new CModel());
-            ParameterBus.setParameter("ProgramVersion", 1);
-            ParameterBus.setParameter("ProgramSubversion", 50);
-            ParameterBus.setParameter("ProgramBuild", 0);
-            ParameterBus.setParameter("ProgramVersionString", "1.50");
-            ParameterBus.setParameter("MinProgramVersionString", "1.0");
-            ParameterBus.setParameter("MaxProgramVersionString", "1.50");
-            CQueryController.addModuleFolder(AppContext.BaseDirectory);
-            CObjectFactory.addModuleFolder(AppContext.BaseDirectory);
             new CQueryController().initialize();
         }
 
