@@ -167,7 +167,7 @@ namespace telrara.Executors
                 return;
             }
 
-            Process.Start(fileName);
+            Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
             win.Close();
         }
 

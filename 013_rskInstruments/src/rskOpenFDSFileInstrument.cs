@@ -67,7 +67,7 @@ namespace rsk.Instruments
                 return;
             }
 
-            Process.Start(pathToPSM);
+            Process.Start(new ProcessStartInfo(pathToPSM) { UseShellExecute = true });
         }
 
         protected override IObject castToParent(IObject obj)

@@ -68,7 +68,7 @@ namespace rsk.Instruments
             }
 
             // Not wrapped in try/catch, so a launch failure propagates to the caller.
-            Process.Start(pathToPF);
+            Process.Start(new ProcessStartInfo(pathToPF) { UseShellExecute = true });
         }
 
         protected override IObject castToParent(IObject obj)

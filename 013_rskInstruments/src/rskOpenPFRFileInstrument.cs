@@ -69,7 +69,7 @@ namespace rsk.Instruments
 
             // Launches through the shell association, so an exception from Process.Start is not
             // caught here.
-            Process.Start(pathToPF);
+            Process.Start(new ProcessStartInfo(pathToPF) { UseShellExecute = true });
         }
 
         protected override IObject castToParent(IObject obj)

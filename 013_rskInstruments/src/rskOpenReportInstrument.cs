@@ -81,7 +81,7 @@ namespace rsk.Instruments
             try
             {
                 // The report opens in the program the system links to its file type.
-                System.Diagnostics.Process.Start(reportPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(reportPath) { UseShellExecute = true });
             }
             catch (Exception e)
             {

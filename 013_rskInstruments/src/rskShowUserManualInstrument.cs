@@ -133,7 +133,7 @@ namespace rsk.Instruments
 
             try
             {
-                Process.Start(fileName);
+                Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -411,6 +411,9 @@ namespace FireRisk.Tests
         {
             IScenario scenario = AddScenario();
             scenario.PfFileName = Write("rep.pth", "");
+            // The name that a later run looks for comes from the scenario's id alone.
+            ((IObject)scenario).setId("0f8fad5b-d9cb-469f-a165-70867728950e");
+            Assert.Equal("rep Floor 1 D401C23F t=", rsk.Helpers.PFUtils.GetScreenshotFileName(scenario, "Floor 1"));
             IPFFloorScreenshot floor = AddFloorScreenshot(scenario);
             string dir = Path.Combine(Path.GetDirectoryName(scenario.PfFileName), rsk.Helpers.PFUtils.GetScreenshotFolder(scenario));
             Directory.CreateDirectory(dir);

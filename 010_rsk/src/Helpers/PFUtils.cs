@@ -100,9 +100,10 @@ namespace rsk.Helpers
     {
       string pfFile = Path.GetFileNameWithoutExtension(scenario.PfFileName);
       string floor = AutoCad.Utils.MakeAcceptableName(floorName);
-      // The hash is formatted as at least four hex digits. A negative hash gives eight digits, so
-      // the name length can vary.
-      int hash = scenario.getId().GetHashCode();
+      // The hash of the id is the same in every run. It is formatted as at least four hex digits;
+      // a negative hash gives eight digits, so the name length can vary.
+      int hash = 17;
+      foreach (char c in scenario.getId()) hash = unchecked(hash * 31 + c);
       // The name ends with "t=", which acts as a prefix mask for the screenshot file name.
       string fileName = $"{pfFile} {floor} {hash:X4} t=";
       return fileName;
