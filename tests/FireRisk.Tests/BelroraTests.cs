@@ -44,8 +44,10 @@ namespace FireRisk.Tests
             string file = Write(Model);
             FDS2CFAST converter = new FDS2CFAST();
             FDS2CFAST.FireRiskResultData result = new FDS2CFAST.FireRiskResultData();
-            // As the import does it; on Linux room detection (GDI+) fails after the result is filled.
-            try { converter.Convert(file, result, null, null); } catch (System.Exception) { }
+            // As the import does it. The result is filled before the CFAST input is written, whose
+            // method names WPF types (PresentationCore) that the test host lacks.
+            FileNotFoundException e = Assert.Throws<FileNotFoundException>(() => converter.Convert(file, result, null, null));
+            Assert.StartsWith("PresentationCore", e.FileName);
             Assert.Equal("R", result.REAC.ID.Trim('\''));
             // The vent (2 x 1) and the six faces of the 1 m cube.
             Assert.Equal(2 + 6, result.TotalFireLoadArea, 6);

@@ -80,9 +80,11 @@ namespace FireRisk.Tests
             Assert.Equal("2021.1.0428' /", TestProgram.Send(4103, "FileName", fds).getParameter<string>("PyrosimVersion", null));
             Assert.Equal("FDS6.7.5-0", TestProgram.Send(4104, "FileName", fds).getParameter<string>("VELBELIACalculationProgramName", null));
 
-            TestProgram.Send(4109, "FileName", Write("room_devc.csv", "s,C\nTime,\"T1\"\n0.0,20.0\n10.0,50.0\n"), "Scenario", scenario);
+            // A device's empty cell reads as 0.
+            TestProgram.Send(4109, "FileName", Write("room_devc.csv", "s,C,C\nTime,\"T1\",\"T2\"\n0.0,20.0,20.0\n10.0,50.0,\n"), "Scenario", scenario);
             TestProgram.Send(4109, "FileName", Write("room_hrr.csv", "s,kW\nTime,HRR\n0.0,0.0\n10.0,250.5\n"), "Scenario", scenario);
             Assert.Equal(new[] { 20.0, 50 }, Records(scenario, "T1").Select(r => r.Value));
+            Assert.Equal(new[] { 20.0, 0 }, Records(scenario, "T2").Select(r => r.Value));
             IDataRecord hrr = Records(scenario, "HRR").Last();
             Assert.Equal(new object[] { "HRR", 10.0, 250.5, "FDS" }, new object[] { hrr.ParameterName, hrr.RelativeTime, hrr.Value, hrr.Tag });
         }

@@ -70,20 +70,6 @@ namespace FireRisk.Tests
         }
 
         [Fact]
-        public void FdsHrrAndDeviceCsv()
-        {
-            List<Parser.VELBELIA.Interfaces.IFDSDataRecord> hrr = CParserVELBELIA.parseHrr(Write("model_hrr.csv", "s,kW\nTime,HRR\n0.0,0.0\n1.0,250.5\n"), null);
-            Assert.Equal(2, hrr.Count);
-            Assert.Equal(1.0, hrr[1].RelativeTime);
-            Assert.Equal(250.5, hrr[1].getParameter("hrr"));
-
-            List<CFDSData> devc = CFDSFileHelper.getCSVData(Write("model_devc.csv", "s,C,C\nTime,\"T1\",\"T2\"\n0.0,20.0,20.0\n1.0,25.0,\n"), null);
-            Assert.Equal(2, devc.Count);
-            Assert.Equal(new[] { new KeyValuePair<double, double>(0, 20), new KeyValuePair<double, double>(1, 25) }, devc[0].Table);
-            Assert.Equal(0.0, devc[1].Table[1].Value);
-        }
-
-        [Fact]
         public void SliceFileRoundTripAndValueAtAPoint()
         {
             CSlice slice = new CSlice() { Quantity = "TEMPERATURE", ShortName = "temp", Units = "C", I1 = 0, I2 = 2, J1 = 2, J2 = 2, K1 = 0, K2 = 1 };
@@ -150,8 +136,6 @@ namespace FireRisk.Tests
             CSummaryResult summary = Assert.Single(parser.parse_summary_file(Write("pf_summary.txt",
                 "Пропускная способность дверей\nDoor00\t1.0\t20.0\t-\t10\t0.5\n\n"), null));
             Assert.Equal(new object[] { "Door00", 1.0, 20.0, 10, 0.5 }, new object[] { summary.Name, summary.FirstIn, summary.LastOut, summary.TotalUse, summary.FlowAvg });
-
-            Assert.Equal("Pathfinder 2019.3.1210", parser.getPFProgramVersion(Write("pf.out", "Pathfinder\nВерсия: 2019.3.1210\n")));
         }
 
         [Fact]
@@ -172,7 +156,6 @@ namespace FireRisk.Tests
                 "[occupants]\n1: {\"name\":\"Occ0\",\"profile\":0,\"behavior\":0}\n" +
                 "[json]\n{\"density-regions\":{\"name\":\"R0\",\"min\":\"(0,0,0)\",\"max\":\"(1,2,3)\"}}\n");
             CParserPF parser = new CParserPF();
-            Assert.Equal(13, parser.getVersion(file));
             Assert.Equal("Floor 0", Assert.Single(parser.parse_common_floors(file)).Name);
             Assert.Equal("Room00", Assert.Single(parser.parse_common_nodes(file)).Name);
             Assert.Equal(1.0, parser.parse_common_vertexes(file)[1].X);

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using PathFinderToDXF;
-using rsk;
 using rsk.Helpers;
 using rsk.Objects;
 using rsk.Objects.Charts;
@@ -82,33 +81,6 @@ namespace FireRisk.Tests
             // The 11 edges of the floor and the stair's width.
             Assert.Equal(12, lines.Count(l => l == "LINE"));
             Assert.Contains("1.20", lines);
-        }
-
-        [Fact]
-        public void EvacuationPossibilityBranches()
-        {
-            Assert.True(CalcHelperDLL.ConditionEvacuationPossibility0(double.NaN, 100));
-            Assert.False(CalcHelperDLL.ConditionEvacuationPossibility0(0, 0));
-            // Pe = 0: crowd over 6 minutes, or movement from 80 % of the blocking time.
-            Assert.True(CalcHelperDLL.ConditionEvacuationPossibility00(361, 10, 100));
-            Assert.True(CalcHelperDLL.ConditionEvacuationPossibility00(0, 80, 100));
-            Assert.False(CalcHelperDLL.ConditionEvacuationPossibility00(360, 79, 100));
-            // Pe = 0.999: start and movement end within 80 % of the blocking time.
-            Assert.True(CalcHelperDLL.ConditionEvacuationPossibility999(50, 30, 100));
-            Assert.False(CalcHelperDLL.ConditionEvacuationPossibility999(50, 31, 100));
-            // Between: 0.999 (0.8 tbl - tp) / tne.
-            Assert.Equal(0.999 * (80 - 50) / 60.0, CalcHelperDLL.CalcEvacuationPossibility(100, 50, 60), 12);
-            Assert.Equal(0.999 * 8 / 10.0, CalcHelperDLL.CalcEvacuationPossibilityF11(10, 2), 12);
-        }
-
-        [Fact]
-        public void ScenarioRiskWithAndWithoutFireProtection()
-        {
-            double kpz = CalcHelperDLL.calculateKpz(0.8, 0.8, 0);
-            Assert.Equal(0.64, kpz, 12);
-            Assert.Equal(1 - 0.28 * 0.28, CalcHelperDLL.calculateKpz(0.9, 0.8, 0.8), 12);
-            Assert.Equal(0.04 * 0.5 * (1 - 0.6), CalcHelperDLL.calculateQ(0.04, 0, 0.5, 0.6, 0), 12);
-            Assert.Equal(0.04 * 0.1 * 0.5 * 0.4 * 0.36, CalcHelperDLL.calculateQ(0.04, 0.9, 0.5, 0.6, kpz), 12);
         }
 
         [Fact]

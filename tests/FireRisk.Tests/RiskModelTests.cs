@@ -121,15 +121,34 @@ namespace FireRisk.Tests
             IObject people = TestProgram.Create("rskPFPeople", scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
             ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             point.BlockTime = 300;
-            point.StartEvacuationTime = 120;
-            point.EvacuationTime = 300;
-            point.WaitingTime = 0;
-            point.updateEvacuationPossibility();
-            Assert.Equal(0.999 * (0.8 * 300 - 180) / 120, point.EvacuationPossibility, 12);
+            Func<double, double, double, double> pe = (start, evacuation, waiting) =>
+            {
+                point.StartEvacuationTime = start;
+                point.EvacuationTime = evacuation;
+                point.WaitingTime = waiting;
+                point.updateEvacuationPossibility();
+                return point.EvacuationPossibility;
+            };
+            // Against 0.8 of the 300 s block time: no evacuation time; start and movement within
+            // it; movement alone reaching it; a crowd of over 6 minutes; between, the formula.
+            Assert.True(double.IsNaN(pe(120, double.NaN, 0)));
+            Assert.Equal(0.999, pe(120, 240, 0));
+            Assert.Equal(0, pe(120, 360, 0));
+            Assert.Equal(0, pe(120, 300, 361));
+            Assert.Equal(0.999 * (0.8 * 300 - 180) / 120, pe(120, 300, 0), 12);
 
             scenario.EvacuationPossibility = point.EvacuationPossibility;
             scenario.calculateRiskValue();
             Assert.Equal(0.04 * 0.5 * (1 - point.EvacuationPossibility), scenario.IndividualRisk, 12);
+
+            // Fire automatics (0.9), and alarm and smoke protection, each with the building's
+            // fire-alarm 0.8: Kpz = 1 - (1 - 0.64)(1 - 0.64).
+            scenario.Kap = new Dictionary<string, object>() { { "AUPT", true } };
+            scenario.Kobn = new Dictionary<string, object>() { { "APS", true } };
+            scenario.Ksoue = new Dictionary<string, object>() { { "SOUE", true } };
+            scenario.Kpdz = new Dictionary<string, object>() { { "PDZ", true } };
+            scenario.calculateRiskValue();
+            Assert.Equal(0.04 * 0.1 * 0.5 * (1 - point.EvacuationPossibility) * 0.36 * 0.36, scenario.IndividualRisk, 15);
         }
 
         [Fact]
