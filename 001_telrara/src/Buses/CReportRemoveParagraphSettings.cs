@@ -147,8 +147,8 @@ namespace telrara.Buses
             List<CReportDiagrammSettings> retValue = new List<CReportDiagrammSettings> {
                 new CReportDiagrammSettings { SettingName = "IsInsertCalculationPointsChartEvacuationTime", UIName = "Время в контрольных точках (время в точках)"            },
                 new CReportDiagrammSettings { SettingName = "IsInsertCalculationPointsChartPeoples", UIName = "Время в контрольных точках (количество людей в точках)" },
-                new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveToExistsChartsPeopleCount", UIName = "Время движения людей к выходам (время для выхода)"    },
-                new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveToExistsChartsEvacuationTime", UIName = "Время движения людей к выходам (количество людей для выхода)" },
+                new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveToExistsChartsPeopleCount", UIName = "Время движения людей к выходам (количество людей для выхода)" },
+                new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveToExistsChartsEvacuationTime", UIName = "Время движения людей к выходам (время для выхода)"    },
                 new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveToExistsChartsJamTime", UIName = "Время движения людей к выходам (время скопления для выхода)" },
                 new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveAndDistanceByProfilesChartPeopleCount", UIName = "Время движения и пройденное расстояние по профилям (количество людей по профилям)" },
                 new CReportDiagrammSettings { SettingName = "IsInsertTimeMoveAndDistanceByProfilesChartMaxTime", UIName = "Время движения и пройденное расстояние по профилям (максимальное время по профилям)" },
