@@ -430,7 +430,7 @@ namespace telrara.Buses
                     ns.Add("", "");
                     // Each element is XML-serialized separately, and its root node is embedded as
                     // a child of the Setting element. A null element throws.
-                    IEnumerable<object> list = param.Value as IEnumerable<object>;
+                    IEnumerable list = param.Value as IEnumerable;
                     XElement xparam = new XElement("Setting", str_value);
 
                     XAttribute xattr = new XAttribute("name", param.Key);
