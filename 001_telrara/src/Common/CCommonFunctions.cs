@@ -17,7 +17,7 @@ namespace telrara.Common
 		{
 			// Replacing all commas first changes "1,234.5" to "1.234.5", which then fails and
 			// falls to the second try.
-			if (double.TryParse(str.Replace(",", "."), out value))
+			if (double.TryParse(str.Replace(",", "."), NumberStyles.Float, CultureInfo.CurrentCulture, out value))
 				return true;
 			return double.TryParse(str.Replace(".", ","), out value);
 		}
