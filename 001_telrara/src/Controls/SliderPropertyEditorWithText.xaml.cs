@@ -2,6 +2,7 @@ namespace telrara.Controls
 {
     using telrara.Controls.PropertyEditors;
     using telrara.Objects;
+    using System;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
@@ -110,7 +111,7 @@ namespace telrara.Controls
                 var valProp = _linkedProperty as ILimitedProperty;
                 if (valProp == null)
                     return 0;
-                // Maps the property's range to 0..100 percent, truncating. With min 10, max 30 and
+                // Maps the property's range to 0..100 percent, rounding. With min 10, max 30 and
                 // value 15: (15-10)/(30-10)*100 = 25.
                 var x = (double)valProp.getValueAsObject();
                 var min = valProp.MinValue;
@@ -118,7 +119,7 @@ namespace telrara.Controls
                 // A zero-width range would divide by zero, so it reads as 0.
                 if (max - min < double.Epsilon)
                     return 0;
-                else return (int)((x - min) / (max - min) * 100);
+                else return (int)Math.Round((x - min) / (max - min) * 100);
             }
 
             set
