@@ -64,8 +64,11 @@ namespace telrara.Data
 			XAttribute atrSourceId = new XAttribute("sourceId", record.SourceID); 
 			element.Add(atrSourceId);
 
-			XAttribute atrTag = new XAttribute("tag", record.Tag);
-			element.Add(atrTag);
+			if (record.Tag != null)
+			{
+				XAttribute atrTag = new XAttribute("tag", record.Tag);
+				element.Add(atrTag);
+			}
 
 			// Numbers are written with ToString using the current culture. Reading them back
 			// relies on TryStrToDouble accepting that same format.
@@ -75,9 +78,12 @@ namespace telrara.Data
 			string valueString = record.Value.ToString();
 
 			XElement elementQuantity = new XElement("Quantity", valueString);
-			XAttribute atrParameterName = new XAttribute("name", record.ParameterName);
+			if (record.ParameterName != null)
+			{
+				XAttribute atrParameterName = new XAttribute("name", record.ParameterName);
 
-			elementQuantity.Add(atrParameterName);
+				elementQuantity.Add(atrParameterName);
+			}
 			element.Add(elementQuantity);
 
 			return element;
