@@ -176,12 +176,17 @@ namespace telrara.Model
                             IObject obj = llink.getValue();
                             if (removingObjects.Contains(obj))
                             {
-                                // Owners added here are scanned against later objects but not
-                                // re-checked against earlier ones.
+                                // A newly added owner restarts the scan so earlier objects are
+                                // re-checked against it.
                                 if (llink.isRemoveOwnerWithLinkedObject)
                                 {
-                                    removingObjects.Add(iobj);
-                                    iobj.getAllChilds(removingObjects);
+                                    if (!removingObjects.Contains(iobj))
+                                    {
+                                        removingObjects.Add(iobj);
+                                        iobj.getAllChilds(removingObjects);
+                                        i = -1;
+                                        break;
+                                    }
                                 }
                                 else
                                 {
@@ -402,7 +407,7 @@ namespace telrara.Model
             if (string.IsNullOrWhiteSpace(id)) return null;
 
             IObject result = null;
-            lock (_objectIdCache)
+            lock (_objects) lock (_objectIdCache)
             {
                 if (_objectIdCache.ContainsKey(id))
                 {
