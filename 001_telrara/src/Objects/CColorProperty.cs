@@ -30,9 +30,9 @@ namespace telrara.Objects
             byte r = 0, g = 0, b = 0;
 
             int i = 1;
-            // A 7 or 8 character string throws at the last Substring, since it needs 9 characters;
+            // A 7 or 8 character string is read as #RRGGBB with opaque alpha;
             // a pair that fails to parse becomes 0, so bad alpha gives a transparent colour.
-            byte.TryParse(str.Substring(i, 2), NumberStyles.HexNumber, null, out a); i = i + 2;
+            if (str.Length >= 9) { byte.TryParse(str.Substring(i, 2), NumberStyles.HexNumber, null, out a); i = i + 2; }
             byte.TryParse(str.Substring(i, 2), NumberStyles.HexNumber, null, out r); i = i + 2;
             byte.TryParse(str.Substring(i, 2), NumberStyles.HexNumber, null, out g); i = i + 2;
             byte.TryParse(str.Substring(i, 2), NumberStyles.HexNumber, null, out b); i = i + 2;
