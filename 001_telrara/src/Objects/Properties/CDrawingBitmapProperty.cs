@@ -55,7 +55,10 @@ namespace telrara.Objects.Properties
             {
                 using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(str)))
                 {
-                    outputValue = new Bitmap(ms);
+                    using (Bitmap loaded = new Bitmap(ms))
+                    {
+                        outputValue = new Bitmap(loaded);
+                    }
                 }
             }
 
