@@ -123,6 +123,9 @@ namespace telrara.Objects
                 && value.Equals(_value))
                 return true;
 
+            if (value is System.IDisposable && ReferenceEquals(value, _lastValue))
+                _lastValue = default(T);
+
             // Must run before _value changes, so that the value being replaced moves into
             // _lastValue.
             BeforeSetValue();
