@@ -127,9 +127,9 @@ namespace telrara.Objects
 		{ 
 			string name = reader.GetAttribute("name"); 
 			string type = reader.GetAttribute("type"); 
-			// This read moves the reader past the element. The outer Read loop then continues from
-			// the next node.
-			string value = reader.ReadElementContentAsString();
+			// This read leaves the reader on the element's end tag. The outer Read loop then
+			// continues from the next node.
+			string value = reader.ReadString();
 
 			if (obj != null)
 			{
