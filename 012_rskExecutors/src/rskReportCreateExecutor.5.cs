@@ -691,6 +691,7 @@ namespace rsk.Executors {
                         String filePath = temp_path + Path.GetRandomFileName() + ".png";
                         chart_control.ImageExporter.SaveToFile(filePath, new NSize(image_width, image_height), NResolution.ScreenResolution, new NPngImageFormat());
                         report_chart.ImageFilePath = filePath;
+                        report_chart.IsDeleteSourceFile = true;
                         result.Add(report_chart);
                         pbh.Step();
                         // Pumps the message queue so the progress display can repaint while charts

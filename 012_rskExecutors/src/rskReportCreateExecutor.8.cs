@@ -577,7 +577,7 @@ namespace rsk.Executors
                     images.GetBitmap();
                     string file = Path.GetTempPath() + Path.GetRandomFileName() + ".png";
                     images.SaveBitmap(file);
-                    plans.Add(new CReportImage() { ImageFilePath = file, Header = pfFloors[i].getName(), ReportImageWidth_cm = (float)ConfigBus.getParameter<double>("ReportImageWidth_cm", 16.0) });
+                    plans.Add(new CReportImage() { ImageFilePath = file, IsDeleteSourceFile = true, Header = pfFloors[i].getName(), ReportImageWidth_cm = (float)ConfigBus.getParameter<double>("ReportImageWidth_cm", 16.0) });
                     pb.Step();
                 }
             }

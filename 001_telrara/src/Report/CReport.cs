@@ -38,14 +38,14 @@ namespace telrara.Report
         }
 
         /// <summary>
-        /// Deletes the file at ImageFilePath on every dispose, regardless of IsDeleteSourceFile;
+        /// Deletes the file at ImageFilePath on dispose when IsDeleteSourceFile is set;
         /// errors are swallowed.
         /// </summary>
         public override void Dispose()
         {
             try
             {
-                if (File.Exists(ImageFilePath))
+                if (IsDeleteSourceFile && File.Exists(ImageFilePath))
                     File.Delete(ImageFilePath);
             }
             catch
