@@ -40,9 +40,19 @@ namespace telrara.Views
         public override void onCursorChanged()
         {
             base.onCursorChanged();
-            // Rows are refilled only while the grid is visible. This reads the visibility that may
-            // still be pending from a queued dispatcher call, and assumes a linked grid: it is
-            // used without a null check.
+            // Rows are refilled only while the grid is visible. The visibility is read on the
+            // grid's thread, after any queued dispatcher call, and only once a grid is linked.
+            if (_dataGrid == null)
+                return;
+            if (!_dataGrid.Dispatcher.CheckAccess())
+            {
+                _dataGrid.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (_dataGrid.Visibility == Visibility.Visible)
+                        fullUpdateTable();
+                }));
+                return;
+            }
             if (_dataGrid.Visibility == Visibility.Visible)
             {
                 fullUpdateTable();
