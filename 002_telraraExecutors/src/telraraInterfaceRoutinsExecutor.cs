@@ -80,7 +80,7 @@ namespace telrara.Executors
             }
 
             DataGridColumn dgcol = uiElement as DataGridColumn;
-            if (dgcol != null)
+            if (dgcol != null && dgcol.Header is string)
             {
                 dgcol.Header = localizeElementString(dgcol.Header as string);
             }
@@ -91,7 +91,7 @@ namespace telrara.Executors
                 if (ctrl as TextBox == null)
                 {
                     HeaderedItemsControl hictrl = uiElement as HeaderedItemsControl;
-                    if (hictrl != null)
+                    if (hictrl != null && hictrl.Header is string)
                     {
                         hictrl.Header = localizeElementString(hictrl.Header as string);
                     }
@@ -116,7 +116,7 @@ namespace telrara.Executors
                     }
 
                     HeaderedContentControl hcntctrl = uiElement as HeaderedContentControl;
-                    if (hcntctrl != null)
+                    if (hcntctrl != null && hcntctrl.Header is string)
                     {
                         hcntctrl.Header = localizeElementString(hcntctrl.Header as string);
                     }
