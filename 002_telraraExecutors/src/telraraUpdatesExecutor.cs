@@ -146,7 +146,7 @@ namespace telrara.Executors
             }
             catch (Exception)
             {
-
+                try { File.Delete(updaterfilename); } catch (Exception) { }
             }
         }
 
