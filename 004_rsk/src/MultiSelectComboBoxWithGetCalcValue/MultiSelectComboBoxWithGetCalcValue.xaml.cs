@@ -87,15 +87,19 @@ namespace rsk.Views.Controls.MultiSelectComboBoxWithGetCalcValue
         private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MultiSelectComboBoxWithGetCalcValue c = (MultiSelectComboBoxWithGetCalcValue)d;
-            // Rebuilding the nodes drops every check mark. Selection is reapplied only when
-            // SelectedItems itself changes.
+            // Rebuilding the nodes drops every check mark, so the current selection is reapplied.
             c.DisplayInControl();
+            if (c.SelectedItems != null)
+                c.SelectNodes();
         }
         private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MultiSelectComboBoxWithGetCalcValue c = (MultiSelectComboBoxWithGetCalcValue)d;
             // SelectNodes only sets marks, never clears them, and it needs a non-null
             // SelectedItems.
+            if (e.OldValue != null)
+                foreach (var node in c._nodeList)
+                    node.IsSelected = false;
             c.SelectNodes();
             c.SetText();
         }
