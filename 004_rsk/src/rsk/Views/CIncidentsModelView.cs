@@ -365,7 +365,7 @@ namespace rsk.Views
                 // o advances once per row in step with t, so each row gets the combination number
                 // equal to its own index.
                 UInt32 o = 0;
-                for (Byte t = 0; t < m; t++)
+                for (Int32 t = 0; t < m; t++)
                 {
                     Byte fds = (byte)(t + 1);
 
@@ -373,7 +373,7 @@ namespace rsk.Views
                     // assigned below, because that setter invokes it straight away.
                     var model = new CIncidentViewModel
                         {
-                            Index = t,
+                            Index = (Byte)t,
                             Name = $"{fds}",
                             OnScenarioChanged = delegate (int no, IScenario scenario)
                             {
