@@ -452,7 +452,18 @@ namespace rsk.Views
                     var variant = dataContext.LinkedProperty.LinkedObject as IFireDoorsCompositeScenario;
                     if (variant != null)
                     {
-                        UpdateView(variant, _fireDoorGrid, _tabControlScenarios);
+                        var variantGrid = _fireDoorGrid;
+                        var variantTabControl = _tabControlScenarios;
+                        foreach (var variantTab in _variantViewModel.Tabs)
+                        {
+                            if (variantTab.Variant == variant)
+                            {
+                                variantGrid = UIHelper.FindChild<DataGrid>(variantTab.Content, "grid") ?? variantGrid;
+                                variantTabControl = UIHelper.FindChild<TabControl>(variantTab.Content, "tab") ?? variantTabControl;
+                                break;
+                            }
+                        }
+                        UpdateView(variant, variantGrid, variantTabControl);
                         e.Handled = true;
                         return;
                     }
