@@ -67,9 +67,7 @@ namespace BELRORA.Dialogs
         {
             if (this.CancelHandled)
             {
-                e.Cancel = true;
                 this.CancelHandled = false;
-                return;
             }
 
             // The user is asked only if they have not confirmed a cancel and the calculation is
