@@ -390,7 +390,7 @@ namespace BELRORA
 
                 using (Bitmap bm2 = new Bitmap(bm.Width, bm.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
                 {
-                    CCommonFunctions.FillBitmapRect(bm2, r, Color.Black);
+                    CCommonFunctions.FillBitmapRect(bm2, new Rectangle(0, 0, bm2.Width, bm2.Height), Color.Black);
                     CCommonFunctions.DrawContour(hole, bm2, xOffset, yoffset, Color.Red);
 
                     using (System.Drawing.Graphics grp = System.Drawing.Graphics.FromImage(bm))
