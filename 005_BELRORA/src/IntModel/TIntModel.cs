@@ -474,7 +474,20 @@ namespace BELRORA.IntModel
 
                 var hole = z.Links[k] as TWallHole;
                 if (hole == null) // не проем в стене
-                    ++k;
+                {
+                    var ceil_hole = z.Links[k] as TCeilingHole;
+                    if (ceil_hole != null && ceil_hole.Level >= level)
+                    {// проем в потолке выше level
+                        new_zone.Links.Add(ceil_hole);
+                        if (ceil_hole.Zone1 == z)
+                            ceil_hole.Zone1 = new_zone;
+                        else
+                            ceil_hole.Zone2 = new_zone;
+                        z.Links.RemoveAt(k);
+                    }
+                    else
+                        ++k;
+                }
                 else if (hole.Level + hole.H <= level)
                     ++k;
                 else if (hole.Level >= level)
@@ -538,8 +551,8 @@ namespace BELRORA.IntModel
                         if (zone_link.LinkType == TZoneLink.TLinkType.ltHole)
                         {
                             // Heights are collected only from real wall holes and without
-                            // duplicates; tops equal to the zone ceiling are included too.
-                            if (!heights.Contains(zone_link.Level + zone_link.H))
+                            // duplicates; only tops below the zone ceiling are included.
+                            if (zone_link.Level + zone_link.H < zone.Level + zone.H && !heights.Contains(zone_link.Level + zone_link.H))
                             {
                                 heights.Add(zone_link.Level + zone_link.H);
                             }
@@ -549,12 +562,14 @@ namespace BELRORA.IntModel
                 heights.Sort();
 
                 // создадим новые зоны и перераспределим проемы.
+                var cut_zone = zone;
                 foreach (var height in heights)
                 {
-                    // Heights are applied in ascending order, and each cut splits the same lower
-                    // zone. Each later cut level must lie above the previous one, which the
-                    // ascending sort provides.
-                    CutZone(zone, height);
+                    // Heights are applied in ascending order, and each cut splits the upper zone
+                    // made by the previous cut. Each later cut level must lie above the previous
+                    // one, which the ascending sort provides.
+                    CutZone(cut_zone, height);
+                    cut_zone = Zones[Zones.Count - 1];
                 }
             }
         }
