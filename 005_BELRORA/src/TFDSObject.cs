@@ -90,9 +90,12 @@ namespace BELRORA
                         {
 
                             prms.Add(str.Substring(l_prms, j - l_prms + 1));
-                            // Resumes after the next comma. If none is left, j becomes -1 and
-                            // l_prms 0, so the scan restarts from the start of the string.
-                            j = str.IndexOf(',', j);
+                            // Resumes after a comma that directly follows the closing quote
+                            // (spaces allowed). Without one, the values of this parameter end.
+                            int k = j + 1;
+                            while (k < str.Length && str[k] == ' ') k++;
+                            if (k >= str.Length || str[k] != ',') break;
+                            j = k;
                             l_prms = j + 1;
                         }
                         skipLock = !skipLock;
@@ -131,9 +134,9 @@ namespace BELRORA
         protected virtual int FindStringParam(string sparam, string str, string[] val)
         {
             int isfind = 0;
-            // Plain IndexOf with no word-boundary check, so "ID" also matches inside "SURF_ID" or
-            // "OBST_ID". The first occurrence wins.
-            int l = str.IndexOf(sparam);
+            // Skips matches preceded by an uppercase letter or underscore, so "ID" does not match
+            // inside "SURF_ID" or "OBST_ID". The first remaining occurrence wins.
+            int l = GetPos(sparam, str);
             if (l != -1)
             {
                 l = l + sparam.Length;
@@ -214,7 +217,10 @@ namespace BELRORA
             // "20.0" stops reading at the point.
             int l = GetPos(sparam + "=", str);
             if (l == -1)
-                l = GetPos(sparam + " =", str);
+            {
+                sparam = sparam + " ";
+                l = GetPos(sparam + "=", str);
+            }
             if (l == -1)
                 return false;
             string floatSymb = "-0123456789";
