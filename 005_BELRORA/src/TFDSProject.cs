@@ -900,7 +900,7 @@ namespace BELRORA
                             filename = CHID + "_" + sIndex + "_" + sQuant + ".sf";
                         // The time count is the largest number of values held by any sensor, minus
                         // one. Null slots count as 0, and the result is never below 0.
-                        int maxtimecount = slice.elements.Max(devc => devc == null ? 0 : devc.values.Count - 1);
+                        int maxtimecount = slice.elements.Count == 0 ? 0 : slice.elements.Max(devc => devc == null ? 0 : devc.values.Count - 1);
                         maxtimecount = Math.Max(0, maxtimecount);
                         slice.SaveToFile(Path.GetDirectoryName(smv) + "\\" + filename, maxtimecount, subprogress);
                         if (CProgressCalculation.CancelCalculation)
