@@ -110,15 +110,23 @@ namespace BELRORA
                 int nu_cnt = GetParamsCount("NU", str);
                 SPEC_ID_NU = new string[specs_cnt];
                 n += FindStringParam("SPEC_ID_NU", str, SPEC_ID_NU);
-                // Moves FUEL towards the front, because CalcStoichiometry takes the fuel molecular
-                // weight from SPEC_ID_NU[0].
-                Array.Sort(SPEC_ID_NU, (a, b) => 
-                {
-                    return (a == this.FUEL ? -1 : 1);
-                });
                 NU = new double[nu_cnt];
                 Array.Clear(NU, 0, NU.Length);
                 n += FindFloatParam("NU", str, NU) ? 1 : 0;
+                // Moves FUEL towards the front, together with its NU coefficient, because
+                // CalcStoichiometry takes the fuel molecular weight from SPEC_ID_NU[0].
+                for (int k = Array.IndexOf(SPEC_ID_NU, this.FUEL); k > 0; k--)
+                {
+                    string id_tmp = SPEC_ID_NU[k];
+                    SPEC_ID_NU[k] = SPEC_ID_NU[k - 1];
+                    SPEC_ID_NU[k - 1] = id_tmp;
+                    if (k < NU.Length)
+                    {
+                        double nu_tmp = NU[k];
+                        NU[k] = NU[k - 1];
+                        NU[k - 1] = nu_tmp;
+                    }
+                }
             }
             else
             {
@@ -128,7 +136,7 @@ namespace BELRORA
 
 
             // Without HEAT_OF_COMBUSTION it is EPUMO2 times YO2, with EPUMO2 defaulting to 13100.
-            // YO2 is used as it stands at load time.
+            // It is computed again once CalcStoichiometry has set YO2.
             if (!FindFloatParam("HEAT_OF_COMBUSTION", str, out HEAT_OF_COMBUSTION))
             {
                 if (!FindFloatParam("EPUMO2", str, out this.EPUMO2))
@@ -248,9 +256,9 @@ namespace BELRORA
             //new params
             if (C + H + O + N != 0)
             {
-                // Molecular weight from C=12, H=1, O=16; nitrogen adds nothing. For C3H8: 36+8 =
+                // Molecular weight from C=12, H=1, O=16, N=14. For C3H8: 36+8 =
                 // 44.
-                Mw = 12 * C + H + 16 * O;
+                Mw = 12 * C + H + 16 * O + 14 * N;
                 this.YCO = CO_YIELD;
                 // CO2 yield from the carbon left after CO and soot, times 44. For C3H8 with no CO
                 // or soot: 44*(3/44) = 3.
@@ -318,6 +326,11 @@ namespace BELRORA
                     this.YSm = csoot * 12.0107 * 8700 / this.Mw;
                 }
             }
+            // Without an explicit HEAT_OF_COMBUSTION it follows from EPUMO2 and the oxygen yield.
+            if (EPUMO2 != 0)
+            {
+                HEAT_OF_COMBUSTION = EPUMO2 * YO2;
+            }
         }
 
         /// <summary>
@@ -359,7 +372,7 @@ namespace BELRORA
                 return;
 
             List<TFDSSpec> nuspecs = GetNuSpecs();
-            int fuel_idx = Array.IndexOf(SPEC_ID_NU, this.FUEL);
+            int fuel_idx = nuspecs.FindIndex(x => x.ID == this.FUEL);
             if (fuel_idx >= 0 && fuel_idx <= 2)
             {
                 nuspecs[fuel_idx].IsFuel = true;
