@@ -137,15 +137,19 @@ namespace BELRORA
         // The flow keys write into the same TAU, RAMP_ID and RelationType as the heat keys.
         // Because they are parsed later, TAU_V or RAMP_V overrides TAU_Q or RAMP_Q when a record
         // has both.
-        if (FindFloatParam("TAU_V", str, out TAU))
+        double tauV;
+        if (FindFloatParam("TAU_V", str, out tauV))
         {
+          TAU = tauV;
           RelationType = TRelationType.RT_TAU;
         }
         else
         {
-          int res = FindStringParam("RAMP_V", str, out RAMP_ID);
+          string rampV;
+          int res = FindStringParam("RAMP_V", str, out rampV);
           if (res != 0)
           {
+            RAMP_ID = rampV;
             RelationType = TRelationType.RT_RAMP;
           }
         }
