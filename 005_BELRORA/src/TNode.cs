@@ -63,30 +63,47 @@ namespace BELRORA
     /// <param name=""> TargetNode </param>
     public void ProcessNodes( TNode TargetNode )
     {
-       // This is a recursive depth-first relaxation, so recursion depth grows with path length.
+       // This is a depth-first relaxation driven by an explicit stack, so the stack grows with path length.
        // nLinked1 must be set, because it is dereferenced without a check.
-       TNode n = nLinked1;
-      // A node is entered again only when it is unvisited or this path is shorter. A later,
-      // shorter arrival can therefore still overwrite TargetNode.VisitedFrom.
-      if( ( n.VisitedFrom == null ) || ( Dist + 1 < n.Dist ) )
+      var frames = new System.Collections.Generic.Stack<TNode>();
+      var onSecond = new System.Collections.Generic.Stack<bool>();
+      frames.Push( this );
+      onSecond.Push( false );
+      while( frames.Count > 0 )
       {
-        n.Dist = Dist + 1;
-        n.VisitedFrom = this;
-        // The target is never expanded. The search starts at the target itself, so its VisitedFrom
-        // ends up as the last node of a loop back to it.
-        if( n == TargetNode ) return;
-        n.ProcessNodes( TargetNode );
-      }
-
-      n = nLinked2;
-      if( n != null )
-        if( ( n.VisitedFrom == null ) || ( Dist + 1 < n.Dist ) )
+        TNode cur = frames.Pop();
+        TNode n;
+        if( !onSecond.Pop() )
         {
-          n.Dist = Dist + 1;
-          n.VisitedFrom = this;
-          if( n == TargetNode ) return;
-          n.ProcessNodes( TargetNode );
+          n = cur.nLinked1;
+          // A node is entered again only when it is unvisited or this path is shorter. A later,
+          // shorter arrival can therefore still overwrite TargetNode.VisitedFrom.
+          if( ( n.VisitedFrom == null ) || ( cur.Dist + 1 < n.Dist ) )
+          {
+            n.Dist = cur.Dist + 1;
+            n.VisitedFrom = cur;
+            // The target is never expanded. The search starts at the target itself, so its VisitedFrom
+            // ends up as the last node of a loop back to it.
+            if( n == TargetNode ) continue;
+            frames.Push( cur );
+            onSecond.Push( true );
+            frames.Push( n );
+            onSecond.Push( false );
+            continue;
+          }
         }
+
+        n = cur.nLinked2;
+        if( n != null )
+          if( ( n.VisitedFrom == null ) || ( cur.Dist + 1 < n.Dist ) )
+          {
+            n.Dist = cur.Dist + 1;
+            n.VisitedFrom = cur;
+            if( n == TargetNode ) continue;
+            frames.Push( n );
+            onSecond.Push( false );
+          }
+      }
     }
   }
 }
