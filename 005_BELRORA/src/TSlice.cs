@@ -205,8 +205,8 @@ namespace BELRORA
         foreach (KeyValuePair<TFDSRoom, List<TFDSDevc>> el1 in elements2)
         {
           var elements = el1.Value;
-          // s4b counts only non-null devices. Null entries are skipped in the data as well.
-          var s4b = elements.Count(x => x != null);
+          // s4b is 4 bytes per non-null device. Null entries are skipped in the data as well.
+          var s4b = elements.Count(x => x != null) * 4;
 
           int prevt = 0;
 
