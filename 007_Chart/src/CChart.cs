@@ -541,7 +541,6 @@ namespace Chart
                 {
                     axis = ((NCartesianAxisCollection)chart.Axes).AddCustomAxis(AxisOrientation.Vertical, AxisDockZone.FrontLeft);
                     axis.Anchor = new NDockAxisAnchor(AxisDockZone.FrontLeft, true);
-                    _axisPool.Add(axis);
                 }
 
                 _axisTable.Add(axisId, axis);
