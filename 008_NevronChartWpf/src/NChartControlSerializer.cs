@@ -58,6 +58,7 @@ namespace Nevron.Chart.Wpf
 		public override void SaveControlStateToFile(string filePath, PersistencyFormat format, INSerializationFilter filter)
 		{
 			NChartControlState state = new NChartControlState(m_Control.m_Document.State);
+			state.Tools = m_Control.Controller.Tools;
 			this.SaveToFile(state, filePath, format, filter);
 		}
 		public override void LoadControlStateFromFile(string filePath, PersistencyFormat format, INSerializationFilter filter)
@@ -69,7 +70,9 @@ namespace Nevron.Chart.Wpf
 		}
 		public override void SaveControlStateToStream(Stream stream, PersistencyFormat format, INSerializationFilter filter)
 		{
-			this.SaveToStream(new NChartControlState(m_Control.m_Document.State), stream, format, filter);
+			NChartControlState state = new NChartControlState(m_Control.m_Document.State);
+			state.Tools = m_Control.Controller.Tools;
+			this.SaveToStream(state, stream, format, filter);
 		}
 		public override void LoadControlStateFromStream(Stream stream, PersistencyFormat format, INSerializationFilter filter)
 		{
@@ -104,6 +107,8 @@ namespace Nevron.Chart.Wpf
 			}
 			catch (Exception)
 			{
+				m_Control.Refresh();
+				throw;
 			}
 
 			// Redraw the control
