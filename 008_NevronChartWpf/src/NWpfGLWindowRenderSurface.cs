@@ -49,10 +49,10 @@ namespace Nevron.Chart.Wpf
 			// Init runs after a context is current, so GL version and shader support can be
 			// queried from the driver.
 			NOpenGL.Init();
-			// Shaders are used only from version 1.5 up and when the shader switch is on;
+			// Shaders are used only from version 2.0 up and when the shader switch is on;
 			// otherwise the fixed-pipeline device is chosen.
 			if (
-				version >= 1.5m && 
+				version >= 2.0m && 
 				NOpenGL.UseGLShaders)
 			{
 				m_Device.GLDevice = new NOpenGL3xDevice(this, version);
