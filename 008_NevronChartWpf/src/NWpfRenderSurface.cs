@@ -100,8 +100,12 @@ namespace Nevron.Chart.Wpf
 		///-------------------------------------------------------------------------------
 		internal void Invalidate(bool content, bool overlay)
 		{
-			// Only the content flag is set; the overlay argument has no effect here.
-			m_ContentValid = content;
+			// Only the content argument is used; the overlay argument has no effect here.
+			if (content)
+			{
+				m_ContentValid = false;
+				m_RepaintBitmap = true;
+			}
 		}
 		///-------------------------------------------------------------------------------
 		/// <summary>
