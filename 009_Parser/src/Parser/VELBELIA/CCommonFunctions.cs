@@ -18,9 +18,9 @@ namespace Parser.VELBELIA
                 return true;
             }
 
-            // This culture-dependent parse uses the current culture, so "1.5" may fail here and
-            // succeed in the comma attempt below.
-            if (Double.TryParse(str2, out value))
+            // This parse uses the invariant culture, so the dot is always read as the decimal
+            // separator; the comma attempt below handles what is left.
+            if (Double.TryParse(str2, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 return true;
             }
