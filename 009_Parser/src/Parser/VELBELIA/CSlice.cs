@@ -159,8 +159,9 @@ namespace Parser.VELBELIA
             }
             if (i < 0 || i >= _width) return;
             if (j < 0 || j >= _height) return;
+            if (k < 0 || k >= _height) return;
             
-            // A nonzero k replaces j as the row, for vertical slices. k is not range-checked.
+            // A nonzero k replaces j as the row, for vertical slices.
             int index = i + (k != 0 ? k : j) * _width;
             foreach (var pair in _elements)
             {
