@@ -49,7 +49,11 @@ namespace Parser.VELBELIA.Objects
                     obj.HEAT_OF_COMBUSTION = GetValueAsDouble(splitted, "HEAT_OF_COMBUSTION");
                     // A missing N_REACTIONS gives NaN, and the cast of NaN to int is unspecified
                     // in C#.
-                    obj.N_REACTIONS = (int)GetValueAsDouble(splitted, "N_REACTIONS");
+                    var nReactions = GetValueAsDouble(splitted, "N_REACTIONS");
+                    if (!double.IsNaN(nReactions))
+                    {
+                        obj.N_REACTIONS = (int)nReactions;
+                    }
                     obj.SPEC_ID = GetValueAsString(splitted, "SPEC_ID");
                     obj.NU_SPEC = GetValueAsDouble(splitted, "NU_SPEC");
                     obj.REFERENCE_TEMPERATURE = GetValueAsDouble(splitted, "REFERENCE_TEMPERATURE");
