@@ -102,6 +102,8 @@ namespace parser_fds.VELBELIA
             string[] fileLines = File.ReadAllLines(file, Encoding.UTF8);
             // Parsers may keep state between records, so they are reset before each file.
             resetParsers();
+            _prevParser = null;
+            _prevObject = null;
             for (int i = 0; i < fileLines.Length; i++)
             {
                 string line = fileLines[i];
