@@ -92,6 +92,11 @@ namespace rsk.Controls
                 {
                     _linkedProperty.setValue(GetAsSeconds(value));
                     _linkedProperty.onValueChangedByUser();
+                    var be = System.Windows.Data.BindingOperations.GetBindingExpression(textBox, Control.ForegroundProperty);
+                    if (be != null)
+                    {
+                        be.UpdateTarget();
+                    }
                 }
             }
         }
