@@ -136,8 +136,6 @@ namespace rsk.Controls.Dialogs
             }
             else if (this.DBFireFrequencyTableNumberCurrent == 2)//Зачёт ФЛАГа для помещений категорий B и Г по Приложение А к "Методике определения расчётных величин пожарного риска в зданиях, сооружениях и строениях различных классов функциональной пожарной опасности"
             {
-                // Type 3 grids hold KeyValuePair items, so this cast yields null for them and Qj
-                // stays 0.
                 List<FireFrequencyRow> sources = dataGrid.DataGrid.ItemsSource as List<FireFrequencyRow>;
                 if (sources != null)
                 {
@@ -152,15 +150,17 @@ namespace rsk.Controls.Dialogs
             }
             else if (this.DBFireFrequencyTableNumberCurrent == 3)//Зачёт ФЛАГа для помещений категории B по кастомной, типовой таблице А.
             {
-                List<FireFrequencyRow> sources = dataGrid.DataGrid.ItemsSource as List<FireFrequencyRow>;
-                if (sources != null)
+                if (dataGrid.DataGrid.ItemsSource != null)
                 {
                     // Name matching here ignores case, while restoring the selection compares
                     // names exactly.
-                    FireFrequencyRow row = sources.FirstOrDefault(r => r.Name.Equals(DBQjKey, StringComparison.InvariantCultureIgnoreCase));
-                    if (row != null)
+                    foreach (KeyValuePair<string, double> item in dataGrid.DataGrid.ItemsSource)
                     {
-                        Qj = Math.Round(row.A * Math.Pow(square, row.B), 6);
+                        if (item.Key != null && item.Key.Equals(DBQjKey, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            Qj = item.Value;
+                            break;
+                        }
                     }
                 }
             }
