@@ -223,10 +223,11 @@ namespace rsk.Helpers
         {
           key = queryLST[0].GroupName;
         }
-        // Several profiles can match the same group, or several can fall back to "М0-3 (летн)"; a
-        // repeated key makes SortedDictionary.Add throw ArgumentException. Keys are mobility-group
+        // Several profiles can match the same group, or several can fall back to "М0-3 (летн)"; for a
+        // repeated key the first profile is kept. Keys are mobility-group
         // names and values are profile names.
-        matchResult.Add(key, pfPeop.GroupName);
+        if (!matchResult.ContainsKey(key))
+          matchResult.Add(key, pfPeop.GroupName);
       }
       return matchResult;
     }
