@@ -406,14 +406,30 @@ namespace PathFinderToDXF
         public List<KeyValuePair<string, double>> GetRoomsArea(KeyValuePair<CPFFloor, CPFSectionEdges> edgesFloor, CPFSectionVerteces verteces, CPFSectionNodes sectionNodes)
         {
             List<KeyValuePair<string, double>> res = new List<KeyValuePair<string, double>>();
-            // Areas are summed for every room in the file, not only the rooms of this floor.
-            // edgesFloor is not used here.
+            // Areas are summed only for triangles whose three vertex indexes are used by some
+            // edge of this floor. Rooms with no such triangle are left out.
+            HashSet<int> vertexIndeces = new HashSet<int>();
+            foreach (CPFEdge edge in edgesFloor.Value.Edges)
+            {
+                foreach (int cpf in edge.VertecesIndexes)
+                {
+                    vertexIndeces.Add(cpf);
+                }
+            }
             foreach (KeyValuePair<int, List<CPFNavMesh>> cpf_navmesh in _navmeshes)
             {
                 double dArea = 0;
+                bool onFloor = false;
                 for (int i = 0; i < cpf_navmesh.Value.Count; i++)
                 {
                     CPFNavMesh triangle = cpf_navmesh.Value[i];
+                    if (!vertexIndeces.Contains(triangle.Vertex1)
+                        || !vertexIndeces.Contains(triangle.Vertex2)
+                        || !vertexIndeces.Contains(triangle.Vertex3))
+                    {
+                        continue;
+                    }
+                    onFloor = true;
                     CPFVertex v1 = verteces[triangle.Vertex1];
                     CPFVertex v2 = verteces[triangle.Vertex2];
                     CPFVertex v3 = verteces[triangle.Vertex3];
@@ -422,6 +438,10 @@ namespace PathFinderToDXF
                     // a triangle does not matter.
                     double area = OpenCvSharp.Cv2.ContourArea(new OpenCvSharp.Point2f[] { new OpenCvSharp.Point2f((float)v1.X, (float)v1.Y), new OpenCvSharp.Point2f((float)v2.X, (float)v2.Y), new OpenCvSharp.Point2f((float)v3.X, (float)v3.Y) });
                     dArea += area;
+                }
+                if (!onFloor)
+                {
+                    continue;
                 }
                 string nodename = sectionNodes.GetNameByID(cpf_navmesh.Key);
 

@@ -136,13 +136,13 @@ namespace PathFinderToDXF
         }
 
         /// <summary>
-        /// Every room's name and area.
+        /// Every room's name and area, floor by floor.
         /// </summary>
         public List<KeyValuePair<string, double>> GetAllRoomsArea(List<KeyValuePair<CPFFloor, CPFSectionEdges>> edgesByFloor)
         {
-            if (edgesByFloor == null || edgesByFloor.Count == 0)
+            if (edgesByFloor == null)
                 return new List<KeyValuePair<string, double>>();
-            return _navMesh.GetRoomsArea(edgesByFloor[0], _verteces, SectionNodes);
+            return edgesByFloor.SelectMany(floor => _navMesh.GetRoomsArea(floor, _verteces, SectionNodes)).ToList();
         }
 
         /// <summary>
