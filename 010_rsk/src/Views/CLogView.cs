@@ -40,12 +40,16 @@ namespace rsk.Views
             MessageBus.subscribeToMessage((int)MessageCode.LOG_VIEW_SET_DIALOG_TITLE, (title) =>
             {
                 _overrided_title = title.ToString();
-                if (_logDialog != null)
+                var dialog = _logDialog;
+                if (dialog != null)
                 {
-                    if (!string.IsNullOrEmpty(_overrided_title))
-                        _logDialog.Title = _overrided_title;
-                    else
-                        _logDialog.Title = LocalizerBus.getL("ImportDataTitle");
+                    dialog.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (!string.IsNullOrEmpty(_overrided_title))
+                            dialog.Title = _overrided_title;
+                        else
+                            dialog.Title = LocalizerBus.getL("ImportDataTitle");
+                    }));
                 }
             });
         }
@@ -129,6 +133,11 @@ namespace rsk.Views
 
         public void onLastStringMessage(object arg)
         {
+            if (Application.Current.Dispatcher.Thread.ManagedThreadId != Thread.CurrentThread.ManagedThreadId)
+            {
+                Application.Current.Dispatcher.Invoke(new Action<object>(onLastStringMessage), arg);
+                return;
+            }
             string str = arg as string;
             if (str == null)
                 return;
