@@ -78,6 +78,7 @@ namespace rsk.Views
 
           if (chartManagerObject != null)
           {
+            List<Chart.ISeriesData> hrrSeries = new List<Chart.ISeriesData>();
             // Если задана горючая нагрузка, сначала берём ОФП (HRR)
             if (!double.IsNaN(cao.Qn) && cao.Qn > 0)
             {
@@ -87,7 +88,7 @@ namespace rsk.Views
                 // This goes through the public getDataForObject, so when minutes are on, the HRR
                 // points come back already divided by 60. The factor sm below multiplies them back
                 // to seconds.
-                getDataForObject(hrrChart, result);
+                getDataForObject(hrrChart, hrrSeries);
               }
             }
 
@@ -95,7 +96,7 @@ namespace rsk.Views
 
             // Only the first non-empty series is rescaled and restyled, because the loop breaks
             // after it. Other series in result are left as they are.
-            foreach (Chart.ISeriesData series in result)
+            foreach (Chart.ISeriesData series in hrrSeries)
             {
               if (series.Points.Count > 0)
               {
@@ -140,6 +141,7 @@ namespace rsk.Views
                 break;
               }
             }
+            result.AddRange(hrrSeries);
 
             // With no HRR data, the X grid is built from tmax alone: one step for a linear load,
             // or 500 equal steps otherwise. For example, tmax = 1000 gives h = 2 and points 0, 2,
@@ -784,9 +786,10 @@ namespace rsk.Views
 
             if (cp != null && !double.IsNaN(cp.EvacuationTime))
             {
-              // "OX" places the line on the time axis. The evacuation time is in seconds, like the
-              // points, before the minutes conversion.
-              Chart.IConstLine line = new Chart.CConstLine("OX", System.Drawing.Color.Red, cp.EvacuationTime);
+              // "OX" places the line on the time axis. The later minutes conversion does not move
+              // const lines, so the evacuation time is given in minutes here when minutes are on.
+              Chart.IConstLine line = new Chart.CConstLine("OX", System.Drawing.Color.Red,
+                telrara.Buses.ConfigBus.getParameter<bool>("IsTimeInMinutes", false) ? cp.EvacuationTime / 60 : cp.EvacuationTime);
               line.Text = cp.getName() + ", " + LocalizerBus.getL("Te");
               series.addConstLine(line, false);
             }
@@ -796,7 +799,8 @@ namespace rsk.Views
             ICalculationPoint cp = source.LinkedObject as ICalculationPoint;
             if (cp != null && !double.IsNaN(cp.BlockTime))
             {
-              Chart.IConstLine line = new Chart.CConstLine("OX", System.Drawing.Color.Red, cp.BlockTime);
+              Chart.IConstLine line = new Chart.CConstLine("OX", System.Drawing.Color.Red,
+                telrara.Buses.ConfigBus.getParameter<bool>("IsTimeInMinutes", false) ? cp.BlockTime / 60 : cp.BlockTime);
               line.Text = cp.getName() + ", " + LocalizerBus.getL("Tbl");
               series.addConstLine(line, false);
             }
