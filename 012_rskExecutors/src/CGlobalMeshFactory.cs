@@ -336,19 +336,21 @@ namespace rsk.Executors
             // adjust global cell size
             int divider = 0;
             bool found = false;
-            // Each pass divides the current size again by the next divider, so after n passes the
-            // size is the minimum over n factorial. For example, sizes 0.5 and 0.75 start at 0.5.
+            double smallest = retVal;
+            // Each pass divides the smallest size by the next divider, so after n passes the
+            // size is the minimum over n. For example, sizes 0.5 and 0.75 start at 0.5.
             // Then 0.75 / 0.5 = 1.5, so that pass fails. On the next pass 0.25 divides both.
             while (!found)
             {
                 ++divider;
-                retVal = retVal / divider;
+                retVal = smallest / divider;
                 found = true;
                 foreach (var i in vals)
                 {
-                    // Only a remainder above 1e-6 rejects a size, so a quotient landing just below
-                    // a whole number is also rejected. The loop then continues to a smaller size.
-                    if (i / retVal % 1 > Math.Pow(10, -6))
+                    // Only a quotient farther than 1e-6 from a whole number rejects a size.
+                    // The loop then continues to a smaller size.
+                    double rem = i / retVal % 1;
+                    if (Math.Min(rem, 1 - rem) > Math.Pow(10, -6))
                     {
                         found = false;
                         break;
