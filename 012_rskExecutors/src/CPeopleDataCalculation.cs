@@ -287,6 +287,11 @@ namespace rsk.Executors {
 				this.prevousDoorOrRoom = minD;
 				this.distanceToPrevousDoor = (double)position.Distance;
 			}
+			else if (this.prevousDoorOrRoom == null)
+			{
+				this.prevousDoorOrRoom = minD;
+				this.distanceToPrevousDoor = (double)position.Distance;
+			}
 		}
 
 		public bool AddUniqOccupantPosition(CPFOccupantPosition point, double eps)
