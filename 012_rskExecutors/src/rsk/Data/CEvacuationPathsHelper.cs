@@ -196,9 +196,9 @@ namespace rsk.Data {
             for (int i = 0; i < new_paths_sort.Count; i++) {
                 int index_main_path = new_paths_sort[i];
                 List<Point3D> main_path = result[index_main_path];
-                // Only paths with a higher index than the main path are tried, so paths stored
-                // before the longest one are never snapped onto it.
-                for (int j = index_main_path + 1; j < result.Count; j++) {
+                // Only paths after the main path in the visiting order are tried, so every other
+                // path can be snapped onto the longest one.
+                foreach (int j in new_paths_sort.Skip(i + 1)) {
                     // A path already cut by an earlier main path can be cut again; merged_indexes
                     // is filled but not read.
                     if (MergePaths(main_path, result, j)) {
@@ -335,17 +335,17 @@ namespace rsk.Data {
                         continue;
                     }
                     foreach (var next_position in path) {
-                        // checked_points marks a position as used even if it was too far away, so
+                        // checked_points marks a position as used once it has been averaged, so
                         // it is not reconsidered for later main points.
                         if (checked_points.Exists(x => x == next_position)) {
                             continue;
                         }
-                        checked_points.Add(next_position);
                         Point3D next_point = OccupantPositionToPoint(next_position);
                         Vector3D dir = next_point - start_point;
                         if (dir.Length >= 1) {
                             continue;
                         }
+                        checked_points.Add(next_position);
                         averages_points.Add(next_point);
                     }
                 }
@@ -753,7 +753,7 @@ namespace rsk.Data {
                                     double lenght = NearPointDist;
                                     int j;
                                     for (j = i + 1; j < cpath.Count; j++) {
-                                        Vector3D next_dir = OccupantPositionToPoint(cpath[j - 1]) - OccupantPositionToPoint(cpath[j]);
+                                        Vector3D next_dir = OccupantPositionToPoint(cpath[j]) - OccupantPositionToPoint(cpath[j - 1]);
                                         if (Vector3D.AngleBetween(last_dir, next_dir) > angle) {
                                             lenght -= next_dir.Length;
                                         }
@@ -768,7 +768,7 @@ namespace rsk.Data {
                                         continue;
                                     }
                                     point_path.Add(OccupantPositionToPoint(cpath[i - 1]));
-                                    last_dir = OccupantPositionToPoint(cpath[i - 1]) - OccupantPositionToPoint(cpath[i]);
+                                    last_dir = OccupantPositionToPoint(cpath[i]) - OccupantPositionToPoint(cpath[i - 1]);
                                 }
                                 else {
                                     continue;
