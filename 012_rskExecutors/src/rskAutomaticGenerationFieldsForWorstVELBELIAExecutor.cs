@@ -325,13 +325,6 @@ namespace rsk.Executors
                 int before_count = surfaces.Count;
                 surfaces.AddRange(surfacesTotal.FindAll(d =>
                 {
-                    // A section is added only once across all devices and scenarios. A repeat hit
-                    // still counts as found and suppresses the problem report.
-                    if (surfaces.Contains(d))
-                    {
-                        already_exist = true;
-                        return false;
-                    }
                     string item = d.Quantity;
                     // Soot visibility sections count as visibility so they match visibility
                     // devices.
@@ -344,17 +337,22 @@ namespace rsk.Executors
                     // <Quantity>".
                     string worstDeviceVELBELIAQuantity = string.IsNullOrEmpty(worstDeviceVELBELIA.SpecId) ?
                         worstDeviceVELBELIA.Quantity : worstDeviceVELBELIA.SpecId + " " + worstDeviceVELBELIA.Quantity;
-                    return item == worstDeviceVELBELIAQuantity;
-                }));
-
-                surfaces.AddRange(surfaces3dTotal.FindAll(d =>
-                {
+                    if (item != worstDeviceVELBELIAQuantity)
+                    {
+                        return false;
+                    }
+                    // A section is added only once across all devices and scenarios. A repeat hit
+                    // of the same quantity still counts as found and suppresses the problem report.
                     if (surfaces.Contains(d))
                     {
                         already_exist = true;
                         return false;
                     }
+                    return true;
+                }));
 
+                surfaces.AddRange(surfaces3dTotal.FindAll(d =>
+                {
                     string item = d.Quantity;
                     if (item == "SOOT VISIBILITY")
                     {
@@ -363,7 +361,16 @@ namespace rsk.Executors
 
                     string worstDeviceVELBELIAQuantity = string.IsNullOrEmpty(worstDeviceVELBELIA.SpecId) ?
                         worstDeviceVELBELIA.Quantity : worstDeviceVELBELIA.SpecId + " " + worstDeviceVELBELIA.Quantity;
-                    return item == worstDeviceVELBELIAQuantity;
+                    if (item != worstDeviceVELBELIAQuantity)
+                    {
+                        return false;
+                    }
+                    if (surfaces.Contains(d))
+                    {
+                        already_exist = true;
+                        return false;
+                    }
+                    return true;
                 }));
 
                 if (!already_exist && before_count == surfaces.Count)
