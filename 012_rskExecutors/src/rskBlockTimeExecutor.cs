@@ -342,7 +342,7 @@ namespace rsk.Executors
 
         /// <summary>
         /// Copies the point's visibility distance onto the first linked visibility device only. The
-        /// point's notifications are switched off and never switched back on here.
+        /// point's notifications are switched off during the copy and switched back on afterwards.
         /// </summary>
         private void SetBlockTimeByVisiblePointToDevice(IQuery query)
         {
@@ -367,6 +367,7 @@ namespace rsk.Executors
                         break;
                     }
                 }
+                point.IsChangeNotificationEnabled = true;
             }
         }
 
