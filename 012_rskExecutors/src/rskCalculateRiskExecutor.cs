@@ -956,12 +956,11 @@ namespace rsk.Executors
                                         if (pt > tlimit)
                                         {
                                             cp.NonEvacuatedPeopleCount++;
-                                            // The scenario counter rises once for each late point.
-                                            // If a door drives several points, one late pass can
-                                            // add more than one.
-                                            scenario.NonEvacuatedPeopleCount++;
-                                            if (p != null)
+                                            // The scenario counter rises once for each agent, even
+                                            // if a door drives several points.
+                                            if (p != null && !p.IsNonEvacuated)
                                             {
+                                                scenario.NonEvacuatedPeopleCount++;
                                                 p.IsNonEvacuated = true;
                                             }
                                             bPassedTheDoor = true;
