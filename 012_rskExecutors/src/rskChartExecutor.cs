@@ -115,19 +115,23 @@ namespace rsk.Executors
             chart = addEvacuationChart(scenario, "PeopleCountDoorsAccumulation", "PEOPLE_COUNT_DOORS_ACCUMULATION");
             // The converter is assigned on every run, whether the chart was new or already
             // existed. It is set before the series are updated so that new series copy it.
-            chart.DataConverterId = "AccumulateDataConverter";
+            if (chart != null)
+                chart.DataConverterId = "AccumulateDataConverter";
             updateDataSourceList(chart);
 
             chart = addEvacuationChart(scenario, "PeopleCountDoorsDec", "PEOPLE_COUNT_DOORS_DEC");
-            chart.DataConverterId = "DecDataConverter";
+            if (chart != null)
+                chart.DataConverterId = "DecDataConverter";
             updateDataSourceList(chart);
 
             chart = addEvacuationChart(scenario, "FlowSpeedDoors", "FLOW_SPEED_DOORS");
-            chart.DataConverterId = "FlowSpeedConverter";
+            if (chart != null)
+                chart.DataConverterId = "FlowSpeedConverter";
             updateDataSourceList(chart);
 
             chart = addEvacuationChart(scenario, "RelativeFlowSpeedDoors", "RELATIVE_FLOW_SPEED_DOORS");
-            chart.DataConverterId = "RelativeFlowSpeedConverter";
+            if (chart != null)
+                chart.DataConverterId = "RelativeFlowSpeedConverter";
             updateDataSourceList(chart);
 
             bool is_created;
@@ -275,6 +279,9 @@ namespace rsk.Executors
 
         private void updateDataSourceList(IChart chart)
         {            
+            if (chart == null)
+                return;
+
             // Series are built from the scenario that owns the chart. A chart outside any scenario
             // gets no series.
             IScenario scenario = ((IObject)chart).getObjectCast<IScenario>();
@@ -376,6 +383,9 @@ namespace rsk.Executors
 
         private void updatePeopleDataSourceList(IChart chart)
         {
+            if (chart == null)
+                return;
+
             IScenario scenario = ((IObject)chart).getObjectCast<IScenario>();
             if (scenario == null)
                 return;
