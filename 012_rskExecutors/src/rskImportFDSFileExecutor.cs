@@ -326,9 +326,8 @@ namespace rsk.Executors
             List<IFDSSourceObject> fdsObjects = null;
             try
             {
-                // On a parse error fdsObjects stays null and the paths are not updated, but the
-                // steps below still run: reactions are removed and fire-load checks report
-                // everything as not found.
+                // On a parse error the error is logged and the import stops without changing
+                // the scenario.
                 fdsObjects = new parser_fds.VELBELIA.CParserVELBELIA().parse(fileName);
                 // Сменим пути
                 string fileResourcePath = fileName.Replace(GlobalConstants.UNC_POSTFIX, "");
@@ -338,6 +337,7 @@ namespace rsk.Executors
             catch (Exception ex)
             {
                 ErrorBus.addError(MessagePriority.prHight, "rskImportFDSFileExecutor. File " + fileName + " parsing error. Message: " + ex.Message);
+                return;
             }
             
             // All reactions in the scenario are removed before objects are added, so every &REAC
@@ -442,9 +442,9 @@ namespace rsk.Executors
 
                             if (lPropertyKey.Key == "&SURF")
                             {                                
-                                // The key checked is "MLRPU", not MLRPUA; an &SURF with both is
-                                // counted only under this list, not the HRRPUA one.
-                                if (lProperties.FindIndex(e => e.Key == "MLRPU") >= 0)
+                                // An &SURF with both MLRPUA and HRRPUA is counted only under
+                                // this list, not the HRRPUA one.
+                                if (lProperties.FindIndex(e => e.Key == "MLRPUA") >= 0)
                                     lFoundPoints.Add(lObj.Line);
                                 else
                                     if (lProperties.FindIndex(e => e.Key == CFDSKeywords.KEY_HRRPUA) >= 0)
