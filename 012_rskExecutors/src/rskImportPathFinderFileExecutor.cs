@@ -745,13 +745,12 @@ namespace rsk.Executors
             {
                 foreach (var behavior in allbehav)
                 {
-                    // Stays 0 when the behaviour is missing from the file, has no script, no curve
-                    // with its own index, or no "wait" in the first statement.
+                    // Stays 0 when the behaviour is missing from the file, has no script, or has
+                    // no "wait" in the first statement.
                     behavior.StartEvacuationTime = 0; // значения не установлены или значение в graph_behavior неправильный, на всякий случай StartEvacuationTime=0
                     PFO.CPFBehavior cPFBehavior = pfObjects.Find(x => x.Index == behavior.BehaviorIndex);
-                    // Requires a curve keyed by the behaviour index itself, not only the curve
-                    // named in the script.
-                    if (cPFBehavior != null && curves.ContainsKey(behavior.BehaviorIndex) && !string.IsNullOrEmpty(cPFBehavior.Script))
+                    // The curve is looked up by the number named in the script.
+                    if (cPFBehavior != null && !string.IsNullOrEmpty(cPFBehavior.Script))
                     {
                         // The script is wrapped in a JSON string so the JSON reader unescapes it;
                         // a quote or backslash in the script can make the reader throw, which ends
@@ -1058,13 +1057,14 @@ namespace rsk.Executors
 
             List<IPFDoor> pFObjects = new List<IPFDoor>();
 
-            // CreatePFDoor can return null when the model does not create a door, and the stair
-            // query can return no object; either case throws and ends the import in the outer
-            // catch.
+            // A stair whose doors are not created is skipped; the stair query can return no
+            // object, which throws and ends the import in the outer catch.
             foreach (PF.Objects.CPFStair stair in pfObjects)
             {
                 IPFDoor pFDoor1 = this.CreatePFDoor(stair.Door1, ref pFObjects, doorManager);
                 IPFDoor pFDoor2 = this.CreatePFDoor(stair.Door2, ref pFObjects, doorManager);
+                if (pFDoor1 == null || pFDoor2 == null)
+                    continue;
                 pFDoor1.IsVirtual = true;
                 pFDoor2.IsVirtual = true;
                 pFDoor1.FloorName = stair.Floor;
@@ -1677,14 +1677,17 @@ namespace rsk.Executors
                 return;
             }
 
-            List<KeyValuePair<string, double>> names_areas;
+            List<KeyValuePair<string, double>> names_areas = new List<KeyValuePair<string, double>>();
             // Room areas are computed from the floor images before the room loop; the area of a
             // room is set only if the image name matches its PFName.
             using (ControlsHelper.ProgressBarHelper roomProgressBarHelper = progressBarHelper.CreateSubProgressBarHelper(2))
             {
                 PathFinderToDXF.PathFinderImages pathFinderImages = scenario.GetPathFinderImages(roomProgressBarHelper);
-                List<KeyValuePair<PathFinderToDXF.CPFFloor, PathFinderToDXF.CPFSectionEdges>> tabs = pathFinderImages.GetEdgesByFloor(roomProgressBarHelper);
-                names_areas = pathFinderImages.GetAllRoomsArea(tabs);
+                if (pathFinderImages != null)
+                {
+                    List<KeyValuePair<PathFinderToDXF.CPFFloor, PathFinderToDXF.CPFSectionEdges>> tabs = pathFinderImages.GetEdgesByFloor(roomProgressBarHelper);
+                    names_areas = pathFinderImages.GetAllRoomsArea(tabs);
+                }
             }
 
             List<IPFRoom> pFObjects = new List<IPFRoom>();
