@@ -610,6 +610,7 @@ namespace rsk.Executors
                     {
                         mesh.IsChangeNotificationEnabled = false;
                         mesh.MeshIndex = k + 1;
+                        foundIndex |= mesh.MeshIndex == 1;
                         mesh.IsChangeNotificationEnabled = true;
                     }
                     else if (!foundIndex)
