@@ -215,13 +215,13 @@ namespace rsk.Executors
 
             // The camera looks straight down, so it must be high enough for the larger horizontal
             // side of the cut box to fit in the field of view. Example: a 40 x 20 box with Fov 60
-            // gives maxDimXY 40 and a height of 40*1.1/(2*cos 30°) ≈ 25.4 above CutBoxMaxZ; the
+            // gives maxDimXY 40 and a height of 40*1.1/(2*tan 30°) ≈ 38.1 above CutBoxMaxZ; the
             // 1.1 leaves a 10% margin.
             double maxDimXY = Math.Max((screenshot.CutBoxMaxX - screenshot.CutBoxMinX),
                                        (screenshot.CutBoxMaxY - screenshot.CutBoxMinY));
             // Fov is kept in degrees and converted here, because the view stores it in radians.
             double fovRadians = screenshot.Fov / 180 * Math.PI;
-            double zLookAt = screenshot.CutBoxMaxZ + maxDimXY * 1.1 / (2 * Math.Cos(fovRadians / 2));
+            double zLookAt = screenshot.CutBoxMaxZ + maxDimXY * 1.1 / (2 * Math.Tan(fovRadians / 2));
 
             //создаем список видов для генерации изображений
             //x - в окно экрана
