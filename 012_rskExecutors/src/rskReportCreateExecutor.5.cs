@@ -406,9 +406,9 @@ namespace rsk.Executors {
                                     return dist.PeopleGroup == peopleGroup;
                                 }
                             );
-                            // room_dist is not checked for null here, unlike in
-                            // createIndividualRiskTable. Every room is expected to hold a
-                            // distribution for every group.
+                            // Rooms with no distribution for this group are skipped, as in
+                            // createIndividualRiskTable.
+                            if (room_dist != null)
                             table.addRow(createTableRow(new String[] {
                                 "",
                                 room.getName(),
