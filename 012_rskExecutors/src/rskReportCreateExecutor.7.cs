@@ -311,14 +311,13 @@ namespace rsk.Executors
                                     {
                                         if (Array.IndexOf(point.getLinkedFDSDevices("VISIBILITY"), item.FDSDevice) != -1)
                                         {
-                                            if (!point.AutoMaxVisibilityDistance)
+                                            if (point.AutoMaxVisibilityDistance)
                                             {
-                                                point.AutoMaxVisibilityDistance = true;
+                                                point.AutoMaxVisibilityDistance = false;
                                             }
-                                            // The device's maximum value is set before the
-                                            // room-based update. That update starts again from 20
-                                            // m, so this value is replaced whenever the point's
-                                            // visibility distance is automatic.
+                                            // The device's maximum value is set and the point's
+                                            // visibility distance is made manual, so the
+                                            // room-based update keeps this value.
                                             point.MaxVisibilityDistance = item.FDSDevice.MaxParameterValue;
                                             changedPoints.Add(point);
                                         }
@@ -533,11 +532,11 @@ namespace rsk.Executors
                     else
                     {
                         // Diameter of a circle with the room's area. For example, 100 m² gives
-                        // √(400/π) ≈ 11.28 m, which is below 20 m and is used. An unknown room has
-                        // area 0, which gives 0 m.
+                        // √(400/π) ≈ 11.28 m, which is below 20 m and is used. An unknown room
+                        // keeps the current value.
                         double radius = Math.Sqrt(4 * roomArea / Math.PI);
                         // The guard skips a NaN result, which comes from a negative area.
-                        if (!double.IsNaN(radius) && !double.IsInfinity(radius))
+                        if (room_index != -1 && !double.IsNaN(radius) && !double.IsInfinity(radius))
                             point.MaxVisibilityDistance = Math.Min(point.MaxVisibilityDistance, radius);
                     }
 
