@@ -189,7 +189,10 @@ namespace rsk.Executors
                     // manager, so images in nested groups also count.
                     IReportImageManager iobj = (scenario as telrara.Objects.IObject).getChildCast<IReportImageManager>();
                     List<IReportSurfaceImage> surfaceimages = new List<IReportSurfaceImage>();
-                    (iobj as telrara.Objects.IObject).getAllChildsCast<IReportSurfaceImage>(surfaceimages);
+                    if (iobj != null)
+                    {
+                        (iobj as telrara.Objects.IObject).getAllChildsCast<IReportSurfaceImage>(surfaceimages);
+                    }
                     if (surfaceimages.Count == 0)
                     {
                         fds_scenarios.Add(scenario.getName());
