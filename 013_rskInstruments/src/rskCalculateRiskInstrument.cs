@@ -122,16 +122,21 @@ namespace rsk.Instruments
                                 if (scenario != null)
                                     cmd.setParameter("Scenario", scenario);
 
-                                MessageBus.sendQuery(cmd);
-
-                                // Closing the dialog and announcing DataCalculated must happen on
-                                // the dialog's dispatcher, because WPF windows belong to the
-                                // thread that made them.
-                                progressBarHelper.ProgressDlg.Dispatcher.Invoke(DispatcherPriority.Input, new Action(() =>
+                                try
                                 {
-                                    progressDialog.Close();
-                                    MessageBus.sendMessage((int)MessageType.DataCalculated, null);
-                                }));
+                                    MessageBus.sendQuery(cmd);
+                                }
+                                finally
+                                {
+                                    // Closing the dialog and announcing DataCalculated must happen on
+                                    // the dialog's dispatcher, because WPF windows belong to the
+                                    // thread that made them.
+                                    progressBarHelper.ProgressDlg.Dispatcher.Invoke(DispatcherPriority.Input, new Action(() =>
+                                    {
+                                        progressDialog.Close();
+                                        MessageBus.sendMessage((int)MessageType.DataCalculated, null);
+                                    }));
+                                }
                             }
                         });
                     }
