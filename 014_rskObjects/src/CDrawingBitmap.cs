@@ -51,7 +51,7 @@ namespace rsk.Objects
         {
             var clone = base.cloneSelf() as IDrawingBitmap;
             // The bitmap is cloned so the copy does not share one image object with this instance.
-            clone.getProperty<CDrawingBitmapProperty>().setValue(_Image.Clone());
+            clone.getProperty<CDrawingBitmapProperty>().setValue(_Image == null ? null : _Image.Clone());
             clone.setName(getName());
             clone.Order = _order;
 
