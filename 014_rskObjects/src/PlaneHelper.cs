@@ -62,7 +62,7 @@ namespace rsk.Objects
             // falls through to zero angles and p1.
             if (n.Length > 0)
             {
-                phi = Math.Atan(n.Y/n.X) * 180 / Math.PI;
+                phi = (n.X == 0 && n.Y == 0) ? 0 : Math.Atan(n.Y/n.X) * 180 / Math.PI;
                 // A level plane, whose normal has only a Z part, gives psi = 90 - 0 = 90 degrees.
                 psi = 90 - Math.Atan(Math.Sqrt(n.X*n.X + n.Y*n.Y)/n.Z) * 180 / Math.PI;
                 p = points[0];
