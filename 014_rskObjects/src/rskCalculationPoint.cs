@@ -965,9 +965,9 @@ namespace rsk.Objects
                 {
                     if (!double.IsNaN(_calculationTime))
                     {
-                        // With no block time, 0.8 of the calculation time is used, and Z below
-                        // applies another 0.8, e.g. calc 100 s gives tb 80 and 0.8·tb 64.
-                        tb = 0.8 * _calculationTime;
+                        // With no block time, the calculation time is used, and Z below applies
+                        // 0.8, e.g. calc 100 s gives tb 100 and 0.8·tb 80.
+                        tb = _calculationTime;
                     }
                 }
                 // The spread of the movement time is 10% for trained staff and 30% otherwise; the
