@@ -1641,12 +1641,20 @@ namespace rsk.Objects
 			{
 				// A surface that points at a prototype is swapped for the object with its
 				// ClonedId. If that object is not a surface the link is cleared. The device link
-				// is not remapped here.
+				// is remapped the same way below.
 				IFDSSurface FDSSurface_Prot = _model.getObjectById(FDSSurface.ClonedId) as IFDSSurface;
 				if (FDSSurface_Prot != null)
 					FDSSurface = FDSSurface_Prot;
 				else
 					FDSSurface = null;
+			}
+			if (FDSDevice != null)
+			{
+				IFDSDevice FDSDevice_Prot = _model.getObjectById(FDSDevice.ClonedId) as IFDSDevice;
+				if (FDSDevice_Prot != null)
+					FDSDevice = FDSDevice_Prot;
+				else
+					FDSDevice = null;
 			}
 
 			IsChangeNotificationEnabled = true;
@@ -2068,12 +2076,11 @@ namespace rsk.Objects
 
 				// Two ways to match. For the aspiration detector, the class letter before the
 				// first underscore must equal the selected class. Otherwise the suffix after the
-				// first underscore, localized, must equal the detector type. Because && binds
-				// tighter than ||, an aspiration entry of the wrong class can still match through
-				// the second test if its suffix localizes to the current type.
+				// first underscore, localized, must equal the detector type. For the aspiration
+				// detector only the class letter decides.
 				if(_DetectorType == LocalizerBus.getL("SmokeAspirationDetector")
-					&&returned_prop.Name.Substring(returned_prop.Name.IndexOf("_") - 1, 1) == _SmokeAspirationDetectorClass
-					|| LocalizerBus.getL(threshold_prop) == _DetectorType)
+					? prop.Name.Substring(prop.Name.IndexOf("_") - 1, 1) == _SmokeAspirationDetectorClass
+					: LocalizerBus.getL(threshold_prop) == _DetectorType)
 					return returned_prop;
 			}
 
@@ -2102,8 +2109,8 @@ namespace rsk.Objects
 				// names. "DelayTimeInertiaOfFireDetectionSystemB_SmokeAspirationDetector" yields
 				// "B".
 				if(_DetectorType == LocalizerBus.getL("SmokeAspirationDetector")
-					&& prop.Name.Substring(prop.Name.IndexOf("_") - 1, 1) == _SmokeAspirationDetectorClass
-					|| LocalizerBus.getL(tinert_prop) == _DetectorType)
+					? prop.Name.Substring(prop.Name.IndexOf("_") - 1, 1) == _SmokeAspirationDetectorClass
+					: LocalizerBus.getL(tinert_prop) == _DetectorType)
 					return prop;
 			}
 			return null;
