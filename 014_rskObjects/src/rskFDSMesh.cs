@@ -425,7 +425,7 @@ namespace rsk.Objects
             }
             set
             {
-                setPropertyValue("MeshIndex", _meshIndex);
+                setPropertyValue("MeshIndex", value);
                 _meshIndex = value;
             }
         }
