@@ -127,6 +127,7 @@ namespace rsk.Objects
             // The name is set directly, because FDSObjectId maps to the same field.
             clone.setName(_name);
 
+            clone.SPREAD_RATE = SPREAD_RATE;
             clone.VOLUME_FLOW = VOLUME_FLOW;
             clone.HRRPUA = HRRPUA;
             clone.TMP_FRONT = TMP_FRONT;
