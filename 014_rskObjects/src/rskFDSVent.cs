@@ -73,17 +73,17 @@ namespace rsk.Objects
 
         public double XYZ_X
         {
-            get; set;
+            get => _XYZ_X; set => setPropertyValue(ref _XYZ_X, value, nameof(XYZ_X));
         }
 
         public double XYZ_Y
         {
-            get; set;
+            get => _XYZ_Y; set => setPropertyValue(ref _XYZ_Y, value, nameof(XYZ_Y));
         }
 
         public double XYZ_Z
         {
-            get; set;
+            get => _XYZ_Z; set => setPropertyValue(ref _XYZ_Z, value, nameof(XYZ_Z));
         }
 
         #endregion
@@ -203,6 +203,7 @@ namespace rsk.Objects
             clone.XYZ_Z = XYZ_Z;
 
             clone.SURF_ID = SURF_ID;
+            clone.SPREAD_RATE = SPREAD_RATE;
 
             clone.IsChangeNotificationEnabled = true;
             
