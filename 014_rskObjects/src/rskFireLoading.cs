@@ -129,7 +129,7 @@ namespace rsk.Objects
             };
             addProperty(p3);
             // Default k of 2 is set after the property is added, so it is the value shown on a new
-            // object; cloneSelf does not copy k.
+            // object.
             _k = 2;
 
             var p4 = new CDoubleProperty("v", this, "_v")
@@ -226,6 +226,7 @@ namespace rsk.Objects
             clone.b = this._b;
             clone.psi = this._psi;
             clone.Qn = this._Qn;
+            clone.k = this._k;
             clone.tmax = this._tmax;
 
             clone.IsChangeNotificationEnabled = true;
@@ -467,7 +468,7 @@ namespace rsk.Objects
             // points.
             if (isLinear)
             {
-                if (!Double.IsNaN(_b) && !Double.IsNaN(_v))
+                if (!Double.IsNaN(_b) && !Double.IsNaN(_v) && !Double.IsNaN(_tmax) && !Double.IsNaN(_psi))
                 {
                     foreach (var time in times_seconds)
                     {
@@ -480,7 +481,7 @@ namespace rsk.Objects
             }
             else
             {
-                if (!Double.IsNaN(_v))
+                if (!Double.IsNaN(_v) && !Double.IsNaN(_tmax) && !Double.IsNaN(_psi))
                 {
                     foreach (var time in times_seconds)
                     {
