@@ -38,7 +38,7 @@ namespace rsk.Objects
         {
             var res = (rskPFObjectsManager)base.cloneSelf();
             // The resource list is cloned so the copy does not share the list with the original.
-            res.setPropertyValue("OccupantPositionResources", ((ICloneable)getProperty("OccupantPositionResources")).Clone());
+            res.setPropertyValue("OccupantPositionResources", new List<KeyValuePair<string, string>>(_occupantPositionResources));
             return res as rskPFObjectsManager;
         }
 
