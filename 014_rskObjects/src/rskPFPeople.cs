@@ -253,6 +253,7 @@ namespace rsk.Objects
             // entries.
             List<string> propertyNamesNoClone = new List<string>();
             propertyNamesNoClone.Add("PeopleTravel");
+            propertyNamesNoClone.Add("JamsIntervals");
             foreach (IProperty property in getProperties())
             {
                 if (propertyNamesNoClone.Contains(property.Name)) continue;
@@ -278,6 +279,11 @@ namespace rsk.Objects
             PeopleTravel.PeopleTravelDatas.ForEach(x => {
                 cloneObject.PeopleTravel.PeopleTravelDatas.Add(x.Clone());
             });
+            // Jam intervals are copied entry by entry so the clone keeps its own dictionary.
+            foreach (KeyValuePair<double, double> interval in _JamsIntervals)
+            {
+                cloneObject._JamsIntervals[interval.Key] = interval.Value;
+            }
 
             cloneObject.IsChangeNotificationEnabled = true;
             return cloneObject;
