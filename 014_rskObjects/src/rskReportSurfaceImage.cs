@@ -101,7 +101,7 @@ namespace rsk.Objects
             {
                 if (File.Exists(SourcePath))
                 {
-                    using (System.Drawing.Image image = new System.Drawing.Bitmap(SourcePath))
+                    using (System.Drawing.Image image = new System.Drawing.Bitmap(SourcePath.Replace(@"\\?\", "")))
                     {
                         setPropertyValue("Image", new System.Drawing.Bitmap(image));
                     }
