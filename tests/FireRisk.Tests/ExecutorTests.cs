@@ -236,6 +236,19 @@ namespace FireRisk.Tests
         }
 
         [Fact]
+        public void BehaviourStartTimeFromItsWaitCurve()
+        {
+            IScenario scenario = AddScenario();
+            IPFBehavior behavior = (IPFBehavior)TestProgram.Create("rskPFBehavior", scenario.getChild<IPFObjectsManager>().getChild<IPFBehaviorManager>());
+            behavior.BehaviorIndex = 0;
+            // The import hands on the file's behaviours and curves; behaviour 0 waits on curve 7.
+            List<CPFBehavior> behaviors = new List<CPFBehavior>() { new CPFBehavior() { Index = 0, Script = "wait curve 7;goto exits" } };
+            Dictionary<int, CPFCurve> curves = new Dictionary<int, CPFCurve>() { { 7, new CPFCurve() { Value = 45, CurveType = "cc" } } };
+            new rsk.Executors.rskImportPathFinderFileExecutor().UpdateBehaviorStartEvacuationTime(scenario, behaviors, curves);
+            Assert.Equal(45, behavior.StartEvacuationTime);
+        }
+
+        [Fact]
         public void ModelValidatorCreatesMissingManagers()
         {
             // Syncing rooms and groups (4136-4138) deletes through query 13, whose dialog is WPF.
@@ -243,7 +256,12 @@ namespace FireRisk.Tests
             TestProgram.Send(10);
             IObject calculation = TestProgram.Create("rskCalculation");
             IObject scenario = TestProgram.Create("rskScenario");
+            IFDSMesh first = (IFDSMesh)TestProgram.Create("rskFDSMesh", scenario);
+            IFDSMesh second = (IFDSMesh)TestProgram.Create("rskFDSMesh", scenario);
+            second.MeshIndex = 1;
             TestProgram.Send(4139);
+            // Meshes numbered 0 and 1 become 1 and 2.
+            Assert.Equal(new[] { 1, 2 }, new[] { first.MeshIndex, second.MeshIndex });
             Assert.IsAssignableFrom<IScenarioManager>(scenario.getParent());
             Assert.Same(calculation, scenario.getParent().getParent());
             Assert.Same(calculation, ((IObject)TestProgram.Model.getFirstObject<IRoomManager>()).getParent());

@@ -89,7 +89,11 @@ namespace FireRisk.Tests
             {
                 report.open(output);
                 // The image takes the key's place with its caption; 4 x 2 px at 8 cm wide is 4 cm high.
-                Assert.True(report.add(new CReportImage() { ImageFilePath = image, ReplaceKey = "<hrr_chart>", Header = "HRR", ReportImageWidth_cm = 8 }));
+                CReportImage inserted = new CReportImage() { ImageFilePath = image, ReplaceKey = "<hrr_chart>", Header = "HRR", ReportImageWidth_cm = 8 };
+                Assert.True(report.add(inserted));
+                // Disposed once inserted, as the report's image pages do: the user's own file stays.
+                inserted.Dispose();
+                Assert.True(File.Exists(image));
                 // A table with the caption paragraph before it; a block between two keys.
                 report.removeTable("<doors_width_table>", true);
                 report.removeBlock("<building_equipped_aps_soue_start>", "<building_equipped_aps_soue_end>");

@@ -219,6 +219,14 @@ namespace FireRisk.Tests
             double enj = 1 - (1 - possibilities[1]) * (1 - 0.03);
             Assert.Equal(enj, scenarioRoom.EvacuationPossibility, 12);
             Assert.Equal((1 - enj) * (1 - 0.5), scenarioRoom.Lnj, 12);
+
+            // Formulas 7 and 8 with no block time use the calculation time in its place: Z = (0.8 x
+            // 100 - 60 - 20) / (0.1 x 60) = 0 for trained staff in the worst case, so Pe is one half.
+            ((rskScenario)scenario).CalcEnj = (string)((CStringListProperty)((IObject)scenario).getProperty("CalcEnj")).ItemsObject[1];
+            ICalculationPoint noBlockTime = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
+            noBlockTime.BlockTime = double.NaN;
+            noBlockTime.CalculationTime = 100;
+            Assert.Equal(0.5, noBlockTime.CalculateEvacuationPossibility(20, 80), 2);
         }
 
         [Fact]
@@ -262,6 +270,12 @@ namespace FireRisk.Tests
             Assert.Equal(30 + 20 + 0 + 30, detect.GetTneSeconds());
             detect.TimeReachThresholdValue = 150;
             Assert.Equal(180, detect.GetTneSeconds());
+
+            // An aspiration detector of class B reads the class B threshold and inertia.
+            detect.setPropertyValue("DetectorType", telrara.Buses.LocalizerBus.getL("SmokeAspirationDetector"));
+            detect.setPropertyValue("SmokeAspirationDetectorClass", "B");
+            Assert.Same(((CCompositeProperty)detect.getProperty("ThresholdValueB_SmokeAspirationDetector")).GetProperties()[0], detect.GetThresholdValueProperty());
+            Assert.Same(detect.getProperty("DelayTimeInertiaOfFireDetectionSystemB_SmokeAspirationDetector"), detect.GetTinertProperty());
         }
 
         /// <summary>
@@ -282,6 +296,9 @@ namespace FireRisk.Tests
             ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             point.LinkedDoor = door;
             point.BlockTime = 300;
+            // The FDS import sets a vent's fire point through its properties.
+            IFDSVent vent = (IFDSVent)TestProgram.Create("rskFDSVent", (IObject)scenario);
+            vent.XYZ_X = 1.5;
             IDataRecord saved = new CDataRecord() { SourceID = "T1", Tag = "FDS", ParameterName = "C", RelativeTime = 1.5, Value = 42.25 };
             TestProgram.Send(7, "SectionId", ((IObject)scenario).getId(), "DataRecords", new List<IDataRecord>() { saved });
 
@@ -323,6 +340,7 @@ namespace FireRisk.Tests
             ICalculationPoint loadedPoint = (ICalculationPoint)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)point).getId());
             Assert.NotSame(point, loadedPoint);
             Assert.Equal(300, loadedPoint.BlockTime);
+            Assert.Equal(1.5, ((IFDSVent)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)vent).getId())).XYZ_X);
             Assert.Same(TestProgram.Model.getAllObjects().Find(o => o.getId() == door.getId()), loadedPoint.LinkedDoor);
             IScenario loadedScenario = ((IObject)loadedPoint).getObjectCast<IScenario>();
             Assert.Equal(((IObject)scenario).getId(), ((IObject)loadedScenario).getId());
