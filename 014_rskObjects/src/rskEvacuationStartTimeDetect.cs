@@ -1320,7 +1320,7 @@ namespace rsk.Objects
 				// Defaults are written to the fields after all properties exist. Several setters
 				// go through setPropertyValue and need the properties registered.
 				SetThresholdDefaultValue();
-				SetMaximumDistanceBetweenFireDetectorsDefaultValue();
+				SetDelayTimeInertiaOfFireDetectionSystemDefaultValue();
 
 				// Before the object has a parent no calculation is found. afterSetParent repeats
 				// this step.
@@ -1927,7 +1927,7 @@ namespace rsk.Objects
 		/// <summary>
 		/// Sets the per-type maximum distance defaults.
 		/// </summary>
-		private void SetDelayTimeInertiaOfFireDetectionSystemDefaultValue()
+		private void SetMaximumDistanceBetweenFireDetectorsDefaultValue()
 		{
 			// Максимальное расстояние между пожарными извещателями
 			_MaximumDistanceBetweenFireDetectors_PointOptoelectronicSmokeDetector = 9;
@@ -1941,10 +1941,10 @@ namespace rsk.Objects
 		}
 
 		/// <summary>
-		/// This method sets the inertia delay defaults, not the distances. Aspiration classes A/B/C
-		/// get 80/110/140 s and the sprinkler 180 s.
+		/// Sets the inertia delay defaults. Aspiration classes A/B/C get 80/110/140 s and the
+		/// sprinkler 180 s.
 		/// </summary>
-		private void SetMaximumDistanceBetweenFireDetectorsDefaultValue()
+		private void SetDelayTimeInertiaOfFireDetectionSystemDefaultValue()
 		{
 			// Время задержки, связанное с инерционностью системы обнаружения пожара
 			_DelayTimeInertiaOfFireDetectionSystem_PointOptoelectronicSmokeDetector = 20;
