@@ -156,12 +156,10 @@ namespace telrara.Views
                 System.Windows.UIElement typeEditor = null;
                 try
                 {
-                    var namespaceAndNameList = property.EditorType.Split(new char[] { ',' });
-                    var typeName = namespaceAndNameList[0];
-                    var namespaceName = namespaceAndNameList[1];
+                    var assemblyAndTypeName = property.EditorType.Split(new char[] { ',' });
                     // A bad EditorType gives a null editor rather than falling back to a built-in
                     // editor.
-                    typeEditor = Activator.CreateInstance(typeName, namespaceAndNameList[1]).Unwrap() as System.Windows.UIElement;
+                    typeEditor = Activator.CreateInstance(assemblyAndTypeName[0], assemblyAndTypeName[1]).Unwrap() as System.Windows.UIElement;
                 }
                 catch(Exception)
                 {

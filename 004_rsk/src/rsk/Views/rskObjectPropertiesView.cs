@@ -46,9 +46,7 @@ namespace rsk.Views
             if (editor == null && property.EditorType != null)
             {
                 var parts = property.EditorType.Split(',');
-                var _assembly = parts[0];
-                var name = parts[1];
-                editor = Activator.CreateInstance(null, name).Unwrap() as UIElement;
+                editor = Activator.CreateInstance(null, parts[1]).Unwrap() as UIElement;
             }
             return editor;
         }
