@@ -74,7 +74,7 @@ namespace rsk.Views
         IScenario scenario = obj.getObjectCast<IScenario>();
         if (scenario != null)
         {
-          telrara.Objects.IObject chartManagerObject = scenario.getChildCast<IOFPChartManager>() as telrara.Objects.IObject;
+          telrara.Objects.IObject chartManagerObject = scenario.getChildCast<IOFPChartManager>();
 
           if (chartManagerObject != null)
           {

@@ -218,7 +218,7 @@ namespace rsk.Views
             // completes.
             var itemToAdd = cq.getParameter<IFireDoorsCompositeScenario>("Object");
             ICompositeScenarioManager manager = (ICompositeScenarioManager)_model.getFirstObject<ICompositeScenarioManager>();
-            ((IObject)itemToAdd).setParent(manager);
+            itemToAdd.setParent(manager);
             // Runs after setParent, so the new child is counted. Its negative or unset Order puts
             // it last.
             ReorderingVariants(manager);
@@ -553,7 +553,7 @@ namespace rsk.Views
                 }
                 foreach (var p in _model.getObjectsCast<IScenario>())
                 {
-                    incidents.AddScenario(p as IScenario);
+                    incidents.AddScenario(p);
                 }
                 incidents.SetVariant(variant);
                 
@@ -610,7 +610,7 @@ namespace rsk.Views
                 return result;
             }
 
-            ICalculation c = ((IObject)variant).getObjectCast<ICalculation>();
+            ICalculation c = variant.getObjectCast<ICalculation>();
             if (c == null)
             {
                 return result;

@@ -275,7 +275,7 @@ namespace rsk.Views
 					orderedList.Sort((x, y) =>
 					{
 						if (x.Order == y.Order)
-							return ((IObject)x).getName().CompareTo(((IObject)y).getName());
+							return x.getName().CompareTo(y.getName());
 						else
 							return x.Order.CompareTo(y.Order);
 					});

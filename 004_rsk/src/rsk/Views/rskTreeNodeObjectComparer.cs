@@ -37,7 +37,7 @@ namespace rsk.Views
 					new_val = surface_x.SurfacePosition;
 					compareRes = new_val.CompareTo(surface_y.SurfacePosition);
 					if (compareRes == 0)//If equal -> sort by name
-						compareRes = ((telrara.Objects.IObject)surface_x).getName().CompareTo(((telrara.Objects.IObject)surface_y).getName());
+						compareRes = surface_x.getName().CompareTo(surface_y.getName());
 					return compareRes;
 				}
 			}
