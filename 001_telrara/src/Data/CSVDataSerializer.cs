@@ -57,7 +57,7 @@ namespace telrara.Data
 					writedRecordCount++;
 
 					//progress notification
-					int progressPercent = (int)(((float)writedRecordCount / (float)totalRecordsCount) * 100.0f);
+					int progressPercent = (int)((writedRecordCount / (float)totalRecordsCount) * 100.0f);
 					if (progressCallback != null && progressPercent != prevProgressPercent)
 					{
 						progressCallback(progressPercent);
@@ -188,7 +188,7 @@ namespace telrara.Data
 								int progressPercent = 0;
 								if (streamLength > 0)
 								{
-									progressPercent = (int)(((float)pos / (float)streamLength) * 100.0f);
+									progressPercent = (int)((pos / (float)streamLength) * 100.0f);
 								}
 								if (progressCallback != null && prevProgressPercent != progressPercent)
 								{

@@ -166,7 +166,7 @@ namespace telrara.Objects
         {
             // The field is read again first, so changes made to it directly are seen.
             synchronizeField();
-            return (object)_value;
+            return _value;
         }
 
         public T getValue()

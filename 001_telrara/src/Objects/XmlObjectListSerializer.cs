@@ -43,7 +43,7 @@ namespace telrara.Objects
 
 							// No zero-length guard here. An empty stream gives NaN, which the int
 							// cast turns into an undefined value.
-							int progressPercent = (int)(((float)pos / (float)streamLength) * 100.0f);
+							int progressPercent = (int)((pos / (float)streamLength) * 100.0f);
 							if (prevProgressPercent != progressPercent && progressCallback != null)
 							{
 								progressCallback(progressPercent);
@@ -88,7 +88,7 @@ namespace telrara.Objects
 					serializeObject(objects[i], writer);
 
 					//progress notification
-					int progressPercent = (int)((float)i / (float)objectsCount * 100.0f);
+					int progressPercent = (int)(i / (float)objectsCount * 100.0f);
 
 					if (prevProgressPercent != progressPercent && progressCallback != null)
 					{

@@ -345,7 +345,7 @@ namespace telrara.Project
 					{
 						// Progress is reported after item i as i/Length*100, so the last report
 						// falls below 100. For example, 4 parts report 0, 25, 50 and 75.
-						onProgress((int)((double)i/(double)partNames.Length*100));
+						onProgress((int)(i / (double)partNames.Length*100));
 					}
 				}
 			}
@@ -396,7 +396,7 @@ namespace telrara.Project
 
 						if (onProgress != null)
 						{
-							onProgress((int)((double)i / (double)partNames.Length * 100));
+							onProgress((int)(i / (double)partNames.Length * 100));
 						}
 					}
 				}

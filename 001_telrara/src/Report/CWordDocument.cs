@@ -94,7 +94,7 @@ namespace telrara.Spire.Report
         public void saveAs(string fileName)
         {
             _document.MainDocumentPart.Document.Save();
-            using (WordprocessingDocument copy = (WordprocessingDocument)_document.Clone(fileName))
+            using (WordprocessingDocument copy = _document.Clone(fileName))
             {
             }
         }

@@ -89,7 +89,7 @@ namespace telrara.Views
             telrara.Controls.PropertyEditors.ICategoryPanel firstCategoryPanel = null;
             foreach (var group in categories)
             {
-                var categoryPanel = getCategoryPanel() as System.Windows.UIElement;
+                var categoryPanel = getCategoryPanel();
                 _propertyBar.addCategoryPanel(categoryPanel);
                 var categoryPanelInterface = categoryPanel as telrara.Controls.PropertyEditors.ICategoryPanel;
                 // Despite its name this ends up holding the last category panel, whose border is
