@@ -119,7 +119,7 @@ namespace BELRORA
             for (int i = 0, j = vertices.Count - 1; i < vertices.Count; j = i++)
             {
                 Point a = vertices[i], b = vertices[j];
-                if ((a.Y > y) != (b.Y > y) && x < (double)(b.X - a.X) * (y - a.Y) / (b.Y - a.Y) + a.X)
+                if ((a.Y > y) != (b.Y > y) && x < (b.X - a.X) * (y - a.Y) / (b.Y - a.Y) + a.X)
                     inside = !inside;
             }
             return inside;

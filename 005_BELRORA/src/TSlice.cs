@@ -148,7 +148,7 @@ namespace BELRORA
           {
             // Cancelling returns mid-file. The using block still closes the partly written file.
             if (Helpers.CProgressCalculation.CancelCalculation) { return; }
-            float t2 = (float)t;
+            float t2 = t;
 
 
 
@@ -220,7 +220,7 @@ namespace BELRORA
             for (int t = 0; t <= t_end; t++)
             {
               if (Helpers.CProgressCalculation.CancelCalculation) { return; }
-              float t2 = (float)t;
+              float t2 = t;
 
               WriteIntBytes(bw, 4);
               WriteFloatBytes(bw, t2);
