@@ -179,7 +179,7 @@ namespace rsk.Helpers
 
       foreach (IPFProfile profile in pfProfiles)
       {
-        string group = ((IPFObject)profile).PFName;
+        string group = profile.PFName;
 
         int pfIndex = pfPeopleList.FindIndex((o) => { return @group == o.ProfileName; });
         if (pfIndex >= 0)

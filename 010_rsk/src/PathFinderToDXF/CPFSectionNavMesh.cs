@@ -626,8 +626,8 @@ namespace PathFinderToDXF
                 y += item.Y;
             }
             // An empty polygon divides by zero and gives NaN coordinates. Z is always 0.
-            x /= (double)polygon.Count;
-            y /= (double)polygon.Count;
+            x /= polygon.Count;
+            y /= polygon.Count;
             return new Point3D(x, y, 0);
         }
 

@@ -248,7 +248,7 @@ namespace PathFinderToDXF
 
         public void AddCalculationPoint(ICalculationPoint point)
         {
-            CalculationPoints.Add(new CalculationPoint() { Location = new Point3f((float)point.X, (float)point.Y, (float)point.Z), Name = ((telrara.Objects.IObject)point).getName() });
+            CalculationPoints.Add(new CalculationPoint() { Location = new Point3f((float)point.X, (float)point.Y, (float)point.Z), Name = point.getName() });
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace rsk.Views
 
             _defaultBrush = colName.Foreground;
             // Mid-grey foreground used for the time columns under F11.
-            _disabledBrush = new SolidColorBrush(Color.FromRgb((byte)127, (byte)127, (byte)127));
+            _disabledBrush = new SolidColorBrush(Color.FromRgb(127, 127, 127));
             
             DataGridTextColumn colTne = new DataGridTextColumn();
             colTne.Header = LocalizerBus.getL("Tne") + ", " + LocalizerBus.getL("MeasureUnitSeconds");

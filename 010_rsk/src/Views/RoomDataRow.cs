@@ -100,7 +100,7 @@ namespace rsk.Views
                     return string.Empty;
                 }
 
-                return ((IObject)_linkedObject).getPropertyValue<double>("qnm").ToString("0.###");
+                return _linkedObject.getPropertyValue<double>("qnm").ToString("0.###");
             }
             set
             {
@@ -108,9 +108,9 @@ namespace rsk.Views
 
                 if (telrara.Common.CCommonFunctions.TryStrToDouble(value, out doubleValue))
                 {
-                    ((IObject)_linkedObject).setPropertyValue("qnm", doubleValue);
+                    _linkedObject.setPropertyValue("qnm", doubleValue);
 
-                    double daysInYear = ((IObject)_linkedObject).getPropertyValue<double>("DaysInYear");
+                    double daysInYear = _linkedObject.getPropertyValue<double>("DaysInYear");
 
                     // A zero probability also zeroes the day count. A non-zero one with no day
                     // count set takes the configured default of 247 days, so hours per day can be
@@ -118,12 +118,12 @@ namespace rsk.Views
                     if (System.Math.Abs(doubleValue) < 1e-06)
                     {
                        daysInYear = 0;
-                       ((IObject)_linkedObject).setPropertyValue("DaysInYear", daysInYear);
+                       _linkedObject.setPropertyValue("DaysInYear", daysInYear);
                     }
                     else if (daysInYear < 1e-06)
                     {
                         daysInYear = ConfigBus.getParameter("IBDaysInYear", 247.0);
-                        ((IObject)_linkedObject).setPropertyValue("DaysInYear", daysInYear);
+                        _linkedObject.setPropertyValue("DaysInYear", daysInYear);
                     }
                  
                     // Example: 0.5 over 247 days gives 4380 hours a year and about 17.7 hours a
@@ -137,9 +137,9 @@ namespace rsk.Views
                         hoursInDay = hoursInYear / daysInYear;
                     }
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInYear", hoursInYear);
+                    _linkedObject.setPropertyValue("HoursInYear", hoursInYear);
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInDay", hoursInDay);
+                    _linkedObject.setPropertyValue("HoursInDay", hoursInDay);
 
                     OnPropertyChanged("HoursInYear");
                     OnPropertyChanged("HoursInDay");
@@ -152,7 +152,7 @@ namespace rsk.Views
         {
             get
             {
-                return ((IObject)_linkedObject).getPropertyValue<double>("HoursInDay").ToString("0.#");
+                return _linkedObject.getPropertyValue<double>("HoursInDay").ToString("0.#");
             }
             set
             {
@@ -160,9 +160,9 @@ namespace rsk.Views
 
                 if (telrara.Common.CCommonFunctions.TryStrToDouble(value, out doubleValue))
                 {
-                    ((IObject)_linkedObject).setPropertyValue("HoursInDay", doubleValue);
+                    _linkedObject.setPropertyValue("HoursInDay", doubleValue);
 
-                    double daysInYear = ((IObject)_linkedObject).getPropertyValue<double>("DaysInYear");
+                    double daysInYear = _linkedObject.getPropertyValue<double>("DaysInYear");
 
                     // Example: 8 hours a day over 247 days gives 1976 hours a year and qnm ≈
                     // 0.2256. With DaysInYear 0, both become 0.
@@ -170,8 +170,8 @@ namespace rsk.Views
 
                     double qnm = hoursInYear / _totalHours;
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInYear", hoursInYear);
-                    ((IObject)_linkedObject).setPropertyValue("qnm", qnm);
+                    _linkedObject.setPropertyValue("HoursInYear", hoursInYear);
+                    _linkedObject.setPropertyValue("qnm", qnm);
 
                     OnPropertyChanged("HoursInYear");
                     OnPropertyChanged("Probability");
@@ -183,7 +183,7 @@ namespace rsk.Views
         {
             get
             {
-                return ((IObject)_linkedObject).getPropertyValue<double>("DaysInYear").ToString("0.#");
+                return _linkedObject.getPropertyValue<double>("DaysInYear").ToString("0.#");
             }
             set
             {
@@ -191,9 +191,9 @@ namespace rsk.Views
 
                 if (telrara.Common.CCommonFunctions.TryStrToDouble(value, out doubleValue))
                 {
-                    ((IObject)_linkedObject).setPropertyValue("DaysInYear", doubleValue);
+                    _linkedObject.setPropertyValue("DaysInYear", doubleValue);
 
-                    double hoursInDay = ((IObject)_linkedObject).getPropertyValue<double>("HoursInDay");
+                    double hoursInDay = _linkedObject.getPropertyValue<double>("HoursInDay");
 
                     // Hours per day stay fixed and the yearly total and probability follow the new
                     // day count.
@@ -201,9 +201,9 @@ namespace rsk.Views
 
                     double qnm = hoursInYear / _totalHours;
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInYear", hoursInYear);
+                    _linkedObject.setPropertyValue("HoursInYear", hoursInYear);
 
-                    ((IObject)_linkedObject).setPropertyValue("qnm", qnm);
+                    _linkedObject.setPropertyValue("qnm", qnm);
 
                     OnPropertyChanged("HoursInYear");
                     OnPropertyChanged("Probability");
@@ -215,7 +215,7 @@ namespace rsk.Views
         {
             get
             {
-                return ((IObject)_linkedObject).getPropertyValue<double>("HoursInYear").ToString("0.#");
+                return _linkedObject.getPropertyValue<double>("HoursInYear").ToString("0.#");
             }
             set
             {
@@ -223,9 +223,9 @@ namespace rsk.Views
 
                 if (telrara.Common.CCommonFunctions.TryStrToDouble(value, out doubleValue))
                 {
-                    ((IObject)_linkedObject).setPropertyValue("HoursInYear", doubleValue);
+                    _linkedObject.setPropertyValue("HoursInYear", doubleValue);
 
-                    double daysInYear = ((IObject)_linkedObject).getPropertyValue<double>("DaysInYear");
+                    double daysInYear = _linkedObject.getPropertyValue<double>("DaysInYear");
 
                     double hoursInDay = 0;
 
@@ -237,8 +237,8 @@ namespace rsk.Views
 
                     double qnm = doubleValue / _totalHours;
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInDay", hoursInDay);
-                    ((IObject)_linkedObject).setPropertyValue("qnm", qnm);
+                    _linkedObject.setPropertyValue("HoursInDay", hoursInDay);
+                    _linkedObject.setPropertyValue("qnm", qnm);
 
                     OnPropertyChanged("HoursInDay");
                     OnPropertyChanged("Probability");

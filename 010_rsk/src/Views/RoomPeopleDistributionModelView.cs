@@ -43,7 +43,7 @@ namespace rsk.Views
                     return string.Empty;
                 }
 
-                return ((IObject)_linkedObject).getPropertyValue<double>("qnm").ToString("0.###");
+                return _linkedObject.getPropertyValue<double>("qnm").ToString("0.###");
             }
             set
             {
@@ -52,9 +52,9 @@ namespace rsk.Views
                 // Text that does not parse is ignored and nothing changes.
                 if (telrara.Common.CCommonFunctions.TryStrToDouble(value, out doubleValue))
                 {
-                    ((IObject)_linkedObject).setPropertyValue("qnm", doubleValue);
+                    _linkedObject.setPropertyValue("qnm", doubleValue);
 
-                    double daysInYear = ((IObject)_linkedObject).getPropertyValue<double>("DaysInYear");
+                    double daysInYear = _linkedObject.getPropertyValue<double>("DaysInYear");
 
                     // Example: qnm 0.5 gives 4380 hours a year; with 247 days that is about 17.7
                     // hours a day.
@@ -68,9 +68,9 @@ namespace rsk.Views
                         hoursInDay = hoursInYear / daysInYear;
                     }
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInYear", hoursInYear);
+                    _linkedObject.setPropertyValue("HoursInYear", hoursInYear);
 
-                    ((IObject)_linkedObject).setPropertyValue("HoursInDay", hoursInDay);
+                    _linkedObject.setPropertyValue("HoursInDay", hoursInDay);
 
                     OnPropertyChanged("HoursInYear");
                     OnPropertyChanged("HoursInDay");

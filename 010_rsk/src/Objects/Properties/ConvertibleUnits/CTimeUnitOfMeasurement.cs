@@ -29,7 +29,7 @@ namespace rsk.Objects.Properties.ConvertibleUnits
         // получить секунды
         public static double AutoToSeconds(double val)
         {
-            return val * 1.0 / (double)_coeff_units[UnitIndex];
+            return val * 1.0 / _coeff_units[UnitIndex];
         }
 
         // конвертация секунд в выбранный формат
