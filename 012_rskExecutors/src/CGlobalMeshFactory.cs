@@ -149,7 +149,7 @@ namespace rsk.Executors
             this.J = mesh.J;
             this.K = mesh.K;
             this.MeshIndex = (int)mesh.MeshIndex;
-            this.Name = ((IObject)mesh).getName();
+            this.Name = mesh.getName();
         }
 
         public double CellSizeI()

@@ -120,7 +120,7 @@ namespace rsk.Executors {
 						// Time since the last jam tick is added, so total jam time grows in tick
 						// steps and never counts a gap twice.
 						this.jamTimeTotal += (double)position.Time - this.jamEndTime;
-						this.jamEndTime = (double)position.Time;
+						this.jamEndTime = position.Time;
 						var jamTimeCurrent = this.jamEndTime - this.jamStartTime;
 						if (jamTimeCurrent > this.maxJamTime)
 						{
@@ -141,8 +141,8 @@ namespace rsk.Executors {
 					else
 					{
 						this.isJamStarted = true;
-						this.jamStartTime = (double)position.Time;
-						this.jamEndTime = (double)position.Time;
+						this.jamStartTime = position.Time;
+						this.jamEndTime = position.Time;
 					}
 				}
 				else
@@ -152,7 +152,7 @@ namespace rsk.Executors {
 					if (this.isJamStarted)
 					{
 						this.jamTimeTotal += (double)position.Time - this.jamEndTime;
-						this.jamEndTime = (double)position.Time;
+						this.jamEndTime = position.Time;
 						var jamTimeCurrent = this.jamEndTime - this.jamStartTime;
 						if (jamTimeCurrent > this.maxJamTime)
 						{
@@ -285,12 +285,12 @@ namespace rsk.Executors {
 			{
 				scenario.AddDoorDistanceValue(this.prevousDoorOrRoom, minD, (double)position.Distance - this.distanceToPrevousDoor);
 				this.prevousDoorOrRoom = minD;
-				this.distanceToPrevousDoor = (double)position.Distance;
+				this.distanceToPrevousDoor = position.Distance;
 			}
 			else if (this.prevousDoorOrRoom == null)
 			{
 				this.prevousDoorOrRoom = minD;
-				this.distanceToPrevousDoor = (double)position.Distance;
+				this.distanceToPrevousDoor = position.Distance;
 			}
 		}
 
@@ -315,7 +315,7 @@ namespace rsk.Executors {
 			// maxPathPoints 101 gives 2.5, so roughly every 2nd or 3rd point is kept. A
 			// maxPathPoints of 1 divides by zero and yields infinity, which keeps only the first
 			// point plus the last.
-			var ept_len = (double)EvacuationPath.Count / (double)(maxPathPoints - 1);
+			var ept_len = EvacuationPath.Count / (double)(maxPathPoints - 1);
 			if (ept_len > 1.0)
 			{
 				var n_EvacuationPath = new List<CPFOccupantPosition>();

@@ -90,7 +90,7 @@ namespace rsk.Executors
                 if (!CheckUniqNames(doors.ConvertAll(
                     x =>
                     {
-                        IObject v = (IObject)x;
+                        IObject v = x;
                         return v;
                     }
                     ), out string descr))

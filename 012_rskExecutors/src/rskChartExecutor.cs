@@ -101,8 +101,8 @@ namespace rsk.Executors
             // The HRR chart gets one series, from the first HRR device under the scenario.
             // Calculation points are not added to it. If there is no such device, nothing is
             // added.
-            IFDSDevice hrrDevice = ((IObject)scenario).getChildCast<IFDSDevice>(x => x.Quantity == "HRR");
-            updateDataSourceList(chart, (IDataSource)hrrDevice);
+            IFDSDevice hrrDevice = scenario.getChildCast<IFDSDevice>(x => x.Quantity == "HRR");
+            updateDataSourceList(chart, hrrDevice);
         }
 
         private void updateEvacuationChartObjects(IScenario scenario)
@@ -146,7 +146,7 @@ namespace rsk.Executors
             // The report manager is looked up under the scenario. If it is missing, an error is
             // logged and report charts are skipped, but the other chart kinds have already been
             // updated.
-            IObject manager = ((IObject)scenario).getChild<IReportChartManager>();
+            IObject manager = scenario.getChild<IReportChartManager>();
             if (manager == null)
             {
                 ErrorBus.addError(MessagePriority.Medium, "rskChartExecutor. IReportChartManager not found in project.");
@@ -160,7 +160,7 @@ namespace rsk.Executors
             foreach(var chart in charts)
             {
                 List<IChartDataSource> sources = new List<IChartDataSource>();
-                ((IObject)chart).getAllChildsCast(sources);
+                chart.getAllChildsCast(sources);
 
                 foreach(var source in sources)
                 {
@@ -187,7 +187,7 @@ namespace rsk.Executors
             if (scenario == null)
                 return null;
 
-            IObject manager = ((IObject)scenario).getChild<IOFPChartManager>();
+            IObject manager = scenario.getChild<IOFPChartManager>();
             if (manager == null)
             {
                 ErrorBus.addError(MessagePriority.Medium, "rskChartExecutor. VELBELIAChartManager not found in project.");
@@ -212,20 +212,20 @@ namespace rsk.Executors
                     return null;
                 }
 
-                ((IObject)chart).IsChangeNotificationEnabled = false;
+                chart.IsChangeNotificationEnabled = false;
                 chart.ChartId = title;
                 chart.Quantity = quantity;                
-                ((IObject)chart).IsChangeNotificationEnabled = true;
+                chart.IsChangeNotificationEnabled = true;
             }
             
-            ((IObject)chart).IsChangeNotificationEnabled = false;
+            chart.IsChangeNotificationEnabled = false;
             // This runs for both new and existing charts, so the HRR chart always has its
             // normalize line hidden.
             if (quantity == "HRR")
             {            
                 chart.IsNormalizeLineVisible = false;
             }
-            ((IObject)chart).IsChangeNotificationEnabled = true;
+            chart.IsChangeNotificationEnabled = true;
 
             return chart;
         }
@@ -236,7 +236,7 @@ namespace rsk.Executors
             if (scenario == null)
                 return null;
 
-            IObject manager = ((IObject)scenario).getChild<IEvacuationChartManager>();
+            IObject manager = scenario.getChild<IEvacuationChartManager>();
             if (manager == null)
             {
                 ErrorBus.addError(MessagePriority.Medium, "rskChartExecutor. EvacuationChartManager not found in project.");
@@ -263,10 +263,10 @@ namespace rsk.Executors
             }
             // is_created is true only when this call created the chart.
             is_created = true;
-            ((IObject)chart).IsChangeNotificationEnabled = false;
+            chart.IsChangeNotificationEnabled = false;
             chart.ChartId = title;
             chart.Quantity = quantity;
-            ((IObject)chart).IsChangeNotificationEnabled = true;
+            chart.IsChangeNotificationEnabled = true;
 
             return chart;
         }
@@ -284,12 +284,12 @@ namespace rsk.Executors
 
             // Series are built from the scenario that owns the chart. A chart outside any scenario
             // gets no series.
-            IScenario scenario = ((IObject)chart).getObjectCast<IScenario>();
+            IScenario scenario = chart.getObjectCast<IScenario>();
             if (scenario == null)
                 return;
 
             List<ICalculationPoint> points = new List<ICalculationPoint>();
-            ((IObject)scenario).getAllChildsCast(points);
+            scenario.getAllChildsCast(points);
 
             // The first pass only gathers the colour indexes of series that already exist. The new
             // series in the second pass then never take a colour that is already on the chart.
@@ -328,13 +328,13 @@ namespace rsk.Executors
                 {
                     CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                     query.setParameter("Parent", chart);
-                    query.setParameter("Name", ((IObject)point).getName());
+                    query.setParameter("Name", point.getName());
                     MessageBus.sendQuery(query);
                     source = query.getParameter<IChartDataSource>("Object");
 
                     if (source != null)
                     {
-                        source.LinkedObject = (IObject)point;
+                        source.LinkedObject = point;
                         source.Quantity = chart.Quantity;
                         // DataConverterId is copied only when a series is created. Existing series
                         // keep the converter they were given then.
@@ -386,14 +386,14 @@ namespace rsk.Executors
             if (chart == null)
                 return;
 
-            IScenario scenario = ((IObject)chart).getObjectCast<IScenario>();
+            IScenario scenario = chart.getObjectCast<IScenario>();
             if (scenario == null)
                 return;
 
             // Only the first kMaxCount groups after sorting get a series on the movement chart.
             const int kMaxCount = 3; 
             List<IPFPeople> peopleList = new List<IPFPeople>();
-            ((IObject)scenario).getAllChildsCast(peopleList);
+            scenario.getAllChildsCast(peopleList);
             List<IPFPeople> selectedPeopleList = new List<IPFPeople>(kMaxCount);
             if (peopleList.Count > 0)
             {
@@ -450,13 +450,13 @@ namespace rsk.Executors
                 {
                     CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                     query.setParameter("Parent", chart);
-                    query.setParameter("Name", ((IObject)people).getName());
+                    query.setParameter("Name", people.getName());
                     MessageBus.sendQuery(query);
                     source = query.getParameter<IChartDataSource>("Object");
 
                     if (source != null)
                     {
-                        source.LinkedObject = (IObject)people;
+                        source.LinkedObject = people;
                         source.Quantity = chart.Quantity;
                         source.DataConverterId = chart.DataConverterId;
 
@@ -519,7 +519,7 @@ namespace rsk.Executors
             if (sourceObject == null)
                 return;
 
-            IScenario scenario = ((IObject)chart).getObjectCast<IScenario>();
+            IScenario scenario = chart.getObjectCast<IScenario>();
             if (scenario == null)
                 return;
 
@@ -528,13 +528,13 @@ namespace rsk.Executors
             {
                 CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                 query.setParameter("Parent", chart);
-                query.setParameter("Name", ((IObject)sourceObject).getName());
+                query.setParameter("Name", sourceObject.getName());
                 MessageBus.sendQuery(query);
                 source = query.getParameter<IChartDataSource>("Object");
                 if (source == null)
                     return;
 
-                source.LinkedObject = (IObject)sourceObject;
+                source.LinkedObject = sourceObject;
                 source.Quantity = chart.Quantity;
                 source.DataConverterId = chart.DataConverterId;
 
@@ -558,7 +558,7 @@ namespace rsk.Executors
                 return null;
 
             List<IChart> chartList = new List<IChart>();
-            ((IObject)scenario).getAllChildsCast(chartList);
+            scenario.getAllChildsCast(chartList);
             // Returns the first chart anywhere under the scenario with this ChartId. It returns
             // null if there is none.
             return chartList.FirstOrDefault(chart => chart.ChartId == chartId);
@@ -570,7 +570,7 @@ namespace rsk.Executors
                 return null;
 
             List<IChartDataSource> dataSourceList = new List<IChartDataSource>();
-            ((IObject)chart).getAllChildsCast(dataSourceList);
+            chart.getAllChildsCast(dataSourceList);
 
             // Series are matched by the identity of the linked object, so each point, group or
             // device gets at most one series per chart.

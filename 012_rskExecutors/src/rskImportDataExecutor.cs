@@ -127,7 +127,7 @@ namespace rsk.Executors
                             // An empty Background-priority Invoke lets the WPF dispatcher process
                             // pending input and rendering. This is how a Cancel button press
                             // reaches _IsOperationCanceled while the import runs on the UI thread.
-                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
 
                             // Cancel stops only after the current scenario has finished its own
                             // cancellable steps; remaining scenarios are skipped.
@@ -433,7 +433,7 @@ namespace rsk.Executors
                 }
                 queryImportData.setParameter("FDSDevicesWithSETPOINT", FDSDevicesWithMaxValues);
 
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
 
                 if (!this._IsOperationCanceled)
                 {
@@ -448,7 +448,7 @@ namespace rsk.Executors
                         query.setParameter("ProgressBarHelper", phd);
 
                         MessageBus.sendQuery(query);
-                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
 
                         if (this._IsOperationCanceled)
                         {
@@ -476,7 +476,7 @@ namespace rsk.Executors
                             query.setParameter("ProgressBarHelper", phd);
 
                             MessageBus.sendQuery(query);
-                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
                         }
                         else
                         {
@@ -506,7 +506,7 @@ namespace rsk.Executors
                                     query.setParameter("Scenario", scenario);
                                     MessageBus.sendQuery(query);
 
-                                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
                                 }
                             }
 
@@ -556,7 +556,7 @@ namespace rsk.Executors
                 // Удаление предыдущих результатов расчета.
                 List<IPFPeople> people = new List<IPFPeople>();
                 scenario.getAllChildsCast(people);
-                base.Model.removeObjects(people.ConvertAll<IObject>((o => { return (IObject)o; })));
+                base.Model.removeObjects(people.ConvertAll<IObject>((o => { return o; })));
 
                 String message = Environment.NewLine + LocalizerBus.getL("ImportPFDataStarted");
                 MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
@@ -826,7 +826,7 @@ namespace rsk.Executors
 
                                             MessageBus.sendQuery(query);
 
-                                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
 
                                             if (this._IsOperationCanceled)
                                                 break;
@@ -914,7 +914,7 @@ namespace rsk.Executors
                                             query = new CQuery(eOperationType.CreatePathfinderScreenshots, "Object", scenario);
                                             MessageBus.sendQuery(query);
 
-                                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
+                                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, () => { });
                                         }
                                     }
 
@@ -994,7 +994,7 @@ namespace rsk.Executors
 
                     foreach (IPFPeople item in scenario.getChildCast<IPFPeopleManager>().getChildsCast<IPFPeople>())
                     {
-                        (item.EvacuationPath as List<Object>).Clear();
+                        item.EvacuationPath.Clear();
                     }
                 }
                 catch (Exception)

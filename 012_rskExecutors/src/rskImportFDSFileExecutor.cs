@@ -2011,7 +2011,7 @@ namespace rsk.Executors
             {
                 // +1 makes the last line report 100%, e.g. line 99 of 100 gives (100/100)*100 =
                 // 100; the clamp guards overshoot.
-                currentProgress = (int)(((Single)(currentLine + 1) / (Single)totalLine) * 100);
+                currentProgress = (int)(((currentLine + 1) / (Single)totalLine) * 100);
                 if (currentProgress > 100)
                     currentProgress = 100;
             }

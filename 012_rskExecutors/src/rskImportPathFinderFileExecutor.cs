@@ -834,7 +834,7 @@ namespace rsk.Executors
             {
                 // Adds one to the current line so the last line reports 100 %; e.g. line 49 of 100
                 // gives 50 %, and the result is capped at 100.
-                percent = (int)((float)(currentLine + 1) / (float)totalLine * 100);
+                percent = (int)((currentLine + 1) / (float)totalLine * 100);
                 if (percent > 100)
                     percent = 100;
             }
@@ -2610,7 +2610,7 @@ namespace rsk.Executors
             {
                 // A floor is kept only if index, name and Z all match; any floor with a changed
                 // value is removed and created anew.
-                IPFFloor pFObjectofModel = pFObjects.Find(o=>o.FloorIndex==pfObject.Index && ((IPFObject)o).FloorName == pfObject.Name && o.Z == pfObject.Z);
+                IPFFloor pFObjectofModel = pFObjects.Find(o=>o.FloorIndex==pfObject.Index && o.FloorName == pfObject.Name && o.Z == pfObject.Z);
                 if (pFObjectofModel != null)
                 {
                     pFObjects.Remove(pFObjectofModel);
@@ -2630,7 +2630,7 @@ namespace rsk.Executors
                 {
                     IPFFloor pFObjectOfModel = null;
                     {
-                        pFObjectOfModel = pFObjects_no_exist.FirstOrDefault(o => o.FloorIndex == pfObject.Index && ((IPFObject)o).FloorName == pfObject.Name && o.Z == pfObject.Z);
+                        pFObjectOfModel = pFObjects_no_exist.FirstOrDefault(o => o.FloorIndex == pfObject.Index && o.FloorName == pfObject.Name && o.Z == pfObject.Z);
                         if (pFObjectOfModel == null)
                         {
                             CQuery query = new CQuery(1, "ClassName", "rskPFFloor");
@@ -2680,7 +2680,7 @@ namespace rsk.Executors
 
             pfObjects.ForEach(pfObject =>
             {
-                IPFFloorScreenshot pFObjectofModel = pFObjects.Find(o => ((IObject)o).getName() == pfObject.Name);
+                IPFFloorScreenshot pFObjectofModel = pFObjects.Find(o => o.getName() == pfObject.Name);
                 if (pFObjectofModel != null)
                 {
                     pFObjects.Remove(pFObjectofModel);
@@ -2715,7 +2715,7 @@ namespace rsk.Executors
 
                         // Screenshots are matched by floor name and get a cut box only if the
                         // floor image gives a bounding box.
-                        pFObjectofModel = pFObjects_no_exist.FirstOrDefault(o => ((IObject)o).getName() == pfObject.Name);
+                        pFObjectofModel = pFObjects_no_exist.FirstOrDefault(o => o.getName() == pfObject.Name);
 
                         if (pFObjectofModel == null)
                         {
@@ -2762,7 +2762,7 @@ namespace rsk.Executors
             if (PFObjectsManager == null)
                 return;
 
-            CResourceListProperty resourceProp = ((IObject)PFObjectsManager).getProperty<CResourceListProperty>();
+            CResourceListProperty resourceProp = PFObjectsManager.getProperty<CResourceListProperty>();
             if (resourceProp == null)
                 return;
 

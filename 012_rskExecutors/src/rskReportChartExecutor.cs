@@ -82,13 +82,13 @@ namespace rsk.Executors
             if (obj is IEvacuationChart || obj is IPFRegion || obj is IPFDoor)
             {
                 //Берем менеджер графиков Эвакуационные графики
-                reportChartManager = activeScenario.getChildCast<IReportChartManagerEvac>() as telrara.Objects.IObject;
+                reportChartManager = activeScenario.getChildCast<IReportChartManagerEvac>();
                 
             }
             else if (obj is IOFPChart)
             {
                 //Берем менеджер графиков ОФП
-                reportChartManager = activeScenario.getChildCast<IReportChartManagerVELBELIA>() as telrara.Objects.IObject;
+                reportChartManager = activeScenario.getChildCast<IReportChartManagerVELBELIA>();
             }
             if (reportChartManager == null)
             {
@@ -110,7 +110,7 @@ namespace rsk.Executors
                     if (chart != null && chart.ChartId == "MoveSpeedTime")
                     {
                         reportChart = CreateReportChartCommon(reportChartManager, "rskReportChartMoveSpeedTime");
-                        (reportChart as IChart).ChartId = chart.ChartId;
+                        reportChart.ChartId = chart.ChartId;
                     }
                     else
                     {
@@ -129,7 +129,7 @@ namespace rsk.Executors
                 if (chart != null && chart.ChartId == "MoveSpeedTime")
                 {
                     reportChart = CreateReportChartCommon(reportChartManager, "rskReportChartMoveSpeedTime");
-                    (reportChart as IChart).ChartId = chart.ChartId;
+                    reportChart.ChartId = chart.ChartId;
                 }
                 else
                 {
@@ -311,13 +311,13 @@ namespace rsk.Executors
                 telrara.Objects.IObject[] objects = (currentObject as telrara.Objects.CGroupObject).getObjects();
                 // Recursion into members can overwrite ChartId, so it is saved here and restored
                 // after the loop.
-                string chartId = (reportChart as IChart).ChartId;
+                string chartId = reportChart.ChartId;
                 for (int i = 0; i < objects.Length; ++i) 
                 { 
                     addSourceObject(reportChart, objects[i], false);
                 }
-                (reportChart as IChart).ChartId = chartId;
-                List <IChartDataSource> sources = (reportChart as telrara.Objects.IObject).getChildsCast<IChartDataSource>();
+                reportChart.ChartId = chartId;
+                List <IChartDataSource> sources = reportChart.getChildsCast<IChartDataSource>();
                 for (int i = 0; i < sources.Count; ++i)
                 {  
                     // Line settings are reassigned by index so merged series from several members
@@ -407,9 +407,9 @@ namespace rsk.Executors
             telrara.Objects.IObject reportChartManagerEvac = null;
             telrara.Objects.IObject reportChartManagerVELBELIA = null;
             //Берем менеджер графиков Эвакуационные графики
-            reportChartManagerEvac = activeScenario.getChildCast<IReportChartManagerEvac>() as telrara.Objects.IObject;
+            reportChartManagerEvac = activeScenario.getChildCast<IReportChartManagerEvac>();
             //Берем менеджер графиков ОФП
-            reportChartManagerVELBELIA = activeScenario.getChildCast<IReportChartManagerVELBELIA>() as telrara.Objects.IObject;
+            reportChartManagerVELBELIA = activeScenario.getChildCast<IReportChartManagerVELBELIA>();
             if (reportChartManagerEvac == null || reportChartManagerVELBELIA == null) return;
 
             List<telrara.Objects.IObject> childrens = new List<telrara.Objects.IObject>();
@@ -427,7 +427,7 @@ namespace rsk.Executors
                         if (chart != null && chart.ChartId == "MoveSpeedTime")
                         {
                             reportChart = CreateReportChartCommon(reportChartManagerEvac, "rskReportChartMoveSpeedTime");
-                            (reportChart as IChart).ChartId = chart.ChartId;
+                            reportChart.ChartId = chart.ChartId;
                         }
                         else
                         {

@@ -192,7 +192,7 @@ namespace rsk.Executors
 
             foreach (var drawingBitmap in drawingBitmaps)
             {
-                IReportImage reportImage = (IReportImage)drawingBitmap;
+                IReportImage reportImage = drawingBitmap;
                 // Bitmaps without a source image are skipped and produce no report entry.
                 if (reportImage.SourceImage == null)
                 {
@@ -760,11 +760,11 @@ namespace rsk.Executors
 
                                     if (propertyName == "FDSSurface")
                                     {
-                                        if (evacTimeDetect.FDSSurface != null) valueString = ((IObject) evacTimeDetect.FDSSurface).getName();
+                                        if (evacTimeDetect.FDSSurface != null) valueString = evacTimeDetect.FDSSurface.getName();
                                     }
                                     else if (propertyName == "FDSDevice")
                                     {
-                                        if (evacTimeDetect.FDSDevice != null) valueString = ((IObject)evacTimeDetect.FDSDevice).getName();
+                                        if (evacTimeDetect.FDSDevice != null) valueString = evacTimeDetect.FDSDevice.getName();
                                     }
                                     else if (propertyName == "MaximumDistanceBetweenFireDetectors_FieldArea")
                                     {
@@ -821,7 +821,7 @@ namespace rsk.Executors
                                         document.add(evacuationStartTimeDetectScreenshot);
 
                                         string reac_id = string.Empty;
-                                        if (evacTimeDetect.FDSSurface != null) reac_id = ((IObject)evacTimeDetect.FDSSurface).getName();
+                                        if (evacTimeDetect.FDSSurface != null) reac_id = evacTimeDetect.FDSSurface.getName();
 
                                         string timeReachThresholdValueString = evacTimeDetect.getTimeReachThresholdValueStringAutoUnit();
                                         var tag_value = LocalizerBus.getL("FDSSurface") + "=" + reac_id + ". " +

@@ -93,7 +93,7 @@ namespace rsk.Executors
                     frame.InnerBorderWidth = new NLength(0);
                     frame.OuterBorderWidth = new NLength(0);
 
-                    ((telrara.Views.CChartView)CreateView(graphicsChart, model)).fullUpdateChart();
+                    CreateView(graphicsChart, model).fullUpdateChart();
 
                     // A random file name in the temp folder keeps several charts from one report
                     // from overwriting each other. The file is left in place for the document to

@@ -187,7 +187,7 @@ namespace rsk.Executors
             foreach (IScenarioRoom room in rooms)
             {
                 room.updateCalculatedProperties();
-                table.addRow(createTableRow(((IObject)room).getName(), room.getEvacuationPossibilityPathString(), room.getEvacuationPossibilityDoorsString(),
+                table.addRow(createTableRow(room.getName(), room.getEvacuationPossibilityPathString(), room.getEvacuationPossibilityDoorsString(),
                     room.getEvacuationPossibilityString(), room.getDevicesWorkPosiibilityString(), room.getLnjString()));
             }
             document.add(table);
@@ -375,7 +375,7 @@ namespace rsk.Executors
         /// </summary>
         private CReportObject createEvacuationPossibilityTableV3(IScenario scenario)
         {
-            List<List<string>> rows = TableHelpers.MakeTableHeaderPoints((IObject)scenario);
+            List<List<string>> rows = TableHelpers.MakeTableHeaderPoints(scenario);
             if (ConfigBus.GetReportSettingsChecked("PointsInRows"))
                 rows = TableHelpers.TranspanentTable(rows);
             CReportTable table = new CReportTable();
@@ -401,7 +401,7 @@ namespace rsk.Executors
         {
             CReportTable table = new CReportTable();
             table.addRow(createTableRow(LocalizerBus.getL("Property"), LocalizerBus.getL("Value")));
-            foreach (IProperty property in ((IObject)fireLoading).getProperties().Where(p => p.IsVisible && p.Name != "Name"))
+            foreach (IProperty property in fireLoading.getProperties().Where(p => p.IsVisible && p.Name != "Name"))
                 table.addRow(createTableRow(property.DisplayName, property.ToFormattedString()));
             return table;
         }
@@ -594,7 +594,7 @@ namespace rsk.Executors
             if (document.IsImagesInsert)
             {
                 float width = (float)ConfigBus.getParameter<double>("ReportImageWidth_cm", 16.0);
-                IObject manager = scenario.getChildCast<IReportImageManager>() as IObject;
+                IObject manager = scenario.getChildCast<IReportImageManager>();
                 List<IReportImage> reportImages = new List<IReportImage>();
                 if (manager != null)
                     manager.getAllChildsCast(reportImages, image => image is IReportSurfaceImage || image is IReportPathfinderScreenshot);
@@ -636,12 +636,12 @@ namespace rsk.Executors
 
         private CReportImage createEvacuationStartTimeDetectChart(IEvacuationStartTimeDetect detector)
         {
-            return createObjectChart((IObject)detector);
+            return createObjectChart(detector);
         }
 
         private CReportImage createChartFireLoading(IFireLoading fireLoading)
         {
-            return createObjectChart((IObject)fireLoading);
+            return createObjectChart(fireLoading);
         }
 
         /// <summary>

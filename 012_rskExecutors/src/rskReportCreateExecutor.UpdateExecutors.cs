@@ -187,8 +187,8 @@ namespace rsk.Executors
 
             // The sub-managers are looked up as children of the scenario itself, while new ones
             // are parented to the chart manager.
-            IObject evac_manger = scenario.getChildCast<IReportChartManagerEvac>() as IObject;
-            IObject velbelia_manger = scenario.getChildCast<IReportChartManagerVELBELIA>() as IObject;
+            IObject evac_manger = scenario.getChildCast<IReportChartManagerEvac>();
+            IObject velbelia_manger = scenario.getChildCast<IReportChartManagerVELBELIA>();
 
             if (evac_manger == null)
             {
@@ -398,7 +398,7 @@ namespace rsk.Executors
             {
                 // Change notifications on the point are held back while its fields are rewritten,
                 // and the lock is released when the block ends.
-                using ((point as telrara.Objects.IObject).LockObject_IsChangeNotificationEnabled())
+                using (point.LockObject_IsChangeNotificationEnabled())
                 {
                     Media3D.Point3D location_3d_point;
                     double roomArea = 0.0d;
@@ -427,7 +427,7 @@ namespace rsk.Executors
                         scenario.getAllChildsCast<IPFRoom>(allRooms);
                         // If no room has the found name, the linked room is cleared to null.
                         var room = allRooms.Find(x => x.PFName == room_name);
-                        point.LinkedRoomPF = room as IPFRoom;
+                        point.LinkedRoomPF = room;
                     }
 
                     if (!point.AutoMaxVisibilityDistance)

@@ -108,11 +108,11 @@ namespace rsk.Executors
             List<IScenario> scenarios_message = new List<IScenario>();
             foreach (IScenario scenario in scenariosForReport)
             {
-                var pf_manager = (scenario as telrara.Objects.IObject).getChild<IPFFloorManager>();
+                var pf_manager = scenario.getChild<IPFFloorManager>();
                 // A scenario counts as having no floors when it has no floor manager or when the
                 // manager has no IPFFloor children.
                 if ((pf_manager == null)
-                    || ((pf_manager as telrara.Objects.IObject).getChildsCast<IPFFloor>().Count == 0))
+                    || (pf_manager.getChildsCast<IPFFloor>().Count == 0))
                 {                   
                     scenarios_message.Add(scenario);
                 }
@@ -169,16 +169,16 @@ namespace rsk.Executors
             {                
                 if (scenario.VELBELIACalculationProgram.IndexOf("IntModel", StringComparison.OrdinalIgnoreCase) != -1)
                 {
-                    var rem = (scenario as telrara.Objects.IObject).getChildCast<IReportChartManagerVELBELIA>();
-                    if ((rem == null) || (((telrara.Objects.IObject)rem).getChildCount() == 0))
+                    var rem = scenario.getChildCast<IReportChartManagerVELBELIA>();
+                    if ((rem == null) || (rem.getChildCount() == 0))
                     {
                         int_scenarios.Add(scenario.getName());
                     }                    
                 }
                 else if (scenario.VELBELIACalculationProgram.IndexOf("CFAST", StringComparison.OrdinalIgnoreCase) != -1)
                 {
-                    var rem = (scenario as telrara.Objects.IObject).getChildCast<IReportChartManagerVELBELIA>();
-                    if ((rem == null) || (((telrara.Objects.IObject)rem).getChildCount() == 0))
+                    var rem = scenario.getChildCast<IReportChartManagerVELBELIA>();
+                    if ((rem == null) || (rem.getChildCount() == 0))
                     {
                         cfast_scenarios.Add(scenario.getName());
                     }                    
@@ -187,11 +187,11 @@ namespace rsk.Executors
                 {
                     // For FDS the surface images are collected recursively under the image
                     // manager, so images in nested groups also count.
-                    IReportImageManager iobj = (scenario as telrara.Objects.IObject).getChildCast<IReportImageManager>();
+                    IReportImageManager iobj = scenario.getChildCast<IReportImageManager>();
                     List<IReportSurfaceImage> surfaceimages = new List<IReportSurfaceImage>();
                     if (iobj != null)
                     {
-                        (iobj as telrara.Objects.IObject).getAllChildsCast<IReportSurfaceImage>(surfaceimages);
+                        iobj.getAllChildsCast<IReportSurfaceImage>(surfaceimages);
                     }
                     if (surfaceimages.Count == 0)
                     {
