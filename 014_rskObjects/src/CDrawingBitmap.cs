@@ -257,7 +257,7 @@ namespace rsk.Objects
                 {
                     for (int j = 0; j < c; j++)
                     {
-                        bool j_bit = ((i >> (int)j) & 1) == 0; // 0 or 1 ?
+                        bool j_bit = ((i >> j) & 1) == 0; // 0 or 1 ?
 
                         res.Add(j_bit ?
                             0.3 // для варианта - 0.3 - больше 50% времени проводит в условиях, не заблокированных дымом

@@ -153,7 +153,7 @@ namespace rsk.Objects
                     p = p.GroupBy(x => x.FloorIndex).Select(g => g.OrderBy(x => x.getName())).SelectMany(g => g).ToList();
                     foreach (IPFRoom room in p)
                     {
-                        string name = ((IObject)room).getName();
+                        string name = room.getName();
                         items.Add(new KeyValuePair<string, object>(name, room));
                     }
                 }

@@ -129,7 +129,7 @@ namespace rsk.Objects
         {
             // A behaviour's parent is the nearest behaviour container found from the given object;
             // a null object gives a null parent.
-            return obj == null ? null : (obj.getObject<IPFBehaviorManager>() as IObject);
+            return obj == null ? null : obj.getObject<IPFBehaviorManager>();
         }
 
         public override object cloneSelf()
@@ -204,7 +204,7 @@ namespace rsk.Objects
             }
             set
             {
-                _minTime = (double)value;
+                _minTime = value;
                 setPropertyValue("MinTime", value);
             }
         }
@@ -217,7 +217,7 @@ namespace rsk.Objects
             }
             set
             {
-                _maxTime = (double)value;
+                _maxTime = value;
                 setPropertyValue("MaxTime", value);
             }
         }

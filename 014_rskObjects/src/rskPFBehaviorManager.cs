@@ -62,7 +62,7 @@ namespace rsk.Objects
         {
             // The container hangs under the nearest objects manager reached from the given object;
             // a null object gives a null parent.
-            return obj == null ? null : (obj.getObject <IPFObjectsManager >() as IObject);
+            return obj == null ? null : obj.getObject <IPFObjectsManager >();
         }
         #endregion
 

@@ -217,12 +217,12 @@ namespace rsk.Objects
             {
                 if (LinkedObject1 != null)
                 {
-                    LinkedObject1 = scenario.getChildCast<IPFObject>(x => (x as IObject).ClonePrototypeObject == LinkedObject1);
+                    LinkedObject1 = scenario.getChildCast<IPFObject>(x => x.ClonePrototypeObject == LinkedObject1);
                 }
 
                 if (LinkedObject2 != null)
                 {
-                    LinkedObject2 = scenario.getChildCast<IPFObject>(x => (x as IObject).ClonePrototypeObject == LinkedObject2);
+                    LinkedObject2 = scenario.getChildCast<IPFObject>(x => x.ClonePrototypeObject == LinkedObject2);
                 }
             }
         }

@@ -39,7 +39,7 @@ namespace rsk.Objects
             var res = (rskPFObjectsManager)base.cloneSelf();
             // The resource list is cloned so the copy does not share the list with the original.
             res.setPropertyValue("OccupantPositionResources", new List<KeyValuePair<string, string>>(_occupantPositionResources));
-            return res as rskPFObjectsManager;
+            return res;
         }
 
         public override void afterLoad()

@@ -124,7 +124,7 @@ namespace rsk.Objects
         {
             // A profile's parent is the nearest profile container found from the given object; a
             // null object gives a null parent.
-            return obj == null ? null : (obj.getObject<IPFProfileManager>() as IObject);
+            return obj == null ? null : obj.getObject<IPFProfileManager>();
         }
 
         public override object cloneSelf()
@@ -215,7 +215,7 @@ namespace rsk.Objects
             }
             set
             {
-                _minTime = (double)value;
+                _minTime = value;
                 setPropertyValue("MinTime", value);
             }
         }
@@ -228,7 +228,7 @@ namespace rsk.Objects
             }
             set
             {
-                _maxTime = (double)value;
+                _maxTime = value;
                 setPropertyValue("MaxTime", value);
             }
         }

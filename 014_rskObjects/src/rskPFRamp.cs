@@ -136,7 +136,7 @@ namespace rsk.Objects
         {
             // A stair's parent is the nearest objects manager found from the given object, not a
             // stair container.
-            return obj == null ? null : (obj.getObject <IPFObjectsManager >() as IObject);
+            return obj == null ? null : obj.getObject <IPFObjectsManager >();
         }
 
         public override object cloneSelf()
@@ -188,11 +188,11 @@ namespace rsk.Objects
             {
                 if (LinkedDoor1 != null)
                     LinkedDoor1 = root.getChildCast<IPFDoor>(x =>
-                        (object)((IObject)x).ClonePrototypeObject == (object)LinkedDoor1);
+                        x.ClonePrototypeObject == LinkedDoor1);
 
                 if (LinkedDoor2 != null)
                     LinkedDoor2 = root.getChildCast<IPFDoor>(x =>
-                        (object)((IObject)x).ClonePrototypeObject == (object)LinkedDoor2);
+                        x.ClonePrototypeObject == LinkedDoor2);
             }
         }
         #endregion

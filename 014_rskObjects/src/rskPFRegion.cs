@@ -129,7 +129,7 @@ namespace rsk.Objects
         {
             // A region's parent is the nearest objects manager found from the given object; a null
             // object gives a null parent.
-            return obj == null ? null : (obj.getObject<IPFObjectsManager>() as IObject);
+            return obj == null ? null : obj.getObject<IPFObjectsManager>();
         }
 
 

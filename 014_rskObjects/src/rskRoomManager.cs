@@ -271,7 +271,7 @@ namespace rsk.Objects
             IsChangeNotificationEnabled = false;
             foreach (IRoom r in getChildsCast<IRoom>())
             {
-                IObject ro = (IObject)r;
+                IObject ro = r;
                 ro.IsChangeNotificationEnabled = false;
 
                 Dictionary<string, object> v = p.getValueAsObject() as Dictionary<string, object>;

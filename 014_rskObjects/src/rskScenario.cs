@@ -1471,7 +1471,7 @@ namespace rsk.Objects
             {
                 CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPeopleDestinationField");
                 MessageBus.sendQuery(query);
-                IObject pd = query.getParameter("Object", (IPeopleDestinationField)null) as IObject;
+                IObject pd = query.getParameter("Object", (IPeopleDestinationField)null);
                 // Notifications are off while attaching, so adding the child does not mark the
                 // project as changed during load.
                 pd.IsChangeNotificationEnabled = false;
@@ -1483,7 +1483,7 @@ namespace rsk.Objects
             {
                 CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskScenarioRoomManager");
                 MessageBus.sendQuery(query);
-                IObject pm = query.getParameter("Object", (IScenarioRoomManager)null) as IObject;
+                IObject pm = query.getParameter("Object", (IScenarioRoomManager)null);
                 pm.IsChangeNotificationEnabled = false;
                 pm.setParent(this);
                 pm.IsChangeNotificationEnabled = true;
@@ -2455,7 +2455,7 @@ namespace rsk.Objects
                     if (!string.IsNullOrWhiteSpace(file_name))
                     {
 
-                        var resource_property = ((IObject)scenario).getProperty("PFGeometryFileResource") as CResourceProperty;
+                        var resource_property = scenario.getProperty("PFGeometryFileResource") as CResourceProperty;
                         if (resource_property != null)
                         {
                             var path = resource_property.getResourceKey();

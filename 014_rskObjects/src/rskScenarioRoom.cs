@@ -264,7 +264,7 @@ namespace rsk.Objects
                     }
                     DevicesWorkPosiibility = 1 - (1 - room.KdrIndustry) * (1 - Daps12345);
                     // room.D is written with the room's own notifications suppressed.
-                    using (((IObject)room).LockObject_IsChangeNotificationEnabled())
+                    using (room.LockObject_IsChangeNotificationEnabled())
                     {
                         room.D = DevicesWorkPosiibility;
                     }
