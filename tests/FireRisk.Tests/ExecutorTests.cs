@@ -58,13 +58,13 @@ namespace FireRisk.Tests
 
         private static List<IDataRecord> Records(IScenario scenario, string sourceId)
         {
-            return TestProgram.Send(8, "SectionId", ((IObject)scenario).getId(), "SourceId", sourceId).getParameter<List<IDataRecord>>("DataRecords", null);
+            return TestProgram.Send(8, "SectionId", scenario.getId(), "SourceId", sourceId).getParameter<List<IDataRecord>>("DataRecords", null);
         }
 
         private static IFDSDevice AddDevice(IScenario scenario, string id, string quantity)
         {
             IFDSDevice device = (IFDSDevice)TestProgram.Create("rskFDSDevice", scenario.getChild<IFDSDeviceManager>());
-            ((IObject)device).setName(id);
+            device.setName(id);
             device.FDSObjectId = id;
             device.Quantity = quantity;
             return device;
@@ -111,7 +111,7 @@ namespace FireRisk.Tests
             List<IDataRecord> records = new List<IDataRecord>();
             for (int t = 0; t <= 40; t += 10)
                 records.Add(new CDataRecord() { SourceID = "T1", ParameterName = "C", RelativeTime = t, Value = 20 + t * 2, Tag = "FDS" });
-            TestProgram.Send(7, "SectionId", ((IObject)scenario).getId(), "DataRecords", records);
+            TestProgram.Send(7, "SectionId", scenario.getId(), "DataRecords", records);
             ConfigBus.setParameter("IsDataFiltrationEnabled", false);
             try
             {
@@ -144,13 +144,13 @@ namespace FireRisk.Tests
 
             // Device records come back smoothed by the moving average.
             IFDSDevice device = AddDevice(scenario, "T1", "TEMPERATURE");
-            TestProgram.Send(7, "SectionId", ((IObject)scenario).getId(), "DataRecords", new List<IDataRecord>()
+            TestProgram.Send(7, "SectionId", scenario.getId(), "DataRecords", new List<IDataRecord>()
             {
                 new CDataRecord() { SourceID = "T1", RelativeTime = 0, Value = 0 },
                 new CDataRecord() { SourceID = "T1", RelativeTime = 1, Value = 30 },
                 new CDataRecord() { SourceID = "T1", RelativeTime = 2, Value = 0 },
             });
-            List<IDataRecord> smoothed = TestProgram.Send(4133, "SectionId", ((IObject)scenario).getId(), "SourceId", "T1", "LinkedObject", device).getParameter<List<IDataRecord>>("DataRecords", null);
+            List<IDataRecord> smoothed = TestProgram.Send(4133, "SectionId", scenario.getId(), "SourceId", "T1", "LinkedObject", device).getParameter<List<IDataRecord>>("DataRecords", null);
             Assert.Equal(new[] { 15.0, 15, 15 }, smoothed.Select(r => r.Value));
             Assert.Equal(new[] { 0.0, 30, 0 }, Records(scenario, "T1").Select(r => r.Value));
         }
@@ -172,7 +172,7 @@ namespace FireRisk.Tests
 
             IRoomPeopleDistribution distribution = (IRoomPeopleDistribution)TestProgram.Create("rskRoomPeopleDistribution");
             TestProgram.Send(rsk.Executors.OperationCodes.SetAllPeopleDistributionSetValuesQuery, "qnm", 0.5, "HoursInDay", 12.0, "DaysInYear", 365.0, "HoursInYear", 4380.0);
-            Assert.Equal(new object[] { 0.5, 12.0, 4380.0 }, new[] { "qnm", "HoursInDay", "HoursInYear" }.Select(name => ((IObject)distribution).getProperty(name).getValueAsObject()));
+            Assert.Equal(new object[] { 0.5, 12.0, 4380.0 }, new[] { "qnm", "HoursInDay", "HoursInYear" }.Select(name => distribution.getProperty(name).getValueAsObject()));
         }
 
         [Fact]
@@ -200,16 +200,16 @@ namespace FireRisk.Tests
         private static ICalculationPoint AddDoorPasses(IScenario scenario, params double[] times)
         {
             IPFDoor door = (IPFDoor)TestProgram.Create("rskPFDoor", scenario.getChild<IPFObjectsManager>());
-            ((IObject)door).setName("Door00");
+            door.setName("Door00");
             door.PFName = "Floor 0->Door00";
             foreach (double time in times)
             {
                 IPFPeople people = (IPFPeople)TestProgram.Create("rskPFPeople", scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
-                people.PeopleTravel.Add(time, (IObject)door);
+                people.PeopleTravel.Add(time, door);
                 people.JamTimeMobilityGroup = time / 10;
             }
             ICalculationPoint point = (ICalculationPoint)RiskModelTests.CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
-            point.LinkedDoor = (IObject)door;
+            point.LinkedDoor = door;
             return point;
         }
 
@@ -217,7 +217,7 @@ namespace FireRisk.Tests
         public void EvacuationTimesFromPathfinderData()
         {
             IScenario scenario = AddScenario();
-            IScenario other = (IScenario)RiskModelTests.CreateChain(((IObject)scenario).getParent(), "rskScenario", "rskImportObjectsManager",
+            IScenario other = (IScenario)RiskModelTests.CreateChain(scenario.getParent(), "rskScenario", "rskImportObjectsManager",
                 "rskPFObjectsManager", "rskPFPeopleManager", "rskPointManager")[0];
             ICalculationPoint point = AddDoorPasses(scenario, 30, 45);
             ICalculationPoint otherPoint = AddDoorPasses(other, 60);
@@ -264,8 +264,8 @@ namespace FireRisk.Tests
             Assert.Equal(new[] { 1, 2 }, new[] { first.MeshIndex, second.MeshIndex });
             Assert.IsAssignableFrom<IScenarioManager>(scenario.getParent());
             Assert.Same(calculation, scenario.getParent().getParent());
-            Assert.Same(calculation, ((IObject)TestProgram.Model.getFirstObject<IRoomManager>()).getParent());
-            Assert.Same(calculation, ((IObject)TestProgram.Model.getFirstObject<IPeopleGroupManager>()).getParent());
+            Assert.Same(calculation, TestProgram.Model.getFirstObject<IRoomManager>().getParent());
+            Assert.Same(calculation, TestProgram.Model.getFirstObject<IPeopleGroupManager>().getParent());
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace FireRisk.Tests
             scenario.FdsFileName = Write("room.fds", "&HEAD CHID='room' /\n");
             // The fire covers the whole 25 m2 slice at 20 s; the detector's fire area is 20 m2.
             IFDSSurface surface = AddSlice(scenario, "HRRPUV", "room_0001_02.sf", 0, 500, true);
-            rskEvacuationStartTimeDetect detector = (rskEvacuationStartTimeDetect)((IObject)scenario).getChildCast<IEvacuationStartTimeDetect>();
+            rskEvacuationStartTimeDetect detector = (rskEvacuationStartTimeDetect)scenario.getChildCast<IEvacuationStartTimeDetect>();
             detector.FDSSurface = surface;
             Assert.Equal(20, detector.GetF(), 9);
             detector.CalculateTimeReachThresholdValue();
@@ -383,7 +383,7 @@ namespace FireRisk.Tests
         private static IPFFloorScreenshot AddFloorScreenshot(IScenario scenario)
         {
             IPFFloorScreenshot floor = (IPFFloorScreenshot)TestProgram.Create("rskPFFloorScreenshot", scenario.getChild<IPFObjectsManager>().getChildCast<IPFFloorScreenshotManager>());
-            ((IObject)floor).setName("Floor 1");
+            floor.setName("Floor 1");
             floor.CutBoxMinX = 0; floor.CutBoxMaxX = 40; floor.CutBoxMinY = 0; floor.CutBoxMaxY = 20; floor.CutBoxMinZ = 0; floor.CutBoxMaxZ = 3;
             floor.CenterX = 20; floor.CenterY = 10; floor.Fov = 60;
             floor.MaxTime = 300; floor.TimeStepCount = 4;
@@ -432,7 +432,7 @@ namespace FireRisk.Tests
             IScenario scenario = AddScenario();
             scenario.PfFileName = Write("rep.pth", "");
             // The name that a later run looks for comes from the scenario's id alone.
-            ((IObject)scenario).setId("0f8fad5b-d9cb-469f-a165-70867728950e");
+            scenario.setId("0f8fad5b-d9cb-469f-a165-70867728950e");
             Assert.Equal("rep Floor 1 D401C23F t=", rsk.Helpers.PFUtils.GetScreenshotFileName(scenario, "Floor 1"));
             IPFFloorScreenshot floor = AddFloorScreenshot(scenario);
             string dir = Path.Combine(Path.GetDirectoryName(scenario.PfFileName), rsk.Helpers.PFUtils.GetScreenshotFolder(scenario));
@@ -442,7 +442,7 @@ namespace FireRisk.Tests
 
             TestProgram.Send(rsk.Executors.OperationCode.ReportImage, "Object", floor, "IsAddAllFilesForCurrent", true);
 
-            IObject group = (IObject)Assert.Single(((IObject)scenario).getChildCast<IReportImageManager>().getChildsCast<IReportPathfinderScreenshotManager>());
+            IObject group = Assert.Single(scenario.getChildCast<IReportImageManager>().getChildsCast<IReportPathfinderScreenshotManager>());
             Assert.Equal("Floor 1", group.getName());
             Assert.Equal(new[] { 0.0, 100 }, group.getChildsCast<IReportPathfinderScreenshot>().Select(i => i.FrameTime).OrderBy(t => t));
         }

@@ -108,10 +108,10 @@ namespace FireRisk.Tests
         {
             IScenario scenario = NewScenario();
             ICalculation calculation = TestProgram.Model.getFirstObject<ICalculation>() as ICalculation;
-            Assert.Same(calculation, ((IObject)scenario).getObjectCast<ICalculation>());
+            Assert.Same(calculation, scenario.getObjectCast<ICalculation>());
             Assert.NotNull(scenario.getChildCast<IPointManager>());
             Assert.NotNull(scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
-            Assert.Same(scenario, ((IObject)scenario).getChildCast<IEvacuationStartTimeDetect>().getObjectCast<IScenario>());
+            Assert.Same(scenario, scenario.getChildCast<IEvacuationStartTimeDetect>().getObjectCast<IScenario>());
         }
 
         [Fact]
@@ -163,13 +163,13 @@ namespace FireRisk.Tests
             foreach (double time in new[] { 30.0, 45 })
             {
                 IPFPeople people = (IPFPeople)TestProgram.Create("rskPFPeople", pf.getChildCast<IPFPeopleManager>());
-                people.PeopleTravel.Add(time, (IObject)door);
+                people.PeopleTravel.Add(time, door);
                 people.BehaviorIndex = 0;
                 peoples.Add(people);
             }
             ICalculationPoint point = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             Assert.True(double.IsNaN(rsk.Helpers.TableHelpers.GetEvacuationTime(peoples, point, null, null)));
-            point.LinkedDoor = (IObject)door;
+            point.LinkedDoor = door;
             Assert.Equal(45, rsk.Helpers.TableHelpers.GetEvacuationTime(peoples, point, null, null));
 
 
@@ -179,7 +179,7 @@ namespace FireRisk.Tests
             behavior.BehaviorIndex = 0;
             behavior.StartEvacuationTime = 120;
             point.BlockTime = 300;
-            List<List<string>> table = rsk.Helpers.TableHelpers.MakeTableHeaderPoints((IObject)scenario);
+            List<List<string>> table = rsk.Helpers.TableHelpers.MakeTableHeaderPoints(scenario);
             Assert.Equal(new[] { "120", "45 (0.999)", "0.999" }, table[2].Skip(2));
 
         }
@@ -188,13 +188,13 @@ namespace FireRisk.Tests
         public void IndustrialScenarioRoomFromItsPoints()
         {
             IScenario scenario = NewScenario();
-            IObject calculation = ((IObject)scenario).getObjectCast<ICalculation>() as IObject;
+            IObject calculation = scenario.getObjectCast<ICalculation>();
             calculation.setPropertyValue("CalculationMethod", telrara.Buses.LocalizerBus.getL("IndustrialBuildings"));
             IRoom room = (IRoom)TestProgram.Create("rskRoom", TestProgram.Model.getFirstObject<IRoomManager>());
             room.IsExitsExists = true;
             // The add-room instrument copies the manager's coefficients; no system is selected.
             room.KdrIndustry = 0.5;
-            IScenarioRoom scenarioRoom = (IScenarioRoom)CreateChain((IObject)scenario, "rskScenarioRoomManager", "rskScenarioRoom")[1];
+            IScenarioRoom scenarioRoom = (IScenarioRoom)CreateChain(scenario, "rskScenarioRoomManager", "rskScenarioRoom")[1];
             scenarioRoom.LinkedRoom = room;
             TestProgram.Create("rskPFPeople", scenario.getChild<IPFObjectsManager>().getChildCast<IPFPeopleManager>());
 
@@ -222,7 +222,7 @@ namespace FireRisk.Tests
 
             // Formulas 7 and 8 with no block time use the calculation time in its place: Z = (0.8 x
             // 100 - 60 - 20) / (0.1 x 60) = 0 for trained staff in the worst case, so Pe is one half.
-            ((rskScenario)scenario).CalcEnj = (string)((CStringListProperty)((IObject)scenario).getProperty("CalcEnj")).ItemsObject[1];
+            ((rskScenario)scenario).CalcEnj = (string)((CStringListProperty)scenario.getProperty("CalcEnj")).ItemsObject[1];
             ICalculationPoint noBlockTime = (ICalculationPoint)CreateChain(scenario.getChild<IPointManager>(), "rskCalculationPoint")[0];
             noBlockTime.BlockTime = double.NaN;
             noBlockTime.CalculationTime = 100;
@@ -233,7 +233,7 @@ namespace FireRisk.Tests
         public void FireDoorVariantRiskWeighsItsScenarios()
         {
             IScenario first = NewScenario();
-            IObject scenarioManager = ((IObject)first).getParent();
+            IObject scenarioManager = first.getParent();
             IScenario second = (IScenario)CreateChain(scenarioManager, "rskScenario")[0];
             first.EvacuationPossibility = 0.5;
             second.EvacuationPossibility = 0.9;
@@ -256,10 +256,10 @@ namespace FireRisk.Tests
         public void EvacuationStartTimeByClassAndDetector()
         {
             IScenario scenario = NewScenario();
-            rskEvacuationStartTimeDetect detect = (rskEvacuationStartTimeDetect)((IObject)scenario).getChildCast<IEvacuationStartTimeDetect>();
-            ((IObject)scenario).setPropertyValue("ClassFPO", "Ф1.1 " + rsk.Data.DataClassesFPO.Values["Ф1.1"]);
+            rskEvacuationStartTimeDetect detect = (rskEvacuationStartTimeDetect)scenario.getChildCast<IEvacuationStartTimeDetect>();
+            scenario.setPropertyValue("ClassFPO", "Ф1.1 " + rsk.Data.DataClassesFPO.Values["Ф1.1"]);
             Assert.Equal(360, detect.GetTneSeconds());
-            ((IObject)scenario).setPropertyValue("ClassFPO", "Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"]);
+            scenario.setPropertyValue("ClassFPO", "Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"]);
             Assert.Equal(180, detect.GetTneSeconds());
 
             // With alarm and warning systems: detection, the detector's inertia, the warning
@@ -288,7 +288,7 @@ namespace FireRisk.Tests
         public void SavedProjectOpensWithLinksDataAndMigrations()
         {
             IScenario scenario = NewScenario();
-            ICalculation calculation = (ICalculation)((IObject)scenario).getObjectCast<ICalculation>();
+            ICalculation calculation = scenario.getObjectCast<ICalculation>();
             // Older projects kept the FPO class, as a short code, on the calculation.
             calculation.ClassFPO = "Ф2.1";
             IObject door = TestProgram.Create("rskPFDoor", scenario.getChild<IPFObjectsManager>());
@@ -297,10 +297,10 @@ namespace FireRisk.Tests
             point.LinkedDoor = door;
             point.BlockTime = 300;
             // The FDS import sets a vent's fire point through its properties.
-            IFDSVent vent = (IFDSVent)TestProgram.Create("rskFDSVent", (IObject)scenario);
+            IFDSVent vent = (IFDSVent)TestProgram.Create("rskFDSVent", scenario);
             vent.XYZ_X = 1.5;
             IDataRecord saved = new CDataRecord() { SourceID = "T1", Tag = "FDS", ParameterName = "C", RelativeTime = 1.5, Value = 42.25 };
-            TestProgram.Send(7, "SectionId", ((IObject)scenario).getId(), "DataRecords", new List<IDataRecord>() { saved });
+            TestProgram.Send(7, "SectionId", scenario.getId(), "DataRecords", new List<IDataRecord>() { saved });
 
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".rsk");
             ProjectPackageManager package = new ProjectPackageManager();
@@ -337,16 +337,16 @@ namespace FireRisk.Tests
             File.Delete(file);
 
             Assert.Equal(100, progress.Last());
-            ICalculationPoint loadedPoint = (ICalculationPoint)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)point).getId());
+            ICalculationPoint loadedPoint = (ICalculationPoint)TestProgram.Model.getAllObjects().Find(o => o.getId() == point.getId());
             Assert.NotSame(point, loadedPoint);
             Assert.Equal(300, loadedPoint.BlockTime);
-            Assert.Equal(1.5, ((IFDSVent)TestProgram.Model.getAllObjects().Find(o => o.getId() == ((IObject)vent).getId())).XYZ_X);
+            Assert.Equal(1.5, ((IFDSVent)TestProgram.Model.getAllObjects().Find(o => o.getId() == vent.getId())).XYZ_X);
             Assert.Same(TestProgram.Model.getAllObjects().Find(o => o.getId() == door.getId()), loadedPoint.LinkedDoor);
-            IScenario loadedScenario = ((IObject)loadedPoint).getObjectCast<IScenario>();
-            Assert.Equal(((IObject)scenario).getId(), ((IObject)loadedScenario).getId());
+            IScenario loadedScenario = loadedPoint.getObjectCast<IScenario>();
+            Assert.Equal(scenario.getId(), loadedScenario.getId());
             Assert.Equal("Ф2.1 " + rsk.Data.DataClassesFPO.Values["Ф2.1"], loadedScenario.ClassFPO);
-            Assert.Equal(string.Empty, ((IObject)loadedScenario).getObjectCast<ICalculation>().ClassFPO);
-            IDataRecord record = Assert.Single(TestProgram.Send(8, "SectionId", ((IObject)loadedScenario).getId(), "SourceId", "T1").getParameter<List<IDataRecord>>("DataRecords"));
+            Assert.Equal(string.Empty, loadedScenario.getObjectCast<ICalculation>().ClassFPO);
+            IDataRecord record = Assert.Single(TestProgram.Send(8, "SectionId", loadedScenario.getId(), "SourceId", "T1").getParameter<List<IDataRecord>>("DataRecords"));
             Assert.Equal(new object[] { "FDS", "C", 1.5, 42.25 }, new object[] { record.Tag, record.ParameterName, record.RelativeTime, record.Value });
         }
     }

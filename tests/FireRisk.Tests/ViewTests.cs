@@ -38,13 +38,13 @@ namespace FireRisk.Tests
             high.SurfacePosition = 2;
             low.SurfacePosition = 1;
             lowToo.SurfacePosition = 1;
-            List<CTreeItem> surfaces = new List<CTreeItem>() { Item((IObject)high, "A"), Item((IObject)lowToo, "C"), Item((IObject)low, "B") };
+            List<CTreeItem> surfaces = new List<CTreeItem>() { Item(high, "A"), Item(lowToo, "C"), Item(low, "B") };
             surfaces.Sort(new rskTreeNodeObjectComparer());
             Assert.Equal(new[] { "B", "C", "A" }, surfaces.Select(i => i.Header));
 
             // Scenarios are ordered objects: by Order before the unordered point manager.
-            IScenario second = (IScenario)RiskModelTests.CreateChain(((IObject)scenario).getParent(), "rskScenario")[0];
-            List<CTreeItem> others = new List<CTreeItem>() { Item(scenario.getChild<IPointManager>(), "A"), Item((IObject)second, "Z"), Item((IObject)scenario, "Y") };
+            IScenario second = (IScenario)RiskModelTests.CreateChain(scenario.getParent(), "rskScenario")[0];
+            List<CTreeItem> others = new List<CTreeItem>() { Item(scenario.getChild<IPointManager>(), "A"), Item(second, "Z"), Item(scenario, "Y") };
             others.Sort(new rskTreeNodeObjectComparer());
             Assert.Equal(new[] { "Y", "Z", "A" }, others.Select(i => i.Header));
         }
