@@ -3,6 +3,7 @@ using System;
 using telrara.Objects;
 
 using telrara.Buses;
+using telrara.Info;
 
 namespace telrara.Executors
 {
@@ -17,7 +18,7 @@ namespace telrara.Executors
 		public override void initialize()
 		{
 			base.initialize();
-			addOperationCode(1);          			
+			addOperationCode((int)QueryCode.CREATE_OBJECT);          			
 			_objectFactory = new CObjectFactory();
 			_objectFactory.initialize();
 		}

@@ -9,6 +9,7 @@ using telrara.Helpers;
 using telrara.Buses;
 using telrara.Utils;
 using telrara.Data;
+using telrara.Info;
 
 
 namespace telrara.Executors
@@ -22,7 +23,7 @@ namespace telrara.Executors
 		public override void initialize()
 		{
 			base.initialize();
-			addOperationCode(2);          										
+			addOperationCode((int)QueryCode.NEW_PROJECT);          										
 		}
 		public override bool isCreatable()
 		{
@@ -40,14 +41,14 @@ namespace telrara.Executors
 			ParameterBus.setParameter("ProjectFileName", string.Empty);
             ParameterBus.setParameter("ProjectName", LocalizerBus.getL("NewProject"));
 
-            CQuery isDocsClosed = new CQuery(3);
-            MessageBus.sendMessage(1, isDocsClosed);
+            CQuery isDocsClosed = new CQuery((int)QueryCode.CLEAR_MODEL);
+            MessageBus.sendMessage((int)MessageCode.QUERY, isDocsClosed);
 
-            CQuery closeAllDoc = new CQuery(10);
-            MessageBus.sendMessage(1, closeAllDoc);
+            CQuery closeAllDoc = new CQuery((int)QueryCode.REMOVE_ALL_RECORDS);
+            MessageBus.sendMessage((int)MessageCode.QUERY, closeAllDoc);
 
-            CQuery closeOtherDoc = new CQuery(4);
-            MessageBus.sendMessage(1, closeOtherDoc);
+            CQuery closeOtherDoc = new CQuery((int)QueryCode.CREATE_DEFAULT_OBJECTS);
+            MessageBus.sendMessage((int)MessageCode.QUERY, closeOtherDoc);
 
             // Cleared after the documents are closed so the fresh project does not count as
             // modified.
@@ -56,9 +57,9 @@ namespace telrara.Executors
 			// Drops the cursor's reference to an object from the previous project.
 			_model.Cursor.Object = null;
 
-            MessageBus.sendMessage(2, null);                       
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);                       
 						
-            MessageBus.sendQuery(27);
+            MessageBus.sendQuery((int)QueryCode.SET_CURSOR_TO_DEFAULT_OBJECT);
 		}		
 		
     }

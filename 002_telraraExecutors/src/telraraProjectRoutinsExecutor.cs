@@ -17,6 +17,7 @@ using telrara.Helpers;
 using telrara.Buses;
 using telrara.Utils;
 using telrara.Data;
+using telrara.Info;
 
 namespace telrara.Executors
 {
@@ -30,11 +31,11 @@ namespace telrara.Executors
 		public override void initialize()
 		{
 			base.initialize();
-			addOperationCode(14);						
-			addOperationCode(15);
-			addOperationCode(16);
-			addOperationCode(17);
-			addOperationCode(23);            
+			addOperationCode((int)QueryCode.SAVE_PROJECT);						
+			addOperationCode((int)QueryCode.SAVE_PROJECT_TO_STREAM);
+			addOperationCode((int)QueryCode.SAVE_AS_PROJECT);
+			addOperationCode((int)QueryCode.OPEN_PROJECT);
+			addOperationCode((int)QueryCode.CHECK_MODEL_CHANGES_SAVED);            
 		}
 
 		public override bool isCreatable()
@@ -49,28 +50,28 @@ namespace telrara.Executors
   
             switch (query.OperationCode)
             {
-                case 14:
+                case (int)QueryCode.SAVE_PROJECT:
                     {
                         saveProject(query);
                     }
                     break;
-                case 15:
+                case (int)QueryCode.SAVE_PROJECT_TO_STREAM:
                     {
                         System.IO.Stream str = query.getParameter<System.IO.Stream>("Stream");
                         saveProjectToStream(str);
                     }
                     break;
-                case 16:
+                case (int)QueryCode.SAVE_AS_PROJECT:
                     {
                         saveAsProject(query);
                     }
                     break;               
-                case 17:
+                case (int)QueryCode.OPEN_PROJECT:
                     {
                         openProject(query);
                     }
                     break;
-                case 23:
+                case (int)QueryCode.CHECK_MODEL_CHANGES_SAVED:
                     {
                         checkModelChangesSaved(query);
                     }
@@ -138,7 +139,7 @@ namespace telrara.Executors
         }		
 		private void openProject(IQuery query)
 		{
-			MessageBus.sendMessage(18, LocalizerBus.getL("LoadingProject"));
+			MessageBus.sendMessage((int)MessageCode.LOG_VIEW_SET_DIALOG_TITLE, LocalizerBus.getL("LoadingProject"));
 			
             string fileName = query.getParameter<string>("FileName", string.Empty);
             
@@ -187,7 +188,7 @@ namespace telrara.Executors
         private void saveProject(string fileName)
         {
             Action<string> action = saveProjectAction;
-            telrara.Buses.MessageBus.sendQuery(29);
+            telrara.Buses.MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_START);
             System.Threading.Tasks.Task.Run(() => action(fileName)).ContinueWith(task => onSaveCallback(task));            
         }
 
@@ -196,12 +197,12 @@ namespace telrara.Executors
         /// </summary>
         private void onSaveCallback(IAsyncResult result)
         {
-            telrara.Buses.MessageBus.sendQuery(30);
+            telrara.Buses.MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_END);
             // Refreshed after the save because saveProjectAction may have changed
             // "ProjectFileName".
             updateLastFileList();
-            MessageBus.sendMessage(2, null);
-            MessageBus.sendMessage(10, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
+            MessageBus.sendMessage((int)MessageCode.PROJECT_SAVE_FINISHED, null);
         }
 			
         private void openProject(string fileName)
@@ -209,12 +210,12 @@ namespace telrara.Executors
 
             // Queries 3 and 10 and message 2 are sent before loading begins, so they act before
             // any new objects are deserialized.
-            MessageBus.sendQuery(3);
-            MessageBus.sendQuery(10);
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendQuery((int)QueryCode.CLEAR_MODEL);
+            MessageBus.sendQuery((int)QueryCode.REMOVE_ALL_RECORDS);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
             
             Action<string> action = openProjectAction;
-            telrara.Buses.MessageBus.sendQuery(29);
+            telrara.Buses.MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_START);
             System.Threading.Tasks.Task.Run(() => action(fileName)).ContinueWith(task => onOpenCallback(task));
         }
 
@@ -224,15 +225,15 @@ namespace telrara.Executors
         /// </summary>
         private void onOpenCallback(IAsyncResult result)
         {
-            telrara.Buses.MessageBus.sendQuery(30);
+            telrara.Buses.MessageBus.sendQuery((int)QueryCode.SET_LONG_OPERATION_END);
 
             updateLastFileList();
             
-            telrara.Buses.MessageBus.sendMessage(9, null);
+            telrara.Buses.MessageBus.sendMessage((int)MessageCode.PROJECT_OPEN_FINISHED, null);
                                 
-            telrara.Buses.MessageBus.sendQuery(27);
+            telrara.Buses.MessageBus.sendQuery((int)QueryCode.SET_CURSOR_TO_DEFAULT_OBJECT);
 
-            telrara.Buses.MessageBus.sendMessage(2, null);
+            telrara.Buses.MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
 
             GC.Collect();
         }              
@@ -289,7 +290,7 @@ namespace telrara.Executors
 			File.Delete(tempObjName);
            
 			// Data
-			CQuery queryGetData = new CQuery(24);
+			CQuery queryGetData = new CQuery((int)QueryCode.GET_ALL_DATA);
 			telrara.Buses.MessageBus.sendQuery(queryGetData);
 			Dictionary<string, List<IDataRecord>> data = queryGetData.getParameter<Dictionary<string, List<IDataRecord>>>("Data");
 
@@ -458,7 +459,7 @@ namespace telrara.Executors
 			}
            
 			// Data
-			CQuery queryGetData = new CQuery(24);
+			CQuery queryGetData = new CQuery((int)QueryCode.GET_ALL_DATA);
 			telrara.Buses.MessageBus.sendQuery(queryGetData);
 			Dictionary<string, List<IDataRecord>> data = queryGetData.getParameter<Dictionary<string, List<IDataRecord>>>("Data");
 						
@@ -664,10 +665,10 @@ namespace telrara.Executors
                     ObjectListSerializer serializer = new XmlObjectListSerializer();
                     serializer.deserialize(objStream, onLoadObjectsProgress);
                 }
-                MessageBus.sendQuery(18);
+                MessageBus.sendQuery((int)QueryCode.RESTORE_POINTERS);
                 ParameterBus.setParameter("ProjectFileName", fileName);
                 ParameterBus.setParameter("ProjectName", fileName);
-                MessageBus.sendQuery(22);
+                MessageBus.sendQuery((int)QueryCode.EXECUTE_AFTER_LOAD);
                 Dictionary<string, List<IDataRecord>> data = new Dictionary<string, List<IDataRecord>>();
 
                 // "/data.xml" and "/data.csv" are both read into the same dictionary, so a package
@@ -702,7 +703,7 @@ namespace telrara.Executors
                     }
                 }
 
-                CQuery setDataQuery = new CQuery(25);
+                CQuery setDataQuery = new CQuery((int)QueryCode.SET_ALL_DATA);
                 setDataQuery.setParameter("Data", data);
                 MessageBus.sendQuery(setDataQuery);
             
@@ -747,7 +748,7 @@ namespace telrara.Executors
 				if(result == MessageBoxResult.Yes)
 				{	
 					// если пользователь захочт сохранить.
-					CQuery saveQuery = new CQuery(14);
+					CQuery saveQuery = new CQuery((int)QueryCode.SAVE_PROJECT);
 					MessageBus.sendQuery(saveQuery);
 					
 					// Если пользователь отменит ввод имени файла, мы тоже должны отменить открытие нового проекта.
@@ -820,7 +821,7 @@ namespace telrara.Executors
                 TaskbarProgress.Reset(windowHandle);
             }
 
-            MessageBus.sendMessage(13, pi);
+            MessageBus.sendMessage((int)MessageCode.SHOW_PROGRESS, pi);
         }
 
         private Dictionary<string, string> getProjectInfo()

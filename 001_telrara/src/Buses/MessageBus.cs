@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using telrara.Executors;
 using System.Windows.Interop;
 using System.Windows;
+using telrara.Info;
 
 namespace telrara.Buses
 {
@@ -88,7 +89,7 @@ namespace telrara.Buses
 
         public static void sendQuery(IQuery query)
         {
-            sendMessage(1, query);
+            sendMessage((int)MessageCode.QUERY, query);
         }
 
         public static void sendQueryInMainThread(IQuery query)
@@ -105,20 +106,20 @@ namespace telrara.Buses
             }
             else
             {
-                sendMessage(1, query);
+                sendMessage((int)MessageCode.QUERY, query);
             }
         }
 
         public static void sendQuery(int queryCode)
         {
             CQuery query = new CQuery(queryCode);
-            sendMessage(1, query);
+            sendMessage((int)MessageCode.QUERY, query);
         }
 
         public static void sendQuery(int queryCode, String parameterName, Object parameterValue)
         {
             CQuery query = new CQuery(queryCode, parameterName, parameterValue);
-            sendMessage(1, query);
+            sendMessage((int)MessageCode.QUERY, query);
         }
 
         /// <summary>

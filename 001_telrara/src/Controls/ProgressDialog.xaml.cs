@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using telrara.Buses;
+using telrara.Info;
 
 namespace telrara.Controls
 {
@@ -47,7 +48,7 @@ namespace telrara.Controls
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
-      MessageBus.sendQuery(21, "Window", this);
+      MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
     }
 
     public void setMessage(string message)

@@ -50,7 +50,7 @@ namespace telrara.Executors
 
       // The subscription is made last, so queries arriving by message 1 are dispatched only after
       // the code index is built.
-      MessageBus.subscribeToMessage(1, onQuery);
+      MessageBus.subscribeToMessage((int)MessageCode.QUERY, onQuery);
     }
 
 

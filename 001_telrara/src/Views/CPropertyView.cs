@@ -7,6 +7,7 @@ using telrara.Model;
 using telrara.Buses;
 using telrara.Executors;
 using telrara.Controls.PropertyEditors;
+using telrara.Info;
 
 namespace telrara.Views
 {
@@ -26,7 +27,7 @@ namespace telrara.Views
             base.initialize();
             // Message 5 lets other code ask for a refresh; onUpdatePropertyView acts only for the
             // current object.
-            telrara.Buses.MessageBus.subscribeToMessage(5, onUpdatePropertyView);
+            telrara.Buses.MessageBus.subscribeToMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, onUpdatePropertyView);
         }
         ////////////////////////////////////////////
         public override void linkWithControl(object control)

@@ -30,8 +30,8 @@ namespace telrara.Views
                 activateViews();
                 // Subscribed only after views are activated, so no message reaches a view that is
                 // not yet linked.
-                MessageBus.subscribeToMessage(2, onUpdateAllViews);
-                MessageBus.subscribeToMessage(3, onCursorChanged);
+                MessageBus.subscribeToMessage((int)MessageCode.UPDATE_ALL_VIEWS, onUpdateAllViews);
+                MessageBus.subscribeToMessage((int)MessageCode.CURSOR_CHANGED, onCursorChanged);
         }
         ////////////////////////////////////////////
         private void loadingViews()
@@ -91,7 +91,7 @@ namespace telrara.Views
                     string[] componentsName = currentView.getComponentNames();
                     foreach (string name in componentsName)
                     {
-                        var queryComponent = new CQuery(5, "ComponentName", name);
+                        var queryComponent = new CQuery((int)QueryCode.GET_COMPONENT_BY_NAME, "ComponentName", name);
                         MessageBus.sendQuery(queryComponent);
                         // A name no component answers for gives null; each view's linkWithControl
                         // ignores types it does not handle.

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Collections;
+using telrara.Info;
 using Tree = telrara.Utils.Tree;
 
 namespace telrara.Views.TreeView
@@ -51,9 +52,9 @@ namespace telrara.Views.TreeView
             _treeBuilder = new Tree.CTreeBuilder();
             _selectedItems = new List<System.Windows.Controls.TreeViewItem>();
             _multiSelector = new MultiSelector<System.Windows.Controls.TreeViewItem>();
-            telrara.Buses.MessageBus.subscribeToMessage(4, onObjectPropertyChanged);
-            telrara.Buses.MessageBus.subscribeToMessage(6, onExpandItems);
-            telrara.Buses.MessageBus.subscribeToMessage(7, onCollapseItems);
+            telrara.Buses.MessageBus.subscribeToMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, onObjectPropertyChanged);
+            telrara.Buses.MessageBus.subscribeToMessage((int)MessageCode.EXPAND_ALL_TREE_VIEW_ITEMS, onExpandItems);
+            telrara.Buses.MessageBus.subscribeToMessage((int)MessageCode.COLLAPSE_ALL_TREE_VIEW_ITEMS, onCollapseItems);
         }
 
         /// <summary>
@@ -204,11 +205,11 @@ namespace telrara.Views.TreeView
             if (!obj.isCanBeDeletedByUser())
                 return;
 
-            CQuery query = new CQuery(13, "Object", obj);
+            CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT, "Object", obj);
             query.setParameter("IsShowQueryDialog", true);
             query.setParameter("IsChangeCursorAfterDeleting", true);
             telrara.Buses.MessageBus.sendQuery(query);
-            telrara.Buses.MessageBus.sendMessage(2, null);
+            telrara.Buses.MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
             _trv.Focus();
 
             e.Handled = true;

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using telrara.Info;
 using Tree = telrara.Utils.Tree;
 
 namespace telrara.Views.TreeView
@@ -40,9 +41,9 @@ namespace telrara.Views.TreeView
             base.initialize();
             _classNames = new List<string>();
             _treeBuilder = new Tree.CTreeBuilder();
-            MessageBus.subscribeToMessage(4, onObjectPropertyChanged);
-            MessageBus.subscribeToMessage(6, args => onExpandItems(true));
-            MessageBus.subscribeToMessage(7, args => onExpandItems(false));
+            MessageBus.subscribeToMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, onObjectPropertyChanged);
+            MessageBus.subscribeToMessage((int)MessageCode.EXPAND_ALL_TREE_VIEW_ITEMS, args => onExpandItems(true));
+            MessageBus.subscribeToMessage((int)MessageCode.COLLAPSE_ALL_TREE_VIEW_ITEMS, args => onExpandItems(false));
         }
 
         public override void linkWithControl(object control)
@@ -211,11 +212,11 @@ namespace telrara.Views.TreeView
             IObject obj = getCurrentObject();
             if (e.Key != Key.Delete || obj == null || !obj.isCanBeDeletedByUser())
                 return;
-            CQuery query = new CQuery(13, "Object", obj);
+            CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT, "Object", obj);
             query.setParameter("IsShowQueryDialog", true);
             query.setParameter("IsChangeCursorAfterDeleting", true);
             MessageBus.sendQuery(query);
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
             e.Handled = true;
         }
 
