@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using telrara.Info;
 
 namespace rsk.Executors
 {
@@ -417,7 +418,7 @@ namespace rsk.Executors
             MessageBus.sendQuery(currentQuery0);
 
 
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
 
 

@@ -15,6 +15,7 @@ using System.IO;
 using rsk.Helpers;
 using System.Windows;
 using System.Text;
+using telrara.Info;
 
 namespace rsk.Executors
 {
@@ -222,10 +223,10 @@ namespace rsk.Executors
                         element.CalculateTimeReachThresholdValue();
 
                         MessageBus.sendMessageInMainThread(
-                            5,
+                            (int)MessageCode.UPDATE_PROPERTY_VIEW,
                             this);
 
-                        MessageBus.sendMessageInMainThread(3,
+                        MessageBus.sendMessageInMainThread((int)MessageCode.CURSOR_CHANGED,
                             element);
                     }
 
@@ -864,7 +865,7 @@ namespace rsk.Executors
 
                     string str = string.Format(LocalizerBus.getL("DoorLinkedSeveralPoints"), "\"" + doorName + "\"", sb.ToString());
 
-                    MessageBus.sendMessage(15, "Header:Attention;" + str);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "Header:Attention;" + str);
                 }
             }
 
@@ -874,7 +875,7 @@ namespace rsk.Executors
                 {
                     string str = string.Format("Объект с именем {0} повторяется {1} раз(а)", "\"" + kvp.Key + "\"", kvp.Value.Count);
 
-                    MessageBus.sendMessage(15, "Header:Attention;" + str);
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, "Header:Attention;" + str);
                 }
             }
 
@@ -882,7 +883,7 @@ namespace rsk.Executors
             if(peopleDoorTable.Count == 0 && scenario.TotalPeopleCount > 0)
             {
                 string str = string.Format(LocalizerBus.getL("MovingPeopleTableNotFound"));
-                MessageBus.sendMessage(15, str);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, str);
             }
 
             // bAga is always true here, so JamTimeMobilityGroup is always the value tested.
@@ -986,7 +987,7 @@ namespace rsk.Executors
             {
                 string message = "Предупреждение! Некоторые агенты проходили через дверь несколько раз. Возможно, это ошибка, проверьте модель Pathfinder." 
                     + Environment.NewLine + info;
-                MessageBus.sendMessage(15, message);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, message);
             }
             
         }

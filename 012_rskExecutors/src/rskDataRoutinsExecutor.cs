@@ -4,6 +4,7 @@ using telrara.Data;
 using telrara.Data.Filters;
 using telrara.Executors;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Executors
 {
@@ -41,7 +42,7 @@ namespace rsk.Executors
             string sourceId = query.getParameter<string>("SourceId", "");
             object linkedObject = query.getParameter<object>("LinkedObject", null);
            
-            CQuery q1 = new CQuery(8);
+            CQuery q1 = new CQuery((int)QueryCode.GET_RECORDS);
             q1.setParameter("SectionId", sectionId);
             q1.setParameter("SourceId", sourceId);
             q1.setParameter("LinkedObject", linkedObject);

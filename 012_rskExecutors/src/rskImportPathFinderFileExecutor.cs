@@ -208,14 +208,14 @@ namespace rsk.Executors
                     if (justFileName.ToLower().Contains("_rooms"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CPFRoom> pFObjects = parser.parse_rooms(fileName, onImportCallback);
                         pFObjects.ForEach(x => x.Name = _pFNameHelper.GetName(x.Name));
                         addPFObjects(currentScenario, pFObjects, subProgresBar);
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                         if (pFObjects != null && pFObjects.Count > 0)
                             // с начала идёт проверка на строки с одинаковыми комнатами, ID которых отличается,
                             // чтобы на них обратить внимание пользователя
@@ -224,7 +224,7 @@ namespace rsk.Executors
                     else if (justFileName.ToLower().Contains("_doors"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         // Doors parsed from a "_doors" file are kept in a field rather than
                         // imported here; they are only added to the model when the geometry .txt
@@ -238,7 +238,7 @@ namespace rsk.Executors
                         });
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                         if (_pfObjectsDoors != null && _pfObjectsDoors.Count > 0)
                             // с начала идёт проверка на строки с одинаковыми дверями, ID которых отличается,
                             // чтобы на них обратить внимание пользователя
@@ -247,13 +247,13 @@ namespace rsk.Executors
                     else if (justFileName.ToLower().Contains("_measurement-regions"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CPFRegion> pFObjects = parser.parse_regions(fileName, onImportCallback);
                         addPFObjects(currentScenario, pFObjects);
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                     }
                     else if (justFileName.ToLower().Contains("_occupants_detailed"))
                     {
@@ -262,24 +262,24 @@ namespace rsk.Executors
                     else if (justFileName.ToLower().Contains("_occupant_params.csv"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CPFOccupantParams> pFObjects = parser.parse_occupant_params_file(fileName, onImportCallback);
                         addPFObjects(currentScenario, pFObjects);
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                     }
                     else if (justFileName.ToLower().Contains("_occupants"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CPFPeople> pFObjects = parser.parse_occupants(fileName, onImportCallback);
                         addPFObjects(currentScenario, pFObjects);
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                     }
                     else if (justFileName.ToLower().Contains("_occupant_"))
                     {
@@ -288,7 +288,7 @@ namespace rsk.Executors
                     else if (justFileName.ToLower().Contains("_summary.txt"))
                     {
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CSummaryResult> pFObjects = parser.parse_summary_file(fileName, onImportCallback);
 
@@ -307,13 +307,13 @@ namespace rsk.Executors
                         UpdateEvacuationTime(currentScenario, pFObjects);
 
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
                     }
                     else if (Path.GetExtension(fileName).Equals(".txt", StringComparison.InvariantCultureIgnoreCase))
                     {
                         // Выгрузка txt-файла геометрии промашины с сегментами объекта.
                         string msg = string.Format(LocalizerBus.getL("ImportFileProcessStart"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(15, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
 
                         List<PFO.CPFNode> pFObjectsNodes = parser.parse_common_nodes(fileName);
                         pFObjectsNodes.ForEach(x => x.Name = _pFNameHelper.GetName(x.Name));
@@ -510,7 +510,7 @@ namespace rsk.Executors
 
                         onImportCallback(fileName, 100, 100);
                         msg = string.Format(LocalizerBus.getL("ImportFileProcessEnd"), fileName.Replace(@"\\?\", ""));
-                        MessageBus.sendMessage(16, msg);
+                        MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
 
                         StringBuilder sb = new StringBuilder();
                         // This list is created empty above and never filled in this method, so the
@@ -526,7 +526,7 @@ namespace rsk.Executors
                         if (sb.Length > 0)
                         {
                             msg = string.Format(LocalizerBus.getL("DoorsWithEqualRoomNames"), sb.ToString());
-                            MessageBus.sendMessage(15, msg);
+                            MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
                         }
                     }
                 }
@@ -575,7 +575,7 @@ namespace rsk.Executors
                     }
                 }
                 string msg = string.Format(LocalizerBus.getL(msg_key), dubstr.ToString());
-                MessageBus.sendMessage(15, msg);
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, msg);
             }
         }
 
@@ -708,7 +708,7 @@ namespace rsk.Executors
                     dataRecord.Tag = _pFNameHelper.GetName("PF");
                 }
                 string id = currentScenario.getId();
-                CQuery q = new CQuery(7, "DataRecords", data);
+                CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                 q.setParameter("SectionId", id);
                 MessageBus.sendQuery(q);
             }
@@ -840,7 +840,7 @@ namespace rsk.Executors
             }
 
             string msg = string.Format(LocalizerBus.getL("ImportFileProcess"), file.Replace(@"\\?\", ""), percent);
-            MessageBus.sendMessage(16, msg);
+            MessageBus.sendMessage((int)MessageCode.LOG_LAST_STRING_MESSAGE, msg);
             ThreadHelper.DoEvents();
         }
 
@@ -905,7 +905,7 @@ namespace rsk.Executors
 
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFDoor");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFDoor");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFDoor>("Object", null);
                             if (pFObjectOfModel == null)
@@ -975,7 +975,7 @@ namespace rsk.Executors
                                                 else
                                                     className = "rskPFDoorParameter";
 
-                                                CQuery query = new CQuery(1, "ClassName", className);
+                                                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", className);
                                                 MessageBus.sendQuery(query);
                                                 pFDoor = query.getParameter<IPFDoor>("Object", null);
                                                 if (pFDoor == null)
@@ -1002,7 +1002,7 @@ namespace rsk.Executors
                             string id = scenario.getId();
                             if (data.Count > 0)
                             {
-                                CQuery q = new CQuery(7, "DataRecords", data);
+                                CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                                 q.setParameter("SectionId", id);
                                 MessageBus.sendQuery(q);
                             }
@@ -1030,7 +1030,7 @@ namespace rsk.Executors
             }
             if (calcPointDoors.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", calcPointDoors);
                 MessageBus.sendQuery(query);
             }
@@ -1069,7 +1069,7 @@ namespace rsk.Executors
                 pFDoor2.IsVirtual = true;
                 pFDoor1.FloorName = stair.Floor;
                 pFDoor2.FloorName = stair.Floor;
-                CQuery query = new CQuery(1, "ClassName", "rskPFStair");
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFStair");
                 MessageBus.sendQuery(query);
                 IPFStair rskPFStair = query.getParameter<IPFStair>("Object", null);
                 rskPFStair.IsChangeNotificationEnabled = false;
@@ -1140,7 +1140,7 @@ namespace rsk.Executors
             }
             if (objectsToDelete.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToDelete);
                 MessageBus.sendQuery(query);
             }
@@ -1179,7 +1179,7 @@ namespace rsk.Executors
                     string door2Name = nodes[ramp.ObjectID + 2].Name;
                     IPFDoor door1 = this.CreatePFDoor(new PF.Objects.CPFDoor() { ID = ramp.ObjectID + 1, Name = door1Name, Floor = rampFloor, IsVirtual = true }, ref pFObjects, doorManager);
                     IPFDoor door2 = this.CreatePFDoor(new PF.Objects.CPFDoor() { ID = ramp.ObjectID + 2, Name = door2Name, Floor = rampFloor, IsVirtual = true }, ref pFObjects, doorManager);
-                    CQuery query = new CQuery(1, "ClassName", "rskPFRamp");
+                    CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFRamp");
                     MessageBus.sendQuery(query);
                     IPFRamp rskPFRamp = query.getParameter<IPFRamp>("Object", null);
                     rskPFRamp.IsChangeNotificationEnabled = false;
@@ -1239,7 +1239,7 @@ namespace rsk.Executors
             }
             if (objectsToDelete.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToDelete);
                 MessageBus.sendQuery(query);
             }
@@ -1265,7 +1265,7 @@ namespace rsk.Executors
 
                         if (result == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFDoor");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFDoor");
                             MessageBus.sendQuery(query);
                             result = query.getParameter<IPFDoor>("Object", null);
                             if (result != null)
@@ -1327,7 +1327,7 @@ namespace rsk.Executors
                                                 else
                                                     className = "rskPFDoorParameter";
 
-                                                CQuery query = new CQuery(1, "ClassName", className);
+                                                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", className);
                                                 MessageBus.sendQuery(query);
                                                 pFDoor = query.getParameter<IPFDoor>("Object", null);
                                                 if (pFDoor == null)
@@ -1354,7 +1354,7 @@ namespace rsk.Executors
                             string id = s.getId();
                             if (data.Count > 0)
                             {
-                                CQuery q = new CQuery(7, "DataRecords", data);
+                                CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                                 q.setParameter("SectionId", id);
                                 MessageBus.sendQuery(q);
                             }
@@ -1394,7 +1394,7 @@ namespace rsk.Executors
 
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFRegion");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFRegion");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFRegion>("Object", null);
                             if (pFObjectOfModel == null)
@@ -1440,7 +1440,7 @@ namespace rsk.Executors
                             string id = scenario.getId();
                             if (data.Count > 0)
                             {
-                                CQuery q = new CQuery(7, "DataRecords", data);
+                                CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                                 q.setParameter("SectionId", id);
                                 MessageBus.sendQuery(q);
                             }
@@ -1462,7 +1462,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -1563,7 +1563,7 @@ namespace rsk.Executors
 
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFProfile");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFProfile");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFProfile>("Object", null);
                             if (pFObjectOfModel == null)
@@ -1594,7 +1594,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -1627,7 +1627,7 @@ namespace rsk.Executors
 
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFBehavior");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFBehavior");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFBehavior>("Object", null);
                             if (pFObjectOfModel == null)
@@ -1659,7 +1659,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -1706,7 +1706,7 @@ namespace rsk.Executors
 
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFRoom");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFRoom");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFRoom>("Object", null);
                             if (pFObjectOfModel == null)
@@ -1735,7 +1735,7 @@ namespace rsk.Executors
                         string id = scenario.getId();
                         if (data.Count > 0)
                         {
-                            CQuery q = new CQuery(7, "DataRecords", data);
+                            CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                             q.setParameter("SectionId", id);
                             MessageBus.sendQuery(q);
                         }
@@ -1756,7 +1756,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -1805,7 +1805,7 @@ namespace rsk.Executors
                         }
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFPeople");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFPeople");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFPeople>("Object", null);
                             if (pFObjectOfModel == null)
@@ -1839,7 +1839,7 @@ namespace rsk.Executors
                             string sectionId = scenario.getId();
                             if (data.Count > 0)
                             {
-                                CQuery q = new CQuery(7, "DataRecords", data);
+                                CQuery q = new CQuery((int)QueryCode.ADD_DATA_RECORDS, "DataRecords", data);
                                 q.setParameter("SectionId", sectionId);
                                 MessageBus.sendQuery(q);
                             }
@@ -1868,7 +1868,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -2270,7 +2270,7 @@ namespace rsk.Executors
                             pFObjectOfModel = pFObjects.FirstOrDefault(obj => obj.getName() == name);
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFNode");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFNode");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFNode>("Object", null);
                             if (pFObjectOfModel == null)
@@ -2311,7 +2311,7 @@ namespace rsk.Executors
             }
             if (objectsToAdd.Count > 0)
             {
-                CQuery query = new CQuery(13);
+                CQuery query = new CQuery((int)QueryCode.DELETE_OBJECT);
                 query.setParameter("Objects", objectsToAdd);
                 MessageBus.sendQuery(query);
             }
@@ -2589,8 +2589,8 @@ namespace rsk.Executors
             IObject objectManager = scenario.getChild<IPFFloorManager>();
             if (objectManager == null)
             {
-                CQuery query = new CQuery(1, "ClassName", "rskPFFloorManager");
-                MessageBus.sendMessage(1, query);
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFFloorManager");
+                MessageBus.sendMessage((int)MessageCode.QUERY, query);
                 objectManager = query.getParameter<IObject>("Object");
                 IObject PFObjectsManager = scenario.getChild<IPFObjectsManager>();
                 if (objectManager != null && PFObjectsManager != null)
@@ -2619,7 +2619,7 @@ namespace rsk.Executors
             });
             if (pFObjects.Count > 0) // удаление этажей, которых больше нет
             {
-                CQuery q = new CQuery(13);
+                CQuery q = new CQuery((int)QueryCode.DELETE_OBJECT);
                 q.setParameter("Objects", new List<IObject>(pFObjects)); MessageBus.sendQuery(q);
             }
 
@@ -2633,7 +2633,7 @@ namespace rsk.Executors
                         pFObjectOfModel = pFObjects_no_exist.FirstOrDefault(o => o.FloorIndex == pfObject.Index && o.FloorName == pfObject.Name && o.Z == pfObject.Z);
                         if (pFObjectOfModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFFloor");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFFloor");
                             MessageBus.sendQuery(query);
                             pFObjectOfModel = query.getParameter<IPFFloor>("Object", null);
                             if (pFObjectOfModel == null)
@@ -2660,8 +2660,8 @@ namespace rsk.Executors
             IObject objectManager = scenario.getChild<IPFFloorScreenshotManager>();
             if (objectManager == null)
             {
-                CQuery query = new CQuery(1, "ClassName", "rskPFFloorScreenshotManager");
-                MessageBus.sendMessage(1, query);
+                CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFFloorScreenshotManager");
+                MessageBus.sendMessage((int)MessageCode.QUERY, query);
                 objectManager = query.getParameter<IObject>("Object");
                 
                 IObject PFObjectsManager = scenario.getChild<IPFObjectsManager>();
@@ -2689,7 +2689,7 @@ namespace rsk.Executors
             });
             if (pFObjects.Count > 0) // удаление снимков этажей, которых больше нет
             {
-                CQuery q = new CQuery(13);
+                CQuery q = new CQuery((int)QueryCode.DELETE_OBJECT);
                 q.setParameter("Objects", new List<IObject>(pFObjects)); MessageBus.sendQuery(q);
             }
             pFObjects.Clear();
@@ -2719,7 +2719,7 @@ namespace rsk.Executors
 
                         if (pFObjectofModel == null)
                         {
-                            CQuery query = new CQuery(1, "ClassName", "rskPFFloorScreenshot");
+                            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPFFloorScreenshot");
                             MessageBus.sendQuery(query);
                             pFObjectofModel = query.getParameter<IPFFloorScreenshot>("Object", null);
                             if (pFObjectofModel == null)

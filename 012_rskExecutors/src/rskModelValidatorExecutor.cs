@@ -6,6 +6,7 @@ using telrara.Model;
 using telrara.Objects;
 using rsk.Info;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Executors
 {
@@ -29,7 +30,7 @@ namespace rsk.Executors
             MessageBus.subscribeToMessage(4101, onCalculationMethodChanged);
             // Message 9 triggers a sweep of leftover placeholder rooms, scenarios lacking detector
             // or fire-loading children, and meshes without a parent.
-            MessageBus.subscribeToMessage(9, CheckObjects);
+            MessageBus.subscribeToMessage((int)MessageCode.PROJECT_OPEN_FINISHED, CheckObjects);
         }
 
         private void CheckObjects(object obj)
@@ -49,7 +50,7 @@ namespace rsk.Executors
                 // is created only when none exist.
                 if (scenario.getChildsCast<IEvacuationStartTimeDetect>().Count == 0)
                 {
-                    CQuery queryDetector = new CQuery(1, "ClassName", "rskEvacuationStartTimeDetect");
+                    CQuery queryDetector = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskEvacuationStartTimeDetect");
                     queryDetector.setParameter("Parent", scenario);
                     MessageBus.sendQuery(queryDetector);
                 }
@@ -60,7 +61,7 @@ namespace rsk.Executors
                 // Same rule for fire loading: one is created only when the scenario has none.
                 if (scenario.getChildsCast<IFireLoading>().Count == 0)
                 {
-                    CQuery queryDetector = new CQuery(1, "ClassName", "rskFireLoading");
+                    CQuery queryDetector = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFireLoading");
                     queryDetector.setParameter("Parent", scenario);
                     MessageBus.sendQuery(queryDetector);
                 }
@@ -69,7 +70,7 @@ namespace rsk.Executors
             var meshes = _model.getObjectsCast<IFDSMesh>();
             // One delete query is reused for every orphan mesh; its parameters are overwritten
             // before each send.
-            CQuery queryDelete = new CQuery(13);
+            CQuery queryDelete = new CQuery((int)QueryCode.DELETE_OBJECT);
             foreach (IFDSMesh mesh in meshes)
             {
                 if (mesh.getParent() == null)
@@ -153,7 +154,7 @@ namespace rsk.Executors
             }
 
             // Sent even when the removal list is empty.
-            CQuery queryRemove = new CQuery(13);
+            CQuery queryRemove = new CQuery((int)QueryCode.DELETE_OBJECT);
             queryRemove.setParameter("Objects", removedRooms);
             MessageBus.sendQuery(queryRemove);
 
@@ -165,7 +166,7 @@ namespace rsk.Executors
                 var scenarioRoom = scenarioRooms.FirstOrDefault(r => r.LinkedRoom == calculationRoom);
                 if (scenarioRoom == null)
                 {
-                    CQuery queryCreate = new CQuery(1, "ClassName", "rskScenarioRoom");
+                    CQuery queryCreate = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskScenarioRoom");
                     MessageBus.sendQuery(queryCreate);
                     // Creation can yield no object; that room is then skipped, and the next
                     // validation run retries it.
@@ -227,7 +228,7 @@ namespace rsk.Executors
                 }
             }
 
-            CQuery queryRemove = new CQuery(13);
+            CQuery queryRemove = new CQuery((int)QueryCode.DELETE_OBJECT);
             queryRemove.setParameter("Objects", removedPeople);
             MessageBus.sendQuery(queryRemove);
 
@@ -237,7 +238,7 @@ namespace rsk.Executors
                 var peopleDistribution = peoples.FirstOrDefault(p => p.PeopleGroup == group);
                 if (peopleDistribution == null)
                 {
-                    CQuery queryCreate = new CQuery(1, "ClassName", "rskPeopleDistribution");
+                    CQuery queryCreate = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPeopleDistribution");
                     MessageBus.sendQuery(queryCreate);
                     peopleDistribution = queryCreate.getParameter<IPeopleDistribution>("Object", null);
 
@@ -294,7 +295,7 @@ namespace rsk.Executors
                 }
             }
 
-            CQuery queryRemove = new CQuery(13);            
+            CQuery queryRemove = new CQuery((int)QueryCode.DELETE_OBJECT);            
             queryRemove.setParameter("Objects", removedPeople);
             MessageBus.sendQuery(queryRemove);
 
@@ -304,7 +305,7 @@ namespace rsk.Executors
                 var roomPeopleDistribution = roomPeopleDistributions.FirstOrDefault(p => p.LinkedRoom == room);
                 if (roomPeopleDistribution == null)
                 {
-                    CQuery queryCreate = new CQuery(1, "ClassName", "rskRoomPeopleDistribution");
+                    CQuery queryCreate = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskRoomPeopleDistribution");
                     MessageBus.sendQuery(queryCreate);
                     roomPeopleDistribution = queryCreate.getParameter<IRoomPeopleDistribution>("Object", null);
 
@@ -358,7 +359,7 @@ namespace rsk.Executors
             }
 
             // Message 2 is sent after all visibility changes so listeners refresh once.
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
 
         /// <summary>
@@ -373,7 +374,7 @@ namespace rsk.Executors
             var roomManager = _model.getFirstObject<IRoomManager>() as IRoomManager;
             if (roomManager == null)
             {
-                CQuery roomQuery = new CQuery(1, "ClassName", "rskRoomManager");
+                CQuery roomQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskRoomManager");
                 MessageBus.sendQuery(roomQuery);
                 roomManager = roomQuery.getParameter<IRoomManager>("Object", null);
 
@@ -392,7 +393,7 @@ namespace rsk.Executors
             var scenarioManager = _model.getFirstObject<IScenarioManager>() as IScenarioManager;
             if (scenarioManager == null)
             {
-                CQuery scenarioManagerQuery = new CQuery(1, "ClassName", "rskScenarioManager");
+                CQuery scenarioManagerQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskScenarioManager");
                 MessageBus.sendQuery(scenarioManagerQuery);
                 scenarioManager = scenarioManagerQuery.getParameter<IScenarioManager>("Object", null);
 
@@ -412,7 +413,7 @@ namespace rsk.Executors
             var peopleGroupManager = _model.getFirstObject<IPeopleGroupManager>() as IPeopleGroupManager;
             if (peopleGroupManager == null)
             {
-                CQuery peopleManagerQuery = new CQuery(1, "ClassName", "rskPeopleGroupManager");
+                CQuery peopleManagerQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPeopleGroupManager");
                 MessageBus.sendQuery(peopleManagerQuery);
                 peopleGroupManager = peopleManagerQuery.getParameter<IPeopleGroupManager>("Object", null);
 
@@ -428,7 +429,7 @@ namespace rsk.Executors
             // none, this dereference fails.
             if (scenarioManager.getChildCast<ICompositeScenarioManager>() == null)
             {
-                CQuery managerQuery = new CQuery(1, "ClassName", "rskCompositeScenarioManager");
+                CQuery managerQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskCompositeScenarioManager");
                 MessageBus.sendQuery(managerQuery);
                 var compositeManager = managerQuery.getParameter<ICompositeScenarioManager>("Object", null);
                 compositeManager.IsChangeNotificationEnabled = false;
@@ -449,7 +450,7 @@ namespace rsk.Executors
                 var importFDS = scenario.getChildCast<IImportFDSObjectManager>();
                 if (importFDS == null)
                 {
-                    CQuery importQuery = new CQuery(1, "ClassName", "rskImportFDSObjectManager");
+                    CQuery importQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskImportFDSObjectManager");
                     MessageBus.sendQuery(importQuery);
 
                     importFDS = importQuery.getParameter<IImportFDSObjectManager>("Object", null);
@@ -475,7 +476,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IFDSSurfaceManager>() == null)
                 {
-                    CQuery surfaceQuery = new CQuery(1, "ClassName", "rskFDSSurfaceManager");
+                    CQuery surfaceQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFDSSurfaceManager");
                     MessageBus.sendQuery(surfaceQuery);
                     var surfaceManager = surfaceQuery.getParameter<IFDSSurfaceManager>("Object", null);
                     surfaceManager.IsChangeNotificationEnabled = false;
@@ -485,7 +486,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IFDS3DSurfaceManager>() == null)
                 {
-                    CQuery surface3DQuery = new CQuery(1, "ClassName", "rskFDS3DSurfaceManager");
+                    CQuery surface3DQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFDS3DSurfaceManager");
                     MessageBus.sendQuery(surface3DQuery);
                     var surface3DManager = surface3DQuery.getParameter<IFDS3DSurfaceManager>("Object", null);
                     surface3DManager.IsChangeNotificationEnabled = false;
@@ -495,7 +496,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IFDSGeometryManager>() == null)
                 {
-                    CQuery geometryQuery = new CQuery(1, "ClassName", "rskFDSGeometryManager");
+                    CQuery geometryQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFDSGeometryManager");
                     MessageBus.sendQuery(geometryQuery);
 
                     var geometryManager = geometryQuery.getParameter<IFDSGeometryManager>("Object", null);
@@ -506,7 +507,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IFDSBoundingSurfacesManager>() == null)
                 {
-                    CQuery boundingSurfacesManagerQuery = new CQuery(1, "ClassName", "rskFDSBoundingSurfacesManager");
+                    CQuery boundingSurfacesManagerQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskFDSBoundingSurfacesManager");
                     MessageBus.sendQuery(boundingSurfacesManagerQuery);
                     var boundingSurfacesManager = boundingSurfacesManagerQuery.getParameter<IFDSBoundingSurfacesManager>("Object", null);
                     boundingSurfacesManager.IsChangeNotificationEnabled = false;
@@ -516,7 +517,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IPossibilityField>() == null)
                 {
-                    CQuery queryPossibilityField = new CQuery(1, "ClassName", "rskPossibilityField");
+                    CQuery queryPossibilityField = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPossibilityField");
                     MessageBus.sendQuery(queryPossibilityField);
                     var possibilityField = queryPossibilityField.getParameter<IPossibilityField>("Object", null);
                     possibilityField.IsChangeNotificationEnabled = false;
@@ -526,7 +527,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IRiskField>() == null)
                 {
-                    CQuery queryRiskField = new CQuery(1, "ClassName", "rskRiskField");
+                    CQuery queryRiskField = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskRiskField");
                     MessageBus.sendQuery(queryRiskField);
                     var riskField = queryRiskField.getParameter<IRiskField>("Object", null);
                     riskField.IsChangeNotificationEnabled = false;
@@ -537,7 +538,7 @@ namespace rsk.Executors
                 var report = scenario.getChildCast<IScenarioReport>();
                 if (report == null)
                 {
-                    CQuery reportQuery = new CQuery(1, "ClassName", "rskScenarioReport");
+                    CQuery reportQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskScenarioReport");
                     MessageBus.sendQuery(reportQuery);
                     report = reportQuery.getParameter<IScenarioReport>("Object", null);
                     report.IsChangeNotificationEnabled = false;
@@ -556,7 +557,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IReportImageManager>() == null)
                 {
-                    CQuery reportImagesQuery = new CQuery(1, "ClassName", "rskReportImageManager");
+                    CQuery reportImagesQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportImageManager");
                     MessageBus.sendQuery(reportImagesQuery);
                     var imageReporManager = reportImagesQuery.getParameter<IReportImageManager>("Object", null);
                     imageReporManager.IsChangeNotificationEnabled = false;
@@ -567,7 +568,7 @@ namespace rsk.Executors
                 var reportExternImages = scenario.getChildCast<IReportExternImageManager>();
                 if (reportExternImages == null)
                 {
-                    CQuery reportExternImagesQuery = new CQuery(1, "ClassName", "rskReportExternImageManager");
+                    CQuery reportExternImagesQuery = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportExternImageManager");
                     MessageBus.sendQuery(reportExternImagesQuery);
                     reportExternImages = reportExternImagesQuery.getParameter<IReportExternImageManager>("Object", null);
                     reportExternImages.IsChangeNotificationEnabled = false;
@@ -577,7 +578,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IReportExternImagesEvac>() == null)
                 {
-                    CQuery reportExternImagesEvac = new CQuery(1,
+                    CQuery reportExternImagesEvac = new CQuery((int)QueryCode.CREATE_OBJECT,
                         "ClassName", "rskReportExternImagesEvac");
                     MessageBus.sendQuery(reportExternImagesEvac);
                     var reportEvac = reportExternImagesEvac.getParameter<IReportExternImagesEvac> ("Object", null);
@@ -588,7 +589,7 @@ namespace rsk.Executors
 
                 if (scenario.getChildCast<IReportExternImagesVELBELIA>() == null)
                 {
-                    CQuery reportExternImagesVELBELIA = new CQuery(1,
+                    CQuery reportExternImagesVELBELIA = new CQuery((int)QueryCode.CREATE_OBJECT,
                         "ClassName", "rskReportExternImagesVELBELIA");
                     MessageBus.sendQuery(reportExternImagesVELBELIA);
                     var reportVELBELIA = reportExternImagesVELBELIA.getParameter<IReportExternImagesVELBELIA>("Object", null);
@@ -628,7 +629,7 @@ namespace rsk.Executors
             var projectSettings = _model.getFirstObject<IProjectSettings>() as IProjectSettings;
             if (projectSettings == null)
             {
-                MessageBus.sendQuery(new CQuery(1, "ClassName",
+                MessageBus.sendQuery(new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName",
                     "rskProjectSettings"));
             }
         }

@@ -4,6 +4,7 @@ using telrara.Executors;
 using Chart;
 using rsk.Objects;
 using System.Collections.Generic;
+using telrara.Info;
 
 namespace rsk.Executors
 {
@@ -61,7 +62,7 @@ namespace rsk.Executors
         /// </summary>
         private IReportChart CreateReportChartCommon(telrara.Objects.IObject manager, string className)
         {
-            CQuery q = new CQuery(1, "ClassName", className);
+            CQuery q = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", className);
             q.setParameter("Parent", manager);
             MessageBus.sendQuery(q);
             return q.getParameter<IReportChart>("Object");
@@ -179,7 +180,7 @@ namespace rsk.Executors
             {
                 IPFRegion currRegion = currentObject as IPFRegion;
               
-                var query = new CQuery(1, "ClassName", "rskPointChartDataSource");
+                var query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                 query.setParameter("Parent", reportChart);
                 MessageBus.sendQuery(query);
                 IChartDataSource source = query.getParameter<IChartDataSource>("Object");
@@ -189,7 +190,7 @@ namespace rsk.Executors
                     source.Quantity = "Density";
                     source.IsVisible = currRegion.IsVisibleSeries(source.Quantity);
                 }
-                var query2 = new CQuery(1, "ClassName", "rskPointChartDataSource");
+                var query2 = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                 query2.setParameter("Parent", reportChart);
                 MessageBus.sendQuery(query2);
                 source = query2.getParameter<IChartDataSource>("Object");
@@ -203,7 +204,7 @@ namespace rsk.Executors
             else
             if (currentObject is IDataSource)
             {
-                 var query = new CQuery(1, "ClassName", "rskPointChartDataSource");
+                 var query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                 query.setParameter("Parent", reportChart);
                 MessageBus.sendQuery(query);
                 IChartDataSource source = query.getParameter<IChartDataSource>("Object");
@@ -289,7 +290,7 @@ namespace rsk.Executors
                 for (int i = 0; i < sources.Count; ++i) 
                 { 
                     IChartDataSource currSourece = sources[i];
-                    var query = new CQuery(1, "ClassName", "rskPointChartDataSource");
+                    var query = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskPointChartDataSource");
                     query.setParameter("Parent", reportChart);
                     MessageBus.sendQuery(query);
                     IChartDataSource source = query.getParameter<IChartDataSource>("Object");

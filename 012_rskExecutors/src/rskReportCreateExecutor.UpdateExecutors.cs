@@ -8,6 +8,7 @@ using telrara.Executors;
 using telrara.Objects;
 using telrara.Report;
 using rsk.Objects;
+using telrara.Info;
 using Media3D = System.Windows.Media.Media3D;
 
 
@@ -128,7 +129,7 @@ namespace rsk.Executors
             {
                 // Query code 1 creates an object by class name; the new object comes back in the
                 // "Object" parameter.
-                CQuery qt = new CQuery(1, "ClassName", "rskReportChartManagerVELBELIA");
+                CQuery qt = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportChartManagerVELBELIA");
                 MessageBus.sendQuery(qt);
                 velbelia_manager = qt.getParameter<IObject>("Object");
                 velbelia_manager.setParent(manager);
@@ -136,7 +137,7 @@ namespace rsk.Executors
 
             if (evac_manager == null)
             {
-                CQuery qt = new CQuery(1, "ClassName", "rskReportChartManagerEvac");
+                CQuery qt = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportChartManagerEvac");
                 MessageBus.sendQuery(qt);
                 evac_manager = qt.getParameter<IObject>("Object");
                 evac_manager.setParent(manager);
@@ -192,7 +193,7 @@ namespace rsk.Executors
 
             if (evac_manger == null)
             {
-                CQuery qt = new CQuery(1, "ClassName", "rskReportChartManagerEvac");
+                CQuery qt = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportChartManagerEvac");
                 MessageBus.sendQuery(qt);
                 evac_manger = qt.getParameter<IObject>("Object");
                 evac_manger.setParent(report_chart_manager);
@@ -200,7 +201,7 @@ namespace rsk.Executors
 
             if (velbelia_manger == null)
             {
-                CQuery qt = new CQuery(1, "ClassName", "rskReportChartManagerVELBELIA");
+                CQuery qt = new CQuery((int)QueryCode.CREATE_OBJECT, "ClassName", "rskReportChartManagerVELBELIA");
                 MessageBus.sendQuery(qt);
                 qt.getParameter<IObject>("Object").setParent(report_chart_manager);
             }
@@ -342,7 +343,7 @@ namespace rsk.Executors
                     if (IsLogging)
                     {
                         string str = Environment.NewLine + Environment.NewLine;
-                        MessageBus.sendMessage(15, str);
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, str);
                         // An empty call at background priority lets the dispatcher process pending
                         // work, such as showing the log text, before the method continues.
                         Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, (Action)delegate { });
@@ -477,11 +478,11 @@ namespace rsk.Executors
                         {
                             if (points3d == null)
                             {
-                                MessageBus.sendMessage(15, string.Format("Во время определения помещения для точки '" + point.getName() + "' возникла ошибка в библиотеке OpenCvSharpExtern.DLL. Дальность видимости = 20м"));
+                                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format("Во время определения помещения для точки '" + point.getName() + "' возникла ошибка в библиотеке OpenCvSharpExtern.DLL. Дальность видимости = 20м"));
                             }
                             else
                             {
-                                MessageBus.sendMessage(15, string.Format("Для точки '" + point.getName() + "' не удалось определить помещение. Дальность видимости = 20м"));
+                                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format("Для точки '" + point.getName() + "' не удалось определить помещение. Дальность видимости = 20м"));
                             }
                         }
                         continue;
@@ -542,7 +543,7 @@ namespace rsk.Executors
 
                     if (IsLogging)
                     {
-                        MessageBus.sendMessage(15, string.Format("Для точки '" + point.getName() +
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format("Для точки '" + point.getName() +
                         "' найдено помещение '" + room_name +
                                  "'. Дальность видимости = " + point.MaxVisibilityDistance.ToString("0.##") + "м"));
                     }

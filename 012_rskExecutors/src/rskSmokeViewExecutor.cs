@@ -16,6 +16,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using telrara.Info;
 using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;
 using Thread = System.Threading.Thread;
@@ -209,13 +210,13 @@ namespace rsk.Executors
                     string projectFileName = scenario.FdsFileName;
                     if (string.IsNullOrWhiteSpace(projectFileName))
                     {
-                        MessageBus.sendMessage(15, string.Format(LocalizerBus.getL(@"FDSFileNameIsEmpty")));
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format(LocalizerBus.getL(@"FDSFileNameIsEmpty")));
                         continue;
                     }
                     projectFileName = LongPathHelper.GetCompatibleLongOrShortPath(projectFileName);
                     if (!File.Exists(projectFileName))
                     {
-                        MessageBus.sendMessage(15, string.Format(LocalizerBus.getL(@"fdsFileNotFound"), projectFileName));
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format(LocalizerBus.getL(@"fdsFileNotFound"), projectFileName));
                         continue;
                     }
 
@@ -251,13 +252,13 @@ namespace rsk.Executors
                     string projectFileName = scenario.FdsFileName;
                     if (string.IsNullOrWhiteSpace(projectFileName))
                     {
-                        MessageBus.sendMessage(15, string.Format(LocalizerBus.getL(@"FDSFileNameIsEmpty")));
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format(LocalizerBus.getL(@"FDSFileNameIsEmpty")));
                         return;
                     }
                     projectFileName = LongPathHelper.GetCompatibleLongOrShortPath(projectFileName);
                     if (!File.Exists(projectFileName))
                     {
-                        MessageBus.sendMessage(15, string.Format(LocalizerBus.getL(@"fdsFileNotFound"), projectFileName));
+                        MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, string.Format(LocalizerBus.getL(@"fdsFileNotFound"), projectFileName));
                         return;
                     }
 
@@ -359,7 +360,7 @@ namespace rsk.Executors
 
             // Signals that the export is complete. The call blocks until then, so the caller can
             // read the results right after it.
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
         private void exportSmokeViewImages(IFDSObject surface)
         {
@@ -566,7 +567,7 @@ namespace rsk.Executors
                 }
                 catch
                 {
-                    MessageBus.sendMessage(15, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
                     return string.Empty;
                 }
             }
@@ -781,7 +782,7 @@ namespace rsk.Executors
                 }
                 catch
                 {
-                    MessageBus.sendMessage(15, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
                     return string.Empty;
                 }
             }
@@ -2700,7 +2701,7 @@ namespace rsk.Executors
                 }
                 catch
                 {
-                    MessageBus.sendMessage(15, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
                     return string.Empty;
                 }
             }
@@ -2839,7 +2840,7 @@ namespace rsk.Executors
                 }
                 catch
                 {
-                    MessageBus.sendMessage(15, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
+                    MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, $"Не возможно создать каталог {renderDirectory}. Импорт не выполнен.");
                     return string.Empty;
                 }
             }

@@ -3,6 +3,7 @@ using telrara.Executors;
 using telrara.Instruments;
 using telrara.Objects;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -34,7 +35,7 @@ namespace rsk.Instruments
             /// Запрос добавления всех графиков.   
             MessageBus.sendQuery(new CQuery(4124));
             /// Генерация запроса обновления.
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
     }
 }

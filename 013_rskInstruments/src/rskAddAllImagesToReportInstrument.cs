@@ -5,6 +5,7 @@ using telrara.Instruments;
 using telrara.Objects;
 using rsk.Objects;
 using System.Collections.Generic;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -56,7 +57,7 @@ namespace rsk.Instruments
             MessageBus.sendQuery(addGraphicToReportQuery);
 
             /// Обновление отчета.
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
     }
 }

@@ -3,6 +3,7 @@ using telrara.Executors;
 using telrara.Instruments;
 using telrara.Objects;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -43,7 +44,7 @@ namespace rsk.Instruments
             MessageBus.sendQuery(operationQuery);
 
             /// Генерация запроса обновления.
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>Код операции.</summary>

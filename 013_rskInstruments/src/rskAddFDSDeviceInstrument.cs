@@ -7,6 +7,7 @@ using Parser.VELBELIA;
 using rsk.Objects;
 using System.Collections.Generic;
 using System.Linq;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -115,7 +116,7 @@ namespace rsk.Instruments
                 /// к которому эти данные привязаны.
                 if (dataRecords.Count() > 0)
                 {
-                    CQuery setDataRecords = new CQuery(7, 
+                    CQuery setDataRecords = new CQuery((int)QueryCode.ADD_DATA_RECORDS, 
                         "DataRecords", 
                         dataRecords);
                     setDataRecords.setParameter("SectionId", sectionID);

@@ -1,5 +1,6 @@
 using telrara.Buses;
 using telrara.Instruments;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -26,7 +27,7 @@ namespace rsk.Instruments
         {
             base.select();
             // Message 7 asks the tree to collapse; nothing from the selection is sent.
-            MessageBus.sendMessage(7, null);
+            MessageBus.sendMessage((int)MessageCode.COLLAPSE_ALL_TREE_VIEW_ITEMS, null);
         }
 
     }

@@ -2,6 +2,7 @@ using telrara.Buses;
 using telrara.Instruments;
 using telrara.Objects;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -37,7 +38,7 @@ namespace rsk.Instruments
             // The whole selected object is cloned, whatever its type.
             current.Clone();
 
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <see cref="CCreateObjectInstrument.castToParent(IObject)"/>

@@ -2,6 +2,7 @@ using telrara.Buses;
 using telrara.Instruments;
 using telrara.Objects;
 using rsk.Objects;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -65,7 +66,7 @@ namespace rsk.Instruments
             }
 
             // The refresh is sent even when the clone failed.
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <see cref="CCreateObjectInstrument.castToParent(IObject)"/>

@@ -1,5 +1,6 @@
 using telrara.Buses;
 using telrara.Instruments;
+using telrara.Info;
 
 namespace rsk.Instruments
 {
@@ -26,7 +27,7 @@ namespace rsk.Instruments
         {
             base.select();
             // Message 6 asks the tree to expand.
-            MessageBus.sendMessage(6, null);
+            MessageBus.sendMessage((int)MessageCode.EXPAND_ALL_TREE_VIEW_ITEMS, null);
         }
     }
 }

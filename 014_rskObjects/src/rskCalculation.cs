@@ -8,6 +8,7 @@ using telrara.Utils;
 using rsk.Data;
 using rsk.Info;
 using rsk.Objects.Properties;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -240,7 +241,7 @@ namespace rsk.Objects
             {
                 var oldmethodic = _calculationMethod;
                 _calculationMethod = LocalizerBus.getL("CommonBuildings");
-                MessageBus.sendMessage(15, getName() + ": свойство '" +
+                MessageBus.sendMessage((int)MessageCode.LOG_VIEW_MESSAGE, getName() + ": свойство '" +
                     LocalizerBus.getL("CalculationMethod") + "' изменено с '" +
                     oldmethodic + "' на '" + _calculationMethod + "'");
                 return CalculationMethodic.Methodic_2009;
@@ -257,7 +258,7 @@ namespace rsk.Objects
             MessageBus.sendMessage(4101, this);
             MessageBus.sendMessage(4102, this);
             setPropertiesVisibleByMethodic();
-            MessageBus.sendMessage(3, this);
+            MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, this);
         }
 
         private void onClassFPOChanged(object arg)

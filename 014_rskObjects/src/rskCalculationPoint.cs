@@ -7,6 +7,7 @@ using telrara.Objects;
 using rsk.Helpers;
 using rsk.Info;
 using rsk.Objects.Properties.ConvertibleUnits;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -183,7 +184,7 @@ namespace rsk.Objects
                 {
                     setPropertyReadOnly("MaxVisibilityDistance", _auto_maxVisibilityDistance);
                     setPropertyReadOnly("BlockTime", _auto_maxVisibilityDistance);
-                    MessageBus.sendMessage(5, this);
+                    MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
                 }
             });
             addProperty(ppf);
@@ -403,8 +404,8 @@ namespace rsk.Objects
         private void onGetValuesMethodChanged(object obj)
         {
             setPropertiesByGetValuesMethod();
-            MessageBus.sendMessage(3, this);
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
 
         private void updateDoors()

@@ -6,6 +6,7 @@ using telrara.Objects;
 using rsk.Helpers;
 using System.Collections.Generic;
 using System.IO;
+using telrara.Info;
 
 
 namespace rsk.Objects
@@ -438,7 +439,7 @@ namespace rsk.Objects
 			{
 				p.IsVisible = GSliceThreePointsPropertiesIsVisible;
 			});
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		private void OnSurfaceVisibleChanged()
@@ -448,7 +449,7 @@ namespace rsk.Objects
 			getProperty("SurfacePositionY").IsReadOnly = !_SurfaceVisibleY;
 			getProperty("SurfacePositionZ").IsReadOnly = !_SurfaceVisibleZ;
 
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		/// <summary>
@@ -494,7 +495,7 @@ namespace rsk.Objects
 			setPropertyReadOnly("AxisMinValue", _isAutoScale);
 			setPropertyReadOnly("AxisMaxValue", _isAutoScale);
 			setPropertyReadOnly("IsolineThickness", _isAutoScale);
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		private void onDefineCountMethodChanged(object args)
@@ -519,14 +520,14 @@ namespace rsk.Objects
 				setPropertyVisible("TimeStepCount", newIsVisible: false);
 				setPropertyVisible("ExportPeriod", newIsVisible: false);
 			}
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		private void onQuantityChanged(object args)
 		{
 			// The thickness editor appears only for quantities used in risk calculation.
 			setPropertyVisible("IsolineThickness", IsIsolineVisible);
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 		}
 
 		public bool IsIsolineVisible => CalcRiskUtils.IsSurfaceForCalcRisk(Quantity);
@@ -553,7 +554,7 @@ namespace rsk.Objects
 				setPropertyVisible("SurfacePositionY", newIsVisible: false);
 				setPropertyVisible("SurfacePositionZ", newIsVisible: true);
 			}
-			MessageBus.sendMessage(5, this);
+			MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
 			MessageBus.sendMessage(4098);
 		}
 

@@ -9,6 +9,7 @@ using telrara.Objects;
 
 using rsk.Data;
 using rsk.Helpers;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -234,7 +235,7 @@ namespace rsk.Objects
                 WidthEditField = 155
             };
             // Only the message code is sent, with no payload.
-            prop1.setOnChangedByUser((o) => { MessageBus.sendMessage(2, null); });
+            prop1.setOnChangedByUser((o) => { MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null); });
             addProperty(prop1);
 
             CBoolProperty propIsUserCreated = new CBoolProperty("IsUserCreated", this, "_isUserCreated")

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -456,7 +457,7 @@ namespace rsk.Objects
             setPropertyReadOnly("AxisMaxValue", _isAutoScale);
             setPropertyReadOnly("MaxParameterValue", _isAutoScale);
             setPropertyReadOnly("IsolineThickness", _isAutoScale);
-            MessageBus.sendMessage(5, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         /// <summary>
@@ -485,14 +486,14 @@ namespace rsk.Objects
                 setPropertyVisible("ExportPeriod", false);
             }
 
-            MessageBus.sendMessage(5, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         private void onQuantityChanged(object args)
         {
             setPropertyVisible("IsolineThickness", IsIsolineVisible);
 
-            MessageBus.sendMessage(5, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public bool IsIsolineVisible

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using telrara.Objects;
 using telrara.Buses;
 using telrara.Data;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -140,7 +141,7 @@ namespace rsk.Objects
 
         private void onChartChanged(object arg)
         {
-            MessageBus.sendMessage(3, this);
+            MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, this);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using telrara.Buses;
 using telrara.Data;
 using telrara.Objects;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -99,7 +100,7 @@ namespace rsk.Objects
         void onChartChanged(object arg)
         {
             // Message id 3 is sent with this stair as its argument whenever the chart changes.
-            MessageBus.sendMessage(3, this);
+            MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, this);
         }
 
         public override bool isPropertySerializable(IProperty property)

@@ -1,6 +1,7 @@
 using telrara.Buses;
 using telrara.Data;
 using telrara.Objects;
+using telrara.Info;
 
 namespace rsk.Objects {
     /// <summary>
@@ -72,7 +73,7 @@ namespace rsk.Objects {
         }
 
         void onChartChanged(object arg) {
-            MessageBus.sendMessage(3, this);
+            MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, this);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using telrara.Buses;
 using telrara.Objects;
 using telrara.Utils;
 using rsk.Objects.Properties;
+using telrara.Info;
 
 namespace rsk.Objects {
     /// <summary>
@@ -95,7 +96,7 @@ namespace rsk.Objects {
                 }
             }
 
-            MessageBus.sendMessage(2, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, this);
         }
 
         public string getRmString() {

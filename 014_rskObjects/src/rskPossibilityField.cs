@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using telrara.Info;
 
 namespace rsk.Objects {
     /// <summary>
@@ -159,7 +160,7 @@ namespace rsk.Objects {
         void onIsAutoScaleChanged(object args) {
             setPropertyReadOnly("AxisMinValue", _isAutoScale);
             setPropertyReadOnly("AxisMaxValue", _isAutoScale);
-            MessageBus.sendMessage(5, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         public override bool isCreatable() {

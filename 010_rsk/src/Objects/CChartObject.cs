@@ -9,6 +9,7 @@ using telrara.Data;
 using telrara.Buses;
 using telrara.Utils;
 using telrara.Executors;
+using telrara.Info;
 
 namespace rsk.Objects
 {
@@ -134,7 +135,7 @@ namespace rsk.Objects
             }
 
             MessageBus.sendMessage(4097, this);
-            MessageBus.sendMessage(5, this);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_PROPERTY_VIEW, this);
         }
 
         protected void onScalePropertyChanged(Object obj)

@@ -6,6 +6,7 @@ namespace rsk.Controls.Dialogs
     using System.Windows.Controls;
     using telrara.Buses;
     using telrara.Objects;
+    using telrara.Info;
 
     /// <summary>
     /// Choice of an industrial scenario's fire frequency Qj from a table: the kind of table in a
@@ -75,7 +76,7 @@ namespace rsk.Controls.Dialogs
         /// </summary>
         private void onLoaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(21, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
             IObject scenario = LinkedProperty.LinkedObject;
             int table = (int)scenario.getProperty("FireFrequencyTableNumber").getValueAsObject();
             _cmbTables.SelectedItem = _source.FirstOrDefault(data => data.DBFireFrequencyTableNumber == table);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using System.Windows;
 using telrara.Buses;
+using telrara.Info;
 
 namespace rsk.Views.Controls.Dialogs
 {
@@ -26,7 +27,7 @@ namespace rsk.Views.Controls.Dialogs
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Announces the window on the message bus under query 21 once it has loaded.
-            MessageBus.sendQuery(21, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using System.Windows;
 using telrara.Buses;
+using telrara.Info;
 
 namespace rsk.Views.Controls.Dialogs
 {
@@ -24,7 +25,7 @@ namespace rsk.Views.Controls.Dialogs
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(21, "Window", this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

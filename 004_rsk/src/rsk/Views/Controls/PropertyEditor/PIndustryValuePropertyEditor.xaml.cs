@@ -10,6 +10,7 @@ using telrara.Common;
 using telrara.Buses;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
+using telrara.Info;
 
 namespace rsk.Views.Controls.PropertyEditor
 {
@@ -66,7 +67,7 @@ namespace rsk.Views.Controls.PropertyEditor
 
             // The window goes to the message bus under query 21 with key "Window" before it is
             // shown. The dialogs below send the same query from their Loaded handlers.
-            MessageBus.sendQuery(21, "Window", win);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", win);
 
             win.ShowDialog();
 

@@ -9,6 +9,7 @@ using telrara.Common;
 using telrara.Buses;
 using System.ComponentModel;
 using telrara.Controls.PropertyEditors;
+using telrara.Info;
 
 namespace rsk.Views.Controls.PropertyEditor
 {
@@ -94,7 +95,7 @@ namespace rsk.Views.Controls.PropertyEditor
                     Value = (hours / 24).ToString();
                 win.Close();
             };
-            MessageBus.sendQuery(21, "Window", win);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", win);
             win.ShowDialog();
             OnPropertyChanged("Value");
         }
