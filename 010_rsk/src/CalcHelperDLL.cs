@@ -23,10 +23,10 @@ namespace rsk
         public static extern double CalcEvacuationPossibilityF11(double totalPeopleCount, double nonEvacuatedPeopleCount);
 
         [DllImport(CalcHelper_dll)]
-        public static extern double calculateQ(double qp, double kap, double ppr, double pe, double kpz);//Gaz-159
+        public static extern double calculateQ(double qp, double kap, double ppr, double pe, double kpz);
 
         [DllImport(CalcHelper_dll)]
-        public static extern double calculateKpz(double kobn, double ksoue, double kpdz);//Gaz-159
+        public static extern double calculateKpz(double kobn, double ksoue, double kpdz);
 
       public static double CalcEnj(double Ynj)
         {
