@@ -179,15 +179,15 @@ namespace rsk.Executors
             // position.
             using (ProgressBarHelper helperForCalculationVelbeLiaList = progressBarHelper.CreateSubProgressBarHelper(1, (progressBarHelper.Current >= 90) ? progressBarHelper.Maximum : 90))
             {
-                CQuery _quaryScenarioRisk = new CQuery(4120, "Scenario", query.getParameter<IScenario>("Scenario", null));
-                _quaryScenarioRisk.setParameter("ProgressBarHelper", helperForCalculationVelbeLiaList);
-                _quaryScenarioRisk.setParameter("IsOpenCvSharpExternDLLOneShow", query.getParameter<bool>("IsOpenCvSharpExternDLLOneShow", false));
-                _quaryScenarioRisk.setParameter("NeedUpdateMaxVisibilityDistanceFromFDSDevice", query.getParameter<bool>("NeedUpdateMaxVisibilityDistanceFromFDSDevice", false));
-                _quaryScenarioRisk.setParameter("OverrideFDSDeviceData", query.getParameter<List<OverrideFDSDeviceData>>("OverrideFDSDeviceData", null));
-                MessageBus.sendQuery(_quaryScenarioRisk);
+                CQuery scenarioRiskQuery = new CQuery(4120, "Scenario", query.getParameter<IScenario>("Scenario", null));
+                scenarioRiskQuery.setParameter("ProgressBarHelper", helperForCalculationVelbeLiaList);
+                scenarioRiskQuery.setParameter("IsOpenCvSharpExternDLLOneShow", query.getParameter<bool>("IsOpenCvSharpExternDLLOneShow", false));
+                scenarioRiskQuery.setParameter("NeedUpdateMaxVisibilityDistanceFromFDSDevice", query.getParameter<bool>("NeedUpdateMaxVisibilityDistanceFromFDSDevice", false));
+                scenarioRiskQuery.setParameter("OverrideFDSDeviceData", query.getParameter<List<OverrideFDSDeviceData>>("OverrideFDSDeviceData", null));
+                MessageBus.sendQuery(scenarioRiskQuery);
                 // The flag is copied back so the caller knows if the scenario run has already
                 // shown its one-time notice.
-                query.setParameter("IsOpenCvSharpExternDLLOneShow", _quaryScenarioRisk.getParameter<bool>("IsOpenCvSharpExternDLLOneShow", false));
+                query.setParameter("IsOpenCvSharpExternDLLOneShow", scenarioRiskQuery.getParameter<bool>("IsOpenCvSharpExternDLLOneShow", false));
             }
 
 
@@ -247,9 +247,9 @@ namespace rsk.Executors
         {
             using (progressBarHelper.CreateSubProgressBarHelper(2))
             {
-                CQuery _quaryScenarioRisk = new CQuery(4112);
-                _quaryScenarioRisk.setParameter("ProgressBarHelper", progressBarHelper);
-                MessageBus.sendQuery(_quaryScenarioRisk);
+                CQuery blockTimeQuery = new CQuery(4112);
+                blockTimeQuery.setParameter("ProgressBarHelper", progressBarHelper);
+                MessageBus.sendQuery(blockTimeQuery);
 
                 MessageBus.sendQuery(new CQuery(4116));
 
@@ -725,9 +725,9 @@ namespace rsk.Executors
                     // door-time count.
                     people[i].IsNonEvacuated = false;
                 }
-                CQuery CMD_6150 = new CQuery(4146);
-                CMD_6150.setParameter("Scenario", scenario);
-                MessageBus.sendQuery(CMD_6150);
+                CQuery riskFieldQuery = new CQuery(4146);
+                riskFieldQuery.setParameter("Scenario", scenario);
+                MessageBus.sendQuery(riskFieldQuery);
 
                 int count = 0;
                 for (int i = 0; i < people.Count; i++)
@@ -740,12 +740,12 @@ namespace rsk.Executors
             }
 
             possibility = double.NaN;
-            int dimmyTotal = scenario.TotalPeopleCount;
-            int dimmyNonEvacuated = scenario.NonEvacuatedPeopleCount;
-            if (dimmyTotal > 0)
+            int totalPeople = scenario.TotalPeopleCount;
+            int nonEvacuatedPeople = scenario.NonEvacuatedPeopleCount;
+            if (totalPeople > 0)
             {
                  // 0.999 is the highest value possible, reached when everyone gets out.
-                 possibility = 0.999 * (dimmyTotal - dimmyNonEvacuated) / dimmyTotal;
+                 possibility = 0.999 * (totalPeople - nonEvacuatedPeople) / totalPeople;
             }
             scenario.EvacuationPossibility = possibility;
 

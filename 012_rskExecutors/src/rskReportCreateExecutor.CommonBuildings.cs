@@ -224,10 +224,10 @@ namespace rsk.Executors
                 // Five equal shares (0.2 each) of the remaining progress range are handed out to
                 // the sub-steps below through _progress_maximum.
                 double[] sub_pr_dists = { .2, .2, .2, .2, .2 };
-                // very_edare is the progress range still left when this method starts. For
+                // progress_left is the progress range still left when this method starts. For
                 // example, with a maximum of 100 and a current value of 40, it is 60, and each 0.2
                 // share is 12.
-                double very_edare = _progress_maximum - _progressValue;
+                double progress_left = _progress_maximum - _progressValue;
 
                 #region Вставка основной информации
                 /// Название сценария.#whole #1
@@ -536,7 +536,7 @@ namespace rsk.Executors
                     // _progress_maximum is narrowed temporarily so that chart creation advances
                     // only within its share, then restored afterwards.
                     var saveProgressMax = _progress_maximum;
-                    _progress_maximum = _progressValue + very_edare * sub_pr_dists[0];
+                    _progress_maximum = _progressValue + progress_left * sub_pr_dists[0];
                     VELBELIAReportImages = createCharts(allChildes, subProgressBarHelper); // аэ-ОФП
                     subProgressBarHelper.Step();
                     ThreadHelper.DoEvents();
@@ -613,7 +613,7 @@ namespace rsk.Executors
                     /// #аэ-РЭ Добавляется Прогресс бар
                     {
                         var saveProgressMax = _progress_maximum;
-                        _progress_maximum = _progressValue + very_edare * sub_pr_dists[1];
+                        _progress_maximum = _progressValue + progress_left * sub_pr_dists[1];
 
                         // When the document does not insert graphics, an empty list is used, and
                         // only the two empty content groups are processed below.
@@ -644,12 +644,12 @@ namespace rsk.Executors
                         content_docs.Add("_velbelia", velbeliaContent);
 
 
-                        double edare = very_edare * sub_pr_dists[2];
+                        double progress_share = progress_left * sub_pr_dists[2];
                         // content_docs always holds exactly two keys, "_evac" and "_velbelia", so this
                         // check counts dictionary entries, not images.
                         if (content_docs.Count == 0)
                         {
-                            _progressValue += edare;
+                            _progressValue += progress_share;
                             updateProgress((int)_progressValue);
                         }
                         else
@@ -660,10 +660,10 @@ namespace rsk.Executors
                                 all += content_doc.Value.Count;
                             }
 
-                            // When both lists are empty, all is zero and edare becomes a division
+                            // When both lists are empty, all is zero and progress_share becomes a division
                             // by zero. The content_docs.Count == 0 branch never runs, because two
                             // entries are always added just above.
-                            edare = (edare) / all;
+                            progress_share = (progress_share) / all;
                         }
 
                         using (ProgressBarHelper evacInsertPbh = subProgressBarHelper.CreateSubProgressBarHelper(content_docs.Select(x => x.Value.Count).Sum()))
@@ -673,9 +673,9 @@ namespace rsk.Executors
                                 var content = pair.Value;
                                 var add = pair.Key;
                                 // The key suffix is appended to "chart", so the template tags used
-                                // are "chart_evac" and "chart_velbelia". edare is the progress share
+                                // are "chart_evac" and "chart_velbelia". progress_share is the progress share
                                 // given to each inserted image.
-                                InsertImagesToReport(document, content, edare, "chart" + add);
+                                InsertImagesToReport(document, content, progress_share, "chart" + add);
                             }
                         }
                     }
@@ -858,11 +858,11 @@ namespace rsk.Executors
                     var saveProgressMax = _progress_maximum;
                     // The fourth progress share is set here for the FDS/PF image insertion, and
                     // the saved maximum is not restored afterwards in this method.
-                    _progress_maximum = _progressValue + very_edare * sub_pr_dists[3];
+                    _progress_maximum = _progressValue + progress_left * sub_pr_dists[3];
 
                     /// Вставляет изображения в документ
                     /// выбирает только необходимые типы изображений и вызывает метод InsertImagesToReport
-                    InsertImages_FDS_PF_ToReport(document, scenario, very_edare, sub_pr_dists, subProgressBarHelper);
+                    InsertImages_FDS_PF_ToReport(document, scenario, progress_left, sub_pr_dists, subProgressBarHelper);
                 }
                 #endregion
             }

@@ -540,10 +540,10 @@ namespace rsk.Executors
 
         /// <summary>
         /// Each image before the key's paragraph, then the key's paragraphs go: "&lt;key&gt;" and its
-        /// caption "&lt;key_name&gt;"; with no image, the heading before them as well. edare is each
+        /// caption "&lt;key_name&gt;"; with no image, the heading before them as well. progressShare is each
         /// image's share of the progress.
         /// </summary>
-        private void InsertImagesToReport(IWordDocument document, List<CReportImage> images, double edare, string key)
+        private void InsertImagesToReport(IWordDocument document, List<CReportImage> images, double progressShare, string key)
         {
             string imageKey = "<" + key + ">";
             string nameKey = "<" + key + "_name>";
@@ -554,7 +554,7 @@ namespace rsk.Executors
                 images[i].ReplaceKey = imageAt;
                 document.add(images[i]);
                 images[i].Dispose();
-                _progressValue += edare;
+                _progressValue += progressShare;
                 updateProgress((int)_progressValue);
             }
             document.removeParagraph(nameKey, images.Count == 0 ? 2 : 1);
@@ -588,7 +588,7 @@ namespace rsk.Executors
         /// The slice images and Pathfinder screenshots of the scenario's report, at
         /// &lt;image&gt;.
         /// </summary>
-        private void InsertImages_FDS_PF_ToReport(IWordDocument document, IScenario scenario, double very_edare, double[] sub_pr_dists, ProgressBarHelper progressBarHelper)
+        private void InsertImages_FDS_PF_ToReport(IWordDocument document, IScenario scenario, double progressLeft, double[] sub_pr_dists, ProgressBarHelper progressBarHelper)
         {
             List<CReportImage> images = new List<CReportImage>();
             if (document.IsImagesInsert)
@@ -602,7 +602,7 @@ namespace rsk.Executors
                     images.Add(new CReportImage() { ImageFilePath = image.SourcePath, Content = File.Exists(image.SourcePath) ? null : image.SourceImage, Header = image.getName(), ReportImageWidth_cm = width });
             }
             InsertImagesToReport(document, images.Where(i => i.ImageFilePath != null && File.Exists(i.ImageFilePath) || i.Content != null).ToList(),
-                images.Count == 0 ? 0 : very_edare * sub_pr_dists[3] / images.Count, "image");
+                images.Count == 0 ? 0 : progressLeft * sub_pr_dists[3] / images.Count, "image");
         }
 
         /// <summary>
