@@ -1,6 +1,6 @@
 /*
  * CalcHelper: the fire-risk formulas of the 2009 method (individual fire risk in public
- * buildings) that riskBaseClasses imports (010_rsk/src/CalcHelperDLL.cs).
+ * buildings) that riskBaseClasses imports (riskBaseClasses/src/CalcHelperDLL.cs).
  *
  * Times are in seconds: tbl - time until the escape route is blocked by fire hazards,
  * tp - movement (evacuation) time, tne - time before evacuation starts,
