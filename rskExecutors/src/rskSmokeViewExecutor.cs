@@ -330,8 +330,8 @@ namespace rsk.Executors
                         }
                         if (needRaiseCallBack)
                         {
-                            proc_Exited(proc, null);
                             proc.Kill();
+                            proc_Exited(proc, null);
                         }
                     }
                     else
@@ -2102,9 +2102,10 @@ namespace rsk.Executors
                                 if (ijk2 != null)
                                 {
                                     double value = getPosition(m, surface.AxisName, ijk2);
-                                    // A duplicate mesh number throws from Add. The catch then
-                                    // keeps the results collected so far.
-                                    slcNo_value.Add(MESH_number, value);
+                                    // A mesh with several slices of the quantity keeps the one
+                                    // nearest the position.
+                                    if (!slcNo_value.ContainsKey(MESH_number) || Math.Abs(surface.SurfacePosition - value) < Math.Abs(surface.SurfacePosition - slcNo_value[MESH_number]))
+                                        slcNo_value[MESH_number] = value;
                                     double diff1 = Math.Abs(surface.SurfacePosition - value);
                                     double diff0 = Math.Abs(surface.SurfacePosition - bestValue);
                                     if (diff1 < diff0)

@@ -635,8 +635,8 @@ namespace rsk.Objects
 
         /// <summary>
         /// Notifications are switched off while the fields are copied, so the copy raises no change
-        /// events or recalculations. XYZ is copied last, so its parsed position overwrites X, Y and
-        /// Z.
+        /// events or recalculations. XYZ is copied before X, Y and Z, so a position edited after
+        /// import, or one with a blank XYZ, is kept.
         /// </summary>
         public override object cloneSelf()
         {
@@ -652,6 +652,8 @@ namespace rsk.Objects
 
             obj.FDSObjectId = FDSObjectId;
 
+            obj.XYZ = XYZ;
+
             obj.X = _x;
             obj.Y = _y;
             obj.Z = _z;
@@ -664,8 +666,6 @@ namespace rsk.Objects
             obj.DataSourceId = DataSourceId;
             obj.UserAxisYName = UserAxisYName;
             obj.IsUserCreated = IsUserCreated;
-
-            obj.XYZ = XYZ;
 
             obj.IsChangeNotificationEnabled = true;
 

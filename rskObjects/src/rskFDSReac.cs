@@ -130,6 +130,7 @@ namespace rsk.Objects
             clone.ReacID = _reacID;
             clone.FYI = _fyi;
             clone.FireLoadArea = _FireLoadArea;
+            clone.HEAT_OF_COMBUSTION = _HEAT_OF_COMBUSTION;
 
             clone.IsChangeNotificationEnabled = true;
 

@@ -142,7 +142,8 @@ namespace FireRisk.Tests
             Assert.Equal(string.Empty, TestProgram.Send(4134, "Quantity", "VELOCITY").getParameter<string>("MeasureUnit", null));
             Assert.IsType<rsk.Objects.Charts.CAccumulateDataConverter>(TestProgram.Send(4132, "ConverterId", "AccumulateDataConverter").getParameter<object>("Converter", null));
 
-            // Device records come back smoothed by the moving average.
+            // Device records come back smoothed by the moving average, whose window takes in the
+            // last record.
             IFDSDevice device = AddDevice(scenario, "T1", "TEMPERATURE");
             TestProgram.Send(7, "SectionId", scenario.getId(), "DataRecords", new List<IDataRecord>()
             {
@@ -151,7 +152,7 @@ namespace FireRisk.Tests
                 new CDataRecord() { SourceID = "T1", RelativeTime = 2, Value = 0 },
             });
             List<IDataRecord> smoothed = TestProgram.Send(4133, "SectionId", scenario.getId(), "SourceId", "T1", "LinkedObject", device).getParameter<List<IDataRecord>>("DataRecords", null);
-            Assert.Equal(new[] { 15.0, 15, 15 }, smoothed.Select(r => r.Value));
+            Assert.Equal(new[] { 10.0, 10, 10 }, smoothed.Select(r => r.Value));
             Assert.Equal(new[] { 0.0, 30, 0 }, Records(scenario, "T1").Select(r => r.Value));
         }
 
@@ -269,6 +270,26 @@ namespace FireRisk.Tests
         }
 
         /// <summary>
+        /// A scenario duplicated as its instrument does it: the copy keeps a placed device's
+        /// position and a reaction's heat of combustion.
+        /// </summary>
+        [Fact]
+        public void DuplicatedScenarioKeepsDevicePositionAndReaction()
+        {
+            IScenario scenario = AddScenario();
+            IFDSDevice device = AddDevice(scenario, "T1", "TEMPERATURE");
+            device.IsUserCreated = true;
+            device.X = 1.5; device.Y = 2; device.Z = 0.5;
+            IFDSReac reac = (IFDSReac)TestProgram.Create("rskFDSReac", scenario.getChild<IFDSSurfaceManager>());
+            reac.HEAT_OF_COMBUSTION = 46000;
+
+            IScenario copy = (IScenario)scenario.Clone();
+            IFDSDevice copiedDevice = copy.getChildCast<IFDSDevice>();
+            Assert.Equal(new[] { 1.5, 2, 0.5 }, new[] { copiedDevice.X, copiedDevice.Y, copiedDevice.Z });
+            Assert.Equal(46000, copy.getChildCast<IFDSReac>().HEAT_OF_COMBUSTION);
+        }
+
+        /// <summary>
         /// A 4 x 4 x 3 m mesh of 1 m cells and a slice of quantity at z = 2 m, whose cell (1, 1),
         /// or every cell, takes the hot value at 20 s (the rest stays at the first value).
         /// </summary>
@@ -359,12 +380,19 @@ namespace FireRisk.Tests
             surface.AxisName = "PBZ";
             surface.SurfacePosition = 2;
             surface.TimeStepCount = 3;
+            // Two temperature slices on mesh 1, at z = 1 and z = 2 (the executor joins the smv's
+            // folder and name with a Windows separator).
+            File.WriteAllText(Path.GetDirectoryName(scenario.FdsFileName) + "\\smv.smv",
+                "SLCF 1 # STRUCTURED & 0 4 0 4 1 1 ! 1\n smv_0001_02.sf\n TEMPERATURE\n temp\n C\n" +
+                "SLCF 1 # STRUCTURED & 0 4 0 4 2 2 ! 2\n smv_0001_01.sf\n TEMPERATURE\n temp\n C\n");
             var executor = new rsk.Executors.rskSmokeViewExecutor();
             string script = (string)executor.GetType().GetMethod("createSmokeViewScript", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(IFDSObject) })
                 .Invoke(executor, new object[] { surface });
 
             string[] lines = File.ReadAllLines(script);
             Assert.Equal(new[] { "RENDERDIR", ".\\" + surface.RenderDirectory, "LOADINIFILE", Path.GetFileName(Path.ChangeExtension(script, "ini")) }, lines.Take(4));
+            // The mesh loads the slice nearest the surface's height.
+            Assert.Equal(new[] { "LOADSLICEM", "TEMPERATURE", "3 2", "1" }, lines.Skip(4).Take(4));
             Assert.Equal(new[] { "SETVIEWPOINT", "view 2", "SETTIMEVAL", "0", "RENDERONCE", "TEMPERATURE_00000", "SETTIMEVAL", "10" }, lines.SkipWhile(l => l != "SETVIEWPOINT").Take(8));
             Assert.Equal(new[] { "TEMPERATURE_00020", "UNLOADALL", "EXIT" }, lines.TakeLast(3));
 

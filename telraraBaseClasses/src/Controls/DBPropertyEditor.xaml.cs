@@ -45,10 +45,10 @@ namespace telrara.Controls
             System.Windows.Controls.TextBox el = sender as System.Windows.Controls.TextBox;
             if (el != null)
             {
-                // Text that does not parse leaves the value as it is. A typed number always
-                // carries an empty key.
+                // Text that does not parse leaves the value as it is. A changed number carries an
+                // empty key; an unchanged one keeps the key picked in the database dialog.
                 double d = 0.0;
-                if (CCommonFunctions.TryStrToDouble(el.Text, out d))
+                if (CCommonFunctions.TryStrToDouble(el.Text, out d) && this.Value.Value != d)
                 {
                     this.Value = new KeyValuePair<string, double>("", d);
                 }

@@ -91,8 +91,7 @@ namespace rsk.Views
             NSeries result = chart.Series.Add(SeriesType);
             result.BorderStyle.Color = System.Drawing.Color.LemonChiffon;
 
-            // A value of -1 means the palette is empty; data points then get no explicit fill and
-            // only items flagged IsGreat are built at all.
+            // A value of -1 means the palette is empty; data points then get no explicit fill.
             int colorsCounter = -1;
             List<Color> colors = telrara.Buses.ConfigBus.GetEvacuationPathsColors();
             if (colors.Count > 0)
@@ -142,14 +141,11 @@ namespace rsk.Views
 
                 NDataPoint dataPoint = null;
 
-                // Without a palette, a non-IsGreat item adds a null data point, so every item
-                // still takes one slot and labels stay aligned with their index.
+                // Without a palette, every item adds a data point with no explicit fill, so
+                // labels stay aligned with their index.
                 if (colorsCounter == -1)
                 {
-                    if (item.IsGreat)
-                    {
-                        dataPoint = new NDataPoint(item.Value, item.Label);
-                    }
+                    dataPoint = new NDataPoint(item.Value, item.Label);
 
                     result.AddDataPoint(dataPoint);
                 }

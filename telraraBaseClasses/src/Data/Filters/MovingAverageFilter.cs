@@ -48,15 +48,15 @@ namespace telrara.Data.Filters
         } 
 
         int lastIndex = i + _windowSize / 2;
-        if (lastIndex > records.Count - 1)
+        if (lastIndex > records.Count)
         {
-          lastIndex = records.Count - 1;
+          lastIndex = records.Count;
         }
 
         // Индекс последнего не включается
         int countValues = lastIndex - firstIndex;
-        // When the window is empty, the value is kept unchanged. This happens for a one-record
-        // input or a window size below 2.
+        // When the window is empty, the value is kept unchanged. This happens for a window size
+        // below 2.
         if (countValues != 0)
         {
           double average = 0;
