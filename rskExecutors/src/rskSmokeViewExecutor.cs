@@ -2102,12 +2102,12 @@ namespace rsk.Executors
                                 if (ijk2 != null)
                                 {
                                     double value = getPosition(m, surface.AxisName, ijk2);
-                                    // A mesh with several slices of the quantity keeps the one
-                                    // nearest the position.
-                                    if (!slcNo_value.ContainsKey(MESH_number) || Math.Abs(surface.SurfacePosition - value) < Math.Abs(surface.SurfacePosition - slcNo_value[MESH_number]))
-                                        slcNo_value[MESH_number] = value;
                                     double diff1 = Math.Abs(surface.SurfacePosition - value);
                                     double diff0 = Math.Abs(surface.SurfacePosition - bestValue);
+                                    // A mesh with several slices of the quantity keeps the one
+                                    // nearest the position.
+                                    if (!slcNo_value.ContainsKey(MESH_number) || diff1 < Math.Abs(surface.SurfacePosition - slcNo_value[MESH_number]))
+                                        slcNo_value[MESH_number] = value;
                                     if (diff1 < diff0)
                                     {
                                         mesh = m;
